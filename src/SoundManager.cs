@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class SoundManager : MonoBehaviour
+{
+    public static SoundManager SM;
+
+    /// <summary>
+    /// SM holds the instance that DontDestroyOnLoad keeps across scene loads.
+    /// </summary>
+    private void Awake()
+    {
+        if(SM!= null)
+        {
+            Destroy(SM);
+        } else
+        {
+            SM = this;
+        }
+        DontDestroyOnLoad(this);
+    }
+}
