@@ -6,7 +6,6 @@ using PlayFab.CloudScriptModels;
 using System.Collections.Generic;
 using System;
 using System.Globalization;
-using PlayFab.DataModels;
 using TMPro;
 using UnityEngine.UI;
 using Newtonsoft.Json;

@@ -5,7 +5,6 @@ using PlayFab;
 using PlayFab.ClientModels;
 using Photon.Pun;
 using UnityEngine;
-using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 
 public class DogeAnimationOverrideController : MonoBehaviour

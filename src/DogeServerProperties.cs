@@ -5,7 +5,6 @@ using Photon.Realtime;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using ExitGames.Client.Photon;
-using DoggeEngineNamespace.UnderwaterLevel;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public class DogeServerProperties : MonoBehaviourPunCallbacks

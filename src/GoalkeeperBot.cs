@@ -4,7 +4,6 @@ using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine.UI;
 using ExitGames.Client.Photon;
-using UnityEngine.Serialization;
 using Object = UnityEngine.Object;
 
 /// <summary>

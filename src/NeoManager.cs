@@ -7,7 +7,6 @@ using TMPro;
 using Newtonsoft.Json;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
-using DoggeEngineNamespace.UnderwaterLevel;
 using UnityEngine.UI;
 
 public class Balance

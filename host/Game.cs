@@ -1,0 +1,162 @@
+// The engine's part of the game, as Unity would play it: starts the stand-ins, loads the Login scene and turns typed
+// commands into input, contacts and other players for the frame loop. The tests drive the game through the same calls.
+using System;
+using System.Globalization;
+using System.Linq;
+using ExitGames.Client.Photon;
+using Neo;
+using Photon.Pun;
+using PlayFab;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Game
+{
+    private static bool _registered;
+
+    public static void Start(bool phone = false)
+    {
+        if (!_registered)
+        {
+            Environment.SetEnvironmentVariable("HTTP_PROXY", NeoNode.Start());
+            Layouts.Register();
+            _registered = true;
+        }
+        Engine.Reset();
+        PhotonServer.Reset();
+        PlayFabBackEnd.Load();
+        BorderlessWindow.Reset();
+        Application.isMobilePlatform = phone;
+        SceneManager.LoadScene("Login");
+        Engine.Frame();
+    }
+
+    public static GameObject Find(string name) =>
+        GameObject.Find(name) ?? GameObject.Find(name + "(Clone)")
+        ?? throw new ArgumentException("No active object named " + name);
+
+    public static void Click(string name)
+    {
+        ExecuteEvents.Execute(Find(name), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        Engine.Frame();
+    }
+
+    public static void Type(string name, string text)
+    {
+        var go = Find(name);
+        var tmp = go.GetComponent<TMP_InputField>();
+        if (tmp != null) tmp.text = text;
+        else go.GetComponent<InputField>().text = text;
+        Engine.Frame();
+    }
+
+    public static void Key(KeyCode key, float seconds = 0f)
+    {
+        Input.SetKey(key, true);
+        Engine.Frame();
+        Engine.Run(seconds - Engine.FrameTime);
+        Input.SetKey(key, false);
+        Engine.Frame();
+    }
+
+    public static void Enter(string a, string b) => Touch(a, b, "OnTriggerEnter");
+    public static void Leave(string a, string b) => Touch(a, b, "OnTriggerExit");
+
+    private static void Touch(string a, string b, string message)
+    {
+        GameObject first = Find(a), second = Find(b);
+        first.SendMessage(message, second.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+        second.SendMessage(message, first.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+        Engine.Frame();
+    }
+
+    // A's controller touches B, or A's body and B touch each other.
+    public static void Hit(string a, string b)
+    {
+        GameObject first = Find(a), second = Find(b);
+        var controller = first.GetComponent<CharacterController>();
+        if (controller != null)
+        {
+            var direction = second.transform.position - first.transform.position;
+            first.SendMessage("OnControllerColliderHit", new ControllerColliderHit(controller, second.GetComponent<Collider>(),
+                second.transform.position, -direction.normalized, direction.normalized, direction.magnitude), SendMessageOptions.DontRequireReceiver);
+        }
+        else
+        {
+            first.SendMessage("OnCollisionEnter", new Collision(second.GetComponent<Collider>()), SendMessageOptions.DontRequireReceiver);
+            second.SendMessage("OnCollisionEnter", new Collision(first.GetComponent<Collider>()), SendMessageOptions.DontRequireReceiver);
+        }
+        Engine.Frame();
+    }
+
+    public static void Join(string nickName)
+    {
+        PhotonServer.AddPlayer(nickName);
+        Engine.Run(0.1f);
+    }
+
+    public static void Part(string nickName)
+    {
+        PhotonServer.RemovePlayer(nickName);
+        Engine.Run(0.1f);
+    }
+
+    public static void Room(string name, string mode, string nickNames)
+    {
+        PhotonServer.MakeRoom(name, new Hashtable
+        {
+            { "gameVersion", ServerManager.DogeRiftVersion }, { "gameMode", mode }, { "playersInRoom", nickNames }, { "selectedStadium", 1 }
+        }, true, 0, nickNames.Split(','));
+        Engine.Run(0.1f);
+    }
+
+    public static string Show()
+    {
+        var lines = UnityEngine.Object.FindObjectsOfType<GameObject>()
+            .Select(go => (go.name, text: go.GetComponent<TMP_Text>()?.text ?? go.GetComponent<Text>()?.text
+                                         ?? go.GetComponent<TMP_InputField>()?.text ?? go.GetComponent<InputField>()?.text))
+            .Where(t => t.text != null)
+            .Select(t => t.name + ": " + t.text.Replace("\n", " "));
+        return "scene: " + SceneManager.GetActiveScene().name + "\n" + string.Join("\n", lines);
+    }
+
+    // One command a line; false when the game should end.
+    public static bool Command(string line)
+    {
+        var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0) return true;
+        try
+        {
+            switch (parts[0])
+            {
+                case "click": Click(parts[1]); break;
+                case "type": Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
+                case "key": Key(Enum.Parse<KeyCode>(parts[1]), parts.Length > 2 ? Seconds(parts[2]) : 0f); break;
+                case "axis": Input.SetAxis(parts[1], Seconds(parts[2])); Engine.Frame(); break;
+                case "enter": Enter(parts[1], parts[2]); break;
+                case "leave": Leave(parts[1], parts[2]); break;
+                case "hit": Hit(parts[1], parts[2]); break;
+                case "wait": Engine.Run(Seconds(parts[1])); break;
+                case "join": Join(parts[1]); break;
+                case "part": Part(parts[1]); break;
+                case "room":
+                    var rest = parts[2].Split(' ', 2);
+                    Room(parts[1], rest[0], rest[1]);
+                    break;
+                case "show": Console.WriteLine(Show()); break;
+                case "quit": return false;
+                default: Console.WriteLine("commands: click, type, key, axis, enter, leave, hit, wait, join, part, room, show, quit"); break;
+            }
+        }
+        catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException)
+        {
+            Console.WriteLine(e.Message);
+        }
+        return !Application.quitRequested;
+    }
+
+    private static float Seconds(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+}

@@ -1,0 +1,110 @@
+// Stands in for PlayFab's client SDK (a game back end and sign-in service), which can't be had here.
+using System;
+using System.Collections.Generic;
+using PlayFab.SharedModels;
+
+namespace PlayFab.ClientModels
+{
+    public enum UserDataPermission { Private, Public }
+
+    public class EntityKey { public string Id, Type; }
+    public class EntityTokenResponse { public EntityKey Entity; }
+    public class PlayerProfileModel { public string PlayFabId, DisplayName; }
+    public class PlayerProfileViewConstraints { public bool ShowDisplayName; }
+    public class GetPlayerCombinedInfoRequestParams { public bool GetPlayerProfile; public PlayerProfileViewConstraints ProfileConstraints; }
+    public class GetPlayerCombinedInfoResultPayload { public PlayerProfileModel PlayerProfile; }
+
+    public class LoginWithEmailAddressRequest : PlayFabRequestCommon
+    {
+        public string Email, Password;
+        public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
+    }
+    public class LoginResult : PlayFabResultCommon
+    {
+        public string PlayFabId, SessionTicket;
+        public bool NewlyCreated;
+        public GetPlayerCombinedInfoResultPayload InfoResultPayload;
+        public EntityTokenResponse EntityToken;
+    }
+
+    public class RegisterPlayFabUserRequest : PlayFabRequestCommon
+    {
+        public string Email, Password, DisplayName, Username;
+        public bool? RequireBothUsernameAndEmail;
+    }
+    public class RegisterPlayFabUserResult : PlayFabResultCommon { public string PlayFabId, SessionTicket, Username; }
+
+    public class UserDataRecord
+    {
+        public string Value;
+        public DateTime LastUpdated;
+        public UserDataPermission? Permission;
+    }
+    public class UpdateUserDataRequest : PlayFabRequestCommon
+    {
+        public Dictionary<string, string> Data;
+        public List<string> KeysToRemove;
+        public UserDataPermission? Permission;
+    }
+    public class UpdateUserDataResult : PlayFabResultCommon { public uint DataVersion; }
+    public class GetUserDataRequest : PlayFabRequestCommon { public List<string> Keys; public string PlayFabId; }
+    public class GetUserDataResult : PlayFabResultCommon { public Dictionary<string, UserDataRecord> Data; public uint DataVersion; }
+
+    public class GetTitleDataRequest : PlayFabRequestCommon { public List<string> Keys; }
+    public class GetTitleDataResult : PlayFabResultCommon { public Dictionary<string, string> Data; }
+
+    public class PlayerLeaderboardEntry { public string PlayFabId, DisplayName; public int StatValue, Position; }
+    public class GetLeaderboardRequest : PlayFabRequestCommon { public string StatisticName; public int StartPosition; public int? MaxResultsCount; }
+    public class GetLeaderboardResult : PlayFabResultCommon { public List<PlayerLeaderboardEntry> Leaderboard; }
+    public class GetLeaderboardAroundPlayerRequest : PlayFabRequestCommon { public string StatisticName, PlayFabId; public int? MaxResultsCount; }
+    public class GetLeaderboardAroundPlayerResult : PlayFabResultCommon { public List<PlayerLeaderboardEntry> Leaderboard; }
+
+    public class AddFriendRequest : PlayFabRequestCommon { public string FriendTitleDisplayName, FriendPlayFabId, FriendEmail, FriendUsername; }
+    public class AddFriendResult : PlayFabResultCommon { public bool Created; }
+    public class FriendInfo { public string FriendPlayFabId, TitleDisplayName, Username; }
+    public class GetFriendsListRequest : PlayFabRequestCommon { }
+    public class GetFriendsListResult : PlayFabResultCommon { public List<FriendInfo> Friends; }
+
+    public class UpdateUserTitleDisplayNameRequest : PlayFabRequestCommon { public string DisplayName; }
+    public class UpdateUserTitleDisplayNameResult : PlayFabResultCommon { public string DisplayName; }
+
+    public class AddUserVirtualCurrencyRequest : PlayFabRequestCommon { public string VirtualCurrency; public int Amount; }
+    public class ModifyUserVirtualCurrencyResult : PlayFabResultCommon { public string PlayFabId, VirtualCurrency; public int BalanceChange, Balance; }
+
+    public class ItemInstance { public string ItemId, ItemInstanceId, DisplayName, CatalogVersion; }
+    public class GetUserInventoryRequest : PlayFabRequestCommon { }
+    public class GetUserInventoryResult : PlayFabResultCommon { public List<ItemInstance> Inventory; public Dictionary<string, int> VirtualCurrency; }
+
+    public class CatalogItem
+    {
+        public string ItemId, DisplayName, Description, ItemImageUrl, CatalogVersion, CustomData;
+        public Dictionary<string, uint> VirtualCurrencyPrices;
+    }
+    public class GetCatalogItemsRequest : PlayFabRequestCommon { public string CatalogVersion; }
+    public class GetCatalogItemsResult : PlayFabResultCommon { public List<CatalogItem> Catalog; }
+    public class PurchaseItemRequest : PlayFabRequestCommon { public string ItemId, VirtualCurrency, CatalogVersion; public int Price; }
+    public class PurchaseItemResult : PlayFabResultCommon { public List<ItemInstance> Items; }
+}
+
+namespace PlayFab.CloudScriptModels
+{
+    public class EntityKey { public string Id, Type; }
+    public class FunctionExecutionError { public string Error, Message, StackTrace; }
+
+    public class ExecuteFunctionRequest : PlayFabRequestCommon
+    {
+        public EntityKey Entity;
+        public string FunctionName;
+        public object FunctionParameter;
+        public bool? GeneratePlayStreamEvent;
+    }
+    public class ExecuteFunctionResult : PlayFabResultCommon
+    {
+        public string FunctionName;
+        public object FunctionResult;
+        public bool? FunctionResultTooLarge;
+        public int ExecutionTimeMilliseconds;
+        public FunctionExecutionError Error;
+    }
+}
+

@@ -1,0 +1,53 @@
+// Stands in for PlayFab's client SDK (a game back end and sign-in service), which can't be had here.
+using System.Collections.Generic;
+using System.Text;
+
+namespace PlayFab
+{
+    public enum PlayFabErrorCode
+    {
+        Success = 0, Unknown = 1, InvalidParams, NotAuthenticated, AccountNotFound, InvalidEmailOrPassword,
+        EmailAddressNotAvailable, NameNotAvailable, UsernameNotAvailable, UsersAlreadyFriends,
+        InsufficientFunds, WrongPrice, ItemNotFound, CloudScriptNotFound
+    }
+
+    public class PlayFabError
+    {
+        public PlayFabErrorCode Error;
+        public string ErrorMessage;
+        public int HttpCode;
+        public Dictionary<string, List<string>> ErrorDetails;
+        public object CustomData;
+
+        public string GenerateErrorReport()
+        {
+            var sb = new StringBuilder(ErrorMessage ?? Error.ToString());
+            if (ErrorDetails != null)
+                foreach (var kv in ErrorDetails) sb.Append('\n').Append(kv.Key).Append(": ").Append(string.Join(", ", kv.Value));
+            return sb.ToString();
+        }
+
+        public override string ToString() => GenerateErrorReport();
+    }
+
+    public class PlayFabAuthenticationContext
+    {
+        public string PlayFabId, EntityId, EntityType, ClientSessionTicket;
+    }
+
+    public static class PlayFabSettings
+    {
+        public static PlayFabAuthenticationContext staticPlayer = new PlayFabAuthenticationContext();
+    }
+}
+
+namespace PlayFab.SharedModels
+{
+    public class PlayFabRequestCommon { }
+
+    public class PlayFabResultCommon
+    {
+        public object Request;
+        public object CustomData;
+    }
+}
