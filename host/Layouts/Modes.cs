@@ -1,4 +1,4 @@
-// The modes' scenes: every stadium and course shares its mode's layout; Mraz is a plain field.
+// The modes' scenes (each mode in its own file) and the Mraz field.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -8,10 +8,9 @@ public static partial class Layouts
 {
     private static void RegisterModes()
     {
-        for (var i = 1; i <= 5; i++) Engine.RegisterScene(i == 1 ? "Football" : "Football" + i, Football);
-        for (var i = 1; i <= 4; i++) Engine.RegisterScene(i == 1 ? "Parkour" : "Parkour" + i, Parkour);
-        Engine.RegisterScene("Adventure", Adventure);
-        Engine.RegisterScene("AdventureTest", Adventure);
+        RegisterFootball();
+        RegisterParkour();
+        RegisterAdventure();
         Engine.RegisterScene("Mraz", Mraz);
     }
 
@@ -40,8 +39,4 @@ public static partial class Layouts
         attacks.riftOn = new Sprite("RiftOn");
         return attacks;
     }
-
-    private static void Football() => Mraz();
-    private static void Parkour() => Mraz();
-    private static void Adventure() => Mraz();
 }
