@@ -1,5 +1,6 @@
 // Stand-in for Unity's physics components (Unity can't be had here): no solver; a CharacterController moves and stops on the
-// ground plane y = 0, a Rigidbody moves by its velocity each fixed step, and contacts come from the host through SendMessage.
+// ground plane y = 0 when coming from above it, a Rigidbody moves by its velocity each fixed step, and contacts come
+// from the host through SendMessage.
 namespace UnityEngine
 {
     public static class Physics
@@ -57,7 +58,7 @@ namespace UnityEngine
             var from = transform.position;
             var to = from + motion;
             isGrounded = false;
-            if (motion.y <= 0 && to.y <= 0)
+            if (motion.y <= 0 && to.y <= 0 && from.y >= 0)
             {
                 to.y = 0;
                 isGrounded = true;
