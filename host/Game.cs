@@ -134,7 +134,7 @@ public static class Game
             {
                 case "click": Click(parts[1]); break;
                 case "type": Type(parts[1], parts.Length > 2 ? parts[2] : ""); break;
-                case "key": Key(Enum.Parse<KeyCode>(parts[1]), parts.Length > 2 ? Seconds(parts[2]) : 0f); break;
+                case "key": Key(Enum.Parse<KeyCode>(char.IsDigit(parts[1][0]) ? "Alpha" + parts[1] : parts[1]), parts.Length > 2 ? Seconds(parts[2]) : 0f); break;
                 case "axis": Input.SetAxis(parts[1], Seconds(parts[2])); Engine.Frame(); break;
                 case "enter": Enter(parts[1], parts[2]); break;
                 case "leave": Leave(parts[1], parts[2]); break;

@@ -333,10 +333,12 @@ public class chestsController : MonoBehaviour
                 chest.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<MeshRenderer>().materials = materialList;
             }
 
-            // Only the lid of unique chests is restored here.
             foreach (var chest in UniqueChests)
             {
                 chest.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<MeshRenderer>().material = UniqueChestMaterial;
+                var materialList = chest.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<MeshRenderer>().materials;
+                materialList[2] = UniqueChestMaterial;
+                chest.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<MeshRenderer>().materials = materialList;
             }
             _isXrayOn = false;
         }
