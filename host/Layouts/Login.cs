@@ -36,6 +36,8 @@ public static partial class Layouts
         Obj("SoundManager").AddComponent<SoundManager>();
         MainCamera(Vector3.zero);
 
+        // Enabled before the canvas, so LoginController.Awake finds EventSystem.current.
+        var events = Obj("EventSystem").AddComponent<EventSystem>();
         var canvas = Ui("Canvas", null);
         var login = canvas.AddComponent<LoginController>();
         canvas.AddComponent<LoginDragWindow>().loginController = login;
@@ -75,7 +77,7 @@ public static partial class Layouts
         Button("MinimizeButton", canvas.transform, login, "OnMinimizeBtnClick");
         Button("MaximizeButton", canvas.transform, login, "OnMaximizeBtnClick");
 
-        Obj("EventSystem").AddComponent<EventSystem>().firstSelectedGameObject = login.emailInput.gameObject;
+        events.firstSelectedGameObject = login.emailInput.gameObject;
     }
 
     // "Main Camera", with the audio the selection screens play through.

@@ -1,0 +1,43 @@
+using System.Linq;
+using PlayFab;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+public class WalletTests
+{
+    // Each card's name and energy, in one list of the characters window.
+    static string Cards(Transform list) => string.Join(",", list.Cast<Transform>().Select(card =>
+        card.GetChild(1).GetComponent<TMP_Text>().text + ":" + card.GetChild(0).GetChild(1).GetChild(0).GetComponent<TMP_Text>().text));
+
+    [Fact]
+    public void MenuShowsTheSeedWalletFromTheNode()
+    {
+        Play.SignIn();
+        var menu = Object.FindObjectOfType<MenuController>();
+
+        Assert.Equal("Shiba Pup:10,Moon Pup:10", Cards(menu.BasicBoredDoges));
+        Assert.Equal("Fluffy:30,RasenDoge:30", Cards(menu.RareBoredDoges));
+        Assert.Equal("Twifter:100", Cards(menu.LegendaryBoredDoges));
+        Assert.Equal("2 2 1", $"{menu.BasicUITextCount.text} {menu.RareUITextCount.text} {menu.LegendaryUITextCount.text}");
+        Assert.Equal("1.234K", menu.CurrentNeoWalletDOGEFUIText.text);
+        Assert.Equal("2.500K", menu.CurrentNeoWalletDOGERUIText.text);
+        Assert.Equal("NgXk4mD7s1VqHk2cBz8yWqPf5uTrEa9Lp3", menu.WalletUIText.text);
+    }
+
+    [Fact]
+    public void UnknownWalletLeavesTheListsEmpty()
+    {
+        Play.Start();
+        PlayFabBackEnd.SetUserData(PlayFabBackEnd.FindPlayFabId("doge@example.com"), "NeoWallet", "NUnknownWallet0000000000000");
+        Game.Type("EmailInput", "doge@example.com");
+        Game.Type("PasswordInput", "wow12345");
+        Game.Click("LoginButton");
+        Engine.Run(5f);
+        var menu = Object.FindObjectOfType<MenuController>();
+
+        Assert.Equal("NUnknownWallet0000000000000", menu.WalletUIText.text);
+        Assert.Equal(0, menu.BasicBoredDoges.childCount + menu.RareBoredDoges.childCount + menu.LegendaryBoredDoges.childCount);
+        Assert.Equal("0 0 0", $"{menu.BasicUITextCount.text} {menu.RareUITextCount.text} {menu.LegendaryUITextCount.text}");
+    }
+}
