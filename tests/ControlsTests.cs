@@ -56,7 +56,7 @@ public class ControlsTests
         Execute(target, new PointerEventData(EventSystem.current) { pointerDrag = drag, delta = new Vector2(dx, 0) }, handler);
 
     [Fact]
-    public void WalksAlongTheCameraSlowerWithShiftDashesOnceASecond()
+    public void WalksAlongTheCameraSlowerWithShiftAndInWaterDashesOnceASecond()
     {
         Play.SignIn();
         Game.Click("PlayButton");
@@ -72,6 +72,12 @@ public class ControlsTests
         Assert.InRange(Walk(0.4f, KeyCode.None, "Fire1").x, 1.5f, 1.7f);
         Run(0.3f);
         Assert.Equal(3.2f, Walk(0.4f, KeyCode.None, "Fire1").x, 1);
+
+        Game.Enter("Player", "Adventure");
+        Game.Click("AdventurePlayButton");
+        Run(1f);
+        Game.Enter("Player", "SwimArea");
+        Assert.Equal(4f / 3, Walk(1f).z, 1);
     }
 
     [Fact]
