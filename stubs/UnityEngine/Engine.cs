@@ -522,6 +522,9 @@ namespace UnityEngine
             }
             co.frame = _frameCount;
             co.current = co.routine.Current;
+            // Waits resume in the order they began, as Unity's delayed calls do.
+            _coroutines.Remove(co);
+            _coroutines.Add(co);
             if (co.current is WaitForSeconds w) co.until = _time + w.seconds - 1e-6;
             else if (co.current is IEnumerator nested) co.current = StartCoroutine(co.owner, nested);
         }
