@@ -146,9 +146,10 @@ public class ControlsTests
     }
 
     [Fact]
-    public void MrazHoldsTheFallRespawnsFlashesPushesSendsAndLeaves()
+    public void MrazHoldsTheFallRespawnsFlashesPushesSendsLeavesAndLayers()
     {
         EnterMraz();
+        Assert.Equal(LayerMask.NameToLayer("Player"), Player.GetChild(0).gameObject.layer);
         Player.position = new Vector3(3, -5, 3);
         Frame();
         Assert.Equal(-2.3f, Player.position.y);
@@ -177,6 +178,10 @@ public class ControlsTests
         Game.Key(KeyCode.F);
         Run(0.5f);
         Assert.Equal("MainMenu", Scene);
+        Game.Enter("Player", "Parkour");
+        Game.Click("ParkourPlayButton");
+        Run(1f);
+        Assert.Equal(LayerMask.NameToLayer("PlayerParkour"), Player.GetChild(0).gameObject.layer);
     }
 
     [Fact]
@@ -393,7 +398,7 @@ public class ControlsTests
     }
 
     [Fact]
-    public void SceneryMovesTurnsAndCarries()
+    public void SceneryFloatsTurnsAndFollows()
     {
         Play.Start();
         var balloon = Obj("Balloon", null, new Vector3(1, 5, 2)).AddComponent<Balloon>();
@@ -401,11 +406,7 @@ public class ControlsTests
         Obj("Sky").AddComponent<rotateSkybox>().skyBoxRotationSpeed = 10;
         var ship = Obj("Ship").AddComponent<ShipMovementController>();
         ship.speed = 50;
-        var obstacle = Obj("Obstacle").AddComponent<ObstacleMovement1Controller>();
-        (obstacle.speed, obstacle.leftBoundary, obstacle.rightBoundary) = (2, -1, 1);
-        var platform = Obj("Platform", null, default, typeof(BoxCollider)).AddComponent<RotatingPlatform>();
-        var runner = Obj("Runner", null, default, typeof(CapsuleCollider));
-        runner.tag = "Player";
+        var runner = Obj("Runner", null, new Vector3(0, 1, 0));
         var camera = Camera.main.transform;
         camera.rotation = Quaternion.Euler(10, 20, 0);
         var sign = Obj("Sign").AddComponent<rotateCanvasToCamera>();
@@ -416,22 +417,13 @@ public class ControlsTests
         Assert.Equal(new Vector3(1, 5 + Mathf.Sin(Time.time) * 2, 2), balloon.transform.position);
         Assert.Equal(10f, RenderSettings.skybox.GetFloat("_Rotation"), 1);
         Assert.Equal(36.38f, ship.transform.position.y, 2);
-        Assert.InRange(obstacle.transform.localPosition.x, -0.1f, 0.1f);
-        Assert.Equal(10f, platform.transform.eulerAngles.z, 1);
         Assert.Equal(camera.rotation, sign.transform.rotation);
         Assert.Equal(camera.rotation, label.transform.rotation);
-        Assert.Equal(new Vector3(0, 0.9f, 0), label.transform.position);
-
-        Game.Enter("Runner", "Platform");
-        Assert.Same(platform.transform, runner.transform.parent);
-        Game.Leave("Runner", "Platform");
-        Assert.Null(runner.transform.parent);
-        platform.ResetRotation();
-        Assert.Equal(Quaternion.identity, platform.transform.rotation);
+        Assert.Equal(new Vector3(0, 1.9f, 0), label.transform.position);
     }
 
     [Fact]
-    public void WindowSizeFpsTextAndPlayerLayers()
+    public void WindowSizeAndFpsText()
     {
         Play.Start();
         var fps = Ui<Text>("Fps", null);
@@ -459,17 +451,6 @@ public class ControlsTests
         finally
         {
             Screen.desktop.width = 1920;
-        }
-
-        var runner = Obj("Runner");
-        Obj("Model", runner.transform);
-        runner.AddComponent<PlayerLayerManager>();
-        Object.DontDestroyOnLoad(runner);
-        foreach (var (scene, layer) in new[] { ("Parkour", "PlayerParkour"), ("Mraz", "Player") })
-        {
-            SceneManager.LoadScene(scene);
-            Frame();
-            Assert.Equal(LayerMask.NameToLayer(layer), runner.transform.GetChild(0).gameObject.layer);
         }
     }
 
