@@ -67,7 +67,8 @@ public static class Game
 
     private static void Touch(string a, string b, string message)
     {
-        GameObject first = Find(a), second = Find(b);
+        // B is the object with the trigger, found before others of the same name.
+        GameObject first = Find(a), second = UnityEngine.Object.FindObjectsOfType<Collider>().FirstOrDefault(c => c.name == b)?.gameObject ?? Find(b);
         first.SendMessage(message, second.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
         second.SendMessage(message, first.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
         Engine.Frame();

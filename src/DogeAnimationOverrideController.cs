@@ -96,7 +96,7 @@ public class DogeAnimationOverrideController : MonoBehaviour
 
     public void ChangeSkin(int num)
     {
-        if (_view != null)
+        if (_view != null && SceneManager.GetActiveScene().name != "MainMenu")
         {
             switch (num)
             {

@@ -381,6 +381,7 @@ public class MenuController : MonoBehaviour
         HighQualityToggle.SetIsOnWithoutNotify(PlayerPrefs.GetInt("QualitySettings") == 5 ? true : false);
 
         FullScreenToggle.SetIsOnWithoutNotify(PlayerPrefs.GetInt("IsFullscreen") == 1 ? true : false);
+        VsyncToggle.SetIsOnWithoutNotify(PlayerPrefs.GetInt("IsVsyncOn") == 1);
 
         // Display current fps
         CurrentFPSText.text = PlayerPrefs.GetInt("FpsSettings").ToString();

@@ -76,7 +76,7 @@ public class OtherPlayersRoomSpawningController : MonoBehaviour
                                     go.transform.GetChild(i + 2).GetComponent<SpawnedPortalInMainMenu>().selectedStadium = (int)room.Value.CustomProperties["selectedStadium"];
                                     go.transform.GetChild(i + 2).gameObject.SetActive(true);
                                     break;
-                                case ServerManager.GameModes.Mraz:
+                                case "Mraz":
                                     go.transform.GetChild(i + 4).GetComponent<SpawnedPortalInMainMenu>().gameMode = ServerManager.GameModes.Mraz;
                                     go.transform.GetChild(i + 4).gameObject.SetActive(true);
                                     break;

@@ -393,7 +393,8 @@ public class ServerManager : MonoBehaviourPunCallbacks
         }
         else if (SceneManager.GetActiveScene().name == "MainMenu")
         {
-            // Reloading the menu gives it its buttons back.
+            // Reloading the menu gives it its buttons back, and its balances as after a level.
+            wasInLevel = true;
             SceneManager.LoadScene("MainMenu");
         }
     }
