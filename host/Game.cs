@@ -49,6 +49,7 @@ public static class Game
         var go = Find(name);
         var tmp = go.GetComponent<TMP_InputField>();
         if (tmp != null) tmp.text = text;
+        else if (go.GetComponent<Slider>() != null) go.GetComponent<Slider>().value = Seconds(text);
         else go.GetComponent<InputField>().text = text;
         Engine.Frame();
     }

@@ -370,7 +370,8 @@ namespace UnityEngine
             finally { _suspend--; }
             foreach (var go in _objects.Skip(first).ToArray())
                 if (go._transform._parent == null) Activate(go);
-            SceneManager.Loaded(old, SceneManager.GetActiveScene());
+            try { SceneManager.Loaded(old, SceneManager.GetActiveScene()); }
+            catch (Exception e) { Debug.LogException(e); }
         }
 
         // ---- Instantiate ----
