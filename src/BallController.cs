@@ -26,6 +26,7 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
     private Rigidbody _rigidBody;
     private Vector3 _ballPosOtherPlayer = Vector3.zero;
     private string _lastPlayerHitBall;
+    public string BallOwner => _lastPlayerHitBall;
     private Quaternion _ballRotation;
     private float _lastSoundPlayTime = -1f;
     private Vector3 _ballSpawnPos = Vector3.zero;

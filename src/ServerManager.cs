@@ -352,6 +352,7 @@ public class ServerManager : MonoBehaviourPunCallbacks
         {
             footballUiController.AddPlayerJoinOrLeftToUI(player, GetTeam(player));
         }
+        footballUiController.UpdateBallOwner(FindObjectOfType<BallController>().BallOwner);
     }
 
     private void OnPlayersInRoomChanged()

@@ -290,7 +290,10 @@ namespace Photon.Pun
 
         // ---- networked objects ----
 
-        public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group = 0, object[] data = null)
+        public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group = 0, object[] data = null) =>
+            Instantiate(_local, prefabName, position, rotation, data);
+
+        internal static GameObject Instantiate(Player owner, string prefabName, Vector3 position, Quaternion rotation, object[] data)
         {
             if (!InRoom)
             {
@@ -315,7 +318,7 @@ namespace Photon.Pun
             try { go = UnityEngine.Object.Instantiate(prefab, position, rotation); }
             finally { if (wasActive) prefab.SetActive(true); }
             foreach (var view in go.GetComponentsInChildren<PhotonView>(true))
-                view.Setup(_local, _local.ActorNumber * 1000 + ++_viewCount, data);
+                view.Setup(owner, owner.ActorNumber * 1000 + ++_viewCount, data);
             _instantiated.Add(go);
             if (wasActive) go.SetActive(true);
             return go;

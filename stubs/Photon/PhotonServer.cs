@@ -79,6 +79,13 @@ namespace Photon.Pun
             PhotonNetwork.Send(player, code, content, receivers, null, 0);
         }
 
+        // Another player's PhotonNetwork.Instantiate, as this client receives it: the copy is owned by that player.
+        public static void InstantiateAs(string nickname, string prefabName, UnityEngine.Vector3 position)
+        {
+            var player = PhotonNetwork.CurrentRoom?.Find(nickname) ?? throw new InvalidOperationException("No player '" + nickname + "' in the client's room.");
+            PhotonNetwork.Later(() => PhotonNetwork.Instantiate(player, prefabName, position, UnityEngine.Quaternion.identity, null));
+        }
+
         internal static Room Open(string name, RoomOptions options)
         {
             var room = new Room(name, options);
