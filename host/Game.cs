@@ -49,6 +49,7 @@ public static class Game
         var go = Find(name);
         var tmp = go.GetComponent<TMP_InputField>();
         if (tmp != null) tmp.text = text;
+        else if (go.GetComponent<Slider>() != null) go.GetComponent<Slider>().value = Seconds(text);
         else go.GetComponent<InputField>().text = text;
         Engine.Frame();
     }
@@ -67,7 +68,8 @@ public static class Game
 
     private static void Touch(string a, string b, string message)
     {
-        GameObject first = Find(a), second = Find(b);
+        // B is the object with the trigger, found before others of the same name.
+        GameObject first = Find(a), second = UnityEngine.Object.FindObjectsOfType<Collider>().FirstOrDefault(c => c.name == b)?.gameObject ?? Find(b);
         first.SendMessage(message, second.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
         second.SendMessage(message, first.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
         Engine.Frame();

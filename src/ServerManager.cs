@@ -352,6 +352,7 @@ public class ServerManager : MonoBehaviourPunCallbacks
         {
             footballUiController.AddPlayerJoinOrLeftToUI(player, GetTeam(player));
         }
+        footballUiController.UpdateBallOwner(FindObjectOfType<BallController>().BallOwner);
     }
 
     private void OnPlayersInRoomChanged()
@@ -393,7 +394,8 @@ public class ServerManager : MonoBehaviourPunCallbacks
         }
         else if (SceneManager.GetActiveScene().name == "MainMenu")
         {
-            // Reloading the menu gives it its buttons back.
+            // Reloading the menu gives it its buttons back, and its balances as after a level.
+            wasInLevel = true;
             SceneManager.LoadScene("MainMenu");
         }
     }
