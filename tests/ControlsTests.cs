@@ -146,7 +146,7 @@ public class ControlsTests
     }
 
     [Fact]
-    public void MrazHoldsTheFallRespawnsFlashesPushesSendsLeavesAndLayers()
+    public void MrazHoldsTheFallRespawnsPushesSendsLeavesAndLayers()
     {
         EnterMraz();
         Assert.Equal(LayerMask.NameToLayer("Player"), Player.GetChild(0).gameObject.layer);
@@ -157,12 +157,6 @@ public class ControlsTests
         new GameObject("Death", typeof(BoxCollider));
         Game.Hit("Player", "Death");
         Assert.True(Vector3.Distance(GameObject.Find("SpawnPoint").transform.position, Player.position) < 0.01f);
-
-        var attacks = Object.FindObjectOfType<DogeAttacksController>();
-        ServerManager.SM.ActivateFootballUiAbilityCooldown(3);
-        Assert.Same(attacks.dashOn, attacks.dashImage.sprite);
-        Run(0.15f);
-        Assert.Same(attacks.dashOff, attacks.dashImage.sprite);
 
         SetKey(KeyCode.W, true);
         Run(0.5f);
@@ -482,5 +476,31 @@ public class ControlsTests
         Assert.True(ArgumentChecker.IsLaunchedWithCorrectParameter(first, first));
         Assert.False(ArgumentChecker.IsLaunchedWithCorrectParameter(first, "other"));
         Assert.False(ArgumentChecker.IsLaunchedWithCorrectParameter("--no-such-argument", "--no-such-argument"));
+    }
+
+    [Fact]
+    public void FootballMasterDashFlashesJetpackFliesAndTheVoidRespawns()
+    {
+        Play.SignIn();
+        Game.Click("PlayButton");
+        Game.Enter("Player", "Football");
+        Game.Click("FootballPlayButton");
+        Run(0.5f);
+        var attacks = Object.FindObjectOfType<DogeAttacksController>();
+        Game.Key(KeyCode.LeftShift);
+        Assert.Same(attacks.dashOn, attacks.dashImage.sprite);
+        Run(0.15f);
+        Assert.Same(attacks.dashOff, attacks.dashImage.sprite);
+
+        SetKey(KeyCode.Alpha1, true);
+        Run(0.8f);
+        Assert.True(Player.position.y > 5 && attacks.jetpackImage.sprite == attacks.jetpackOn);
+        SetKey(KeyCode.Alpha1, false);
+        Run(2f);
+        Assert.Same(attacks.jetpackOff, attacks.jetpackImage.sprite);
+
+        Player.position = new Vector3(5, -3, 5);
+        Run(0.1f);
+        Assert.True(Vector3.Distance(GameObject.Find("SpawnPoint").transform.position + Vector3.up * 3, Player.position) < 0.2f);
     }
 }
