@@ -21,7 +21,7 @@ public class CameraControlerMobile : MonoBehaviour, AxisState.IInputAxisProvider
     private void Awake()
     {
         movementJoystickInput = mobileJoystickUI.transform.GetChild(0).GetComponent<FixedJoystick>();
-        if (SceneManager.GetActiveScene().name.StartsWith("Parkour") || SceneManager.GetActiveScene().name == "Adventure" || SceneManager.GetActiveScene().name.StartsWith("Football") || SceneManager.GetActiveScene().name == "Mraz")
+        if (SceneManager.GetActiveScene().name.StartsWith("Parkour") || SceneManager.GetActiveScene().name == "Adventure" || SceneManager.GetActiveScene().name.StartsWith("Football"))
         {
 
             if (Application.isMobilePlatform)

@@ -209,7 +209,8 @@ public class ControlsTests
         Game.Click("LeaveButton");
         Assert.NotNull(GameObject.Find("PlayButton"));
 
-        Game.Enter("Player", "Mraz");
+        Game.Enter("Player", "Adventure");
+        Game.Click("AdventurePlayButton");
         Run(3f);
         Game.Click("LeaveButton");
         Run(0.5f);
