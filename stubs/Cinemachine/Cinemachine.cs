@@ -33,7 +33,6 @@ namespace Cinemachine
         public Transform LookAt { get; set; }
         public Orbit[] m_Orbits = { new Orbit(4.5f, 1.75f), new Orbit(2.5f, 3f), new Orbit(0.4f, 1.3f) };
         public AxisState m_XAxis = new AxisState { m_InputAxisName = "Mouse X" };
-        public AxisState m_YAxis = new AxisState { Value = 0.5f, m_InputAxisName = "Mouse Y" };
 
         private void LateUpdate()
         {

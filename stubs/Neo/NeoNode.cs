@@ -37,17 +37,6 @@ namespace Neo
             }
         }
 
-        public static void Stop()
-        {
-            lock (Gate)
-            {
-                if (_listener == null) return;
-                _listener.Stop();
-                _listener = null;
-                _address = null;
-            }
-        }
-
         static void AcceptLoop(TcpListener listener)
         {
             while (true)

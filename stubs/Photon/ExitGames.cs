@@ -7,7 +7,6 @@ namespace ExitGames.Client.Photon
     public class Hashtable : Dictionary<object, object>
     {
         public Hashtable() { }
-        public Hashtable(int x) : base(x) { }
 
         public override string ToString() =>
             "{" + string.Join(", ", this.Select(p => "(" + p.Key?.GetType().Name + ")" + p.Key + "=(" + p.Value?.GetType().Name + ")" + p.Value)) + "}";
@@ -38,10 +37,7 @@ namespace ExitGames.Client.Photon
 
     public struct SendOptions
     {
-        public static readonly SendOptions SendReliable = new SendOptions { Reliability = true };
-        public static readonly SendOptions SendUnreliable = new SendOptions { Reliability = false };
-        public bool Reliability { get; set; }
-        public bool Encrypt;
-        public byte Channel;
+        public static readonly SendOptions SendReliable = new SendOptions();
+        public static readonly SendOptions SendUnreliable = new SendOptions();
     }
 }

@@ -9,7 +9,7 @@ using UnityEngine;
 
 namespace Photon.Pun
 {
-    public enum RpcTarget { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+    public enum RpcTarget { All, MasterClient, AllBuffered, AllViaServer, AllBufferedViaServer }
 
     [AttributeUsage(AttributeTargets.Method)]
     public class PunRPC : Attribute { }
@@ -32,19 +32,14 @@ namespace Photon.Pun
 
         public static int SendRate { get; set; } = 30;
         public static int SerializationRate { get; set; } = 10;
-        public static bool AutomaticallySyncScene { get; set; }
 
-        public static bool IsConnected => _state != State.Disconnected;
-        public static bool IsConnectedAndReady => _state == State.Master || _state == State.Joined;
         public static bool InLobby => _inLobby && _state == State.Master;
         public static bool InRoom => _state == State.Joined;
         public static Room CurrentRoom => _room;
         public static Player LocalPlayer => _local;
         public static string NickName { get => _local.NickName; set => _local.NickName = value ?? ""; }
         public static bool IsMasterClient => InRoom && _local.IsMasterClient;
-        public static Player MasterClient => _room?.GetPlayer(_room.MasterClientId);
         public static Player[] PlayerList => _room == null ? new Player[0] : _room.Players.Values.OrderBy(p => p.ActorNumber).ToArray();
-        public static Player[] PlayerListOthers => PlayerList.Where(p => !p.IsLocal).ToArray();
         public static string CloudRegion => _region;
         public static double Time => Engine._time;
         public static int GetPing() => 0;
@@ -98,7 +93,6 @@ namespace Photon.Pun
             {
                 var region = Environment.GetEnvironmentVariable("PHOTON_REGION");
                 _region = string.IsNullOrEmpty(region) ? "eu" : region;
-                _local.userId ??= Guid.NewGuid().ToString();
                 _state = State.Master;
                 Dispatch<IConnectionCallbacks>(t => t.OnConnected());
                 Dispatch<IConnectionCallbacks>(t => t.OnConnectedToMaster());
@@ -159,9 +153,6 @@ namespace Photon.Pun
         }
 
         // ---- rooms ----
-
-        public static bool CreateRoom(string roomName, RoomOptions roomOptions = null, TypedLobby typedLobby = null) =>
-            RoomOperation("CreateRoom", string.IsNullOrEmpty(roomName) ? Guid.NewGuid().ToString() : roomName, roomOptions, true, false);
 
         public static bool JoinRoom(string roomName) => RoomOperation("JoinRoom", roomName, null, false, true);
 
@@ -275,7 +266,7 @@ namespace Photon.Pun
 
         internal static void Send(Player sender, byte code, object content, ReceiverGroup receivers, int[] targetActors, byte interestGroup)
         {
-            PhotonServer.Events.Add(new PhotonServer.RaisedEvent(sender.ActorNumber, code, content, receivers, targetActors));
+            PhotonServer.Events.Add(new PhotonServer.RaisedEvent(code, content));
             var toMe = targetActors != null
                 ? targetActors.Contains(_local.ActorNumber)
                 : receivers == ReceiverGroup.All || receivers == ReceiverGroup.Others && !sender.IsLocal || receivers == ReceiverGroup.MasterClient && IsMasterClient;
@@ -318,28 +309,10 @@ namespace Photon.Pun
             try { go = UnityEngine.Object.Instantiate(prefab, position, rotation); }
             finally { if (wasActive) prefab.SetActive(true); }
             foreach (var view in go.GetComponentsInChildren<PhotonView>(true))
-                view.Setup(owner, owner.ActorNumber * 1000 + ++_viewCount, data);
+                view.Setup(owner, owner.ActorNumber * 1000 + ++_viewCount);
             _instantiated.Add(go);
             if (wasActive) go.SetActive(true);
             return go;
-        }
-
-        public static void Destroy(GameObject targetGo)
-        {
-            if (targetGo == null) return;
-            var view = targetGo.GetComponent<PhotonView>();
-            if (view == null)
-            {
-                UnityEngine.Debug.LogError("Failed to 'network-remove' GameObject because it has no PhotonView component: " + targetGo);
-                return;
-            }
-            if (!view.IsMine && !IsMasterClient)
-            {
-                UnityEngine.Debug.LogError("Failed to 'network-remove' GameObject. Client is neither owner nor Master Client: " + view);
-                return;
-            }
-            _instantiated.Remove(targetGo);
-            UnityEngine.Object.Destroy(targetGo);
         }
 
         internal static int NextSceneViewId() => ++_sceneViewCount;
@@ -358,7 +331,6 @@ namespace Photon.Pun
             _instantiated.Clear();
             SendRate = 30;
             SerializationRate = 10;
-            AutomaticallySyncScene = false;
         }
     }
 }

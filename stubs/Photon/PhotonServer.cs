@@ -11,8 +11,8 @@ namespace Photon.Pun
 {
     public static class PhotonServer
     {
-        public record RaisedEvent(int Sender, byte Code, object Content, ReceiverGroup Receivers, int[] TargetActors);
-        public record RpcCall(int ViewID, PhotonView View, string Method, RpcTarget Target, object[] Args);
+        public record RaisedEvent(byte Code, object Content);
+        public record RpcCall(string Method, object[] Args);
 
         public static readonly List<RaisedEvent> Events = new List<RaisedEvent>();
         public static readonly List<RpcCall> Rpcs = new List<RpcCall>();
@@ -63,14 +63,6 @@ namespace Photon.Pun
             });
         }
 
-        public static void SetPlayerProperties(string nickname, Hashtable properties)
-        {
-            var player = Other(nickname, out var room);
-            var changed = Hashtable.Copy(properties);
-            player.CustomProperties.Merge(changed);
-            PhotonNetwork.Later(() => PhotonNetwork.Notify(room, t => t.OnPlayerPropertiesUpdate(player, changed)));
-        }
-
         // An event from another player of the client's room; logged, and delivered here when the receivers include this client.
         public static void RaiseEventAs(string nickname, byte code, object content, ReceiverGroup receivers)
         {
@@ -100,7 +92,7 @@ namespace Photon.Pun
             PhotonNetwork.LobbyChanged();
         }
 
-        private static Player Other(string nickname) => new Player(nickname, false) { userId = nickname };
+        private static Player Other(string nickname) => new Player(nickname, false);
 
         private static Player Other(string nickname, out Room room)
         {

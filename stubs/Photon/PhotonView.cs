@@ -9,22 +9,16 @@ using UnityEngine;
 
 namespace Photon.Pun
 {
-    public interface IOnPhotonViewOwnerChange
-    {
-        void OnOwnerChange(Player newOwner, Player previousOwner);
-    }
+    public interface IOnPhotonViewOwnerChange { }
 
-    // Made by PhotonNetwork.Instantiate: owned by the local player, ViewID = actor number × 1000 + a count.
-    // Otherwise a scene object: no owner, IsMine false, a scene number as ViewID (unless the scene set one).
+    // Made by PhotonNetwork.Instantiate: owned by the local player, view id = actor number × 1000 + a count.
+    // Otherwise a scene object: no owner, IsMine false, a scene number as view id.
     public class PhotonView : MonoBehaviour
     {
-        [NonSerialized] private int _viewId, _ownerActorNr;
+        [NonSerialized] private int _viewId;
         [NonSerialized] private Player _owner;
-        [NonSerialized] public object[] InstantiationData;
 
-        public int ViewID { get => _viewId; set => _viewId = value; }
         public Player Owner => _owner;
-        public int OwnerActorNr => _ownerActorNr;
         public bool IsMine => _owner != null && _owner.IsLocal;
 
         private void Awake()
@@ -32,12 +26,10 @@ namespace Photon.Pun
             if (_viewId == 0) _viewId = PhotonNetwork.NextSceneViewId();
         }
 
-        internal void Setup(Player owner, int viewId, object[] data)
+        internal void Setup(Player owner, int viewId)
         {
             _owner = owner;
-            _ownerActorNr = owner.ActorNumber;
             _viewId = viewId;
-            InstantiationData = data;
         }
 
         // Other clients run no scripts: the call runs here at once when the target includes this client, and is logged.
@@ -49,7 +41,7 @@ namespace Photon.Pun
                 UnityEngine.Debug.LogWarning("RPCs can only be sent in rooms. Call of \"" + methodName + "\" is not sent.");
                 return;
             }
-            PhotonServer.Rpcs.Add(new PhotonServer.RpcCall(_viewId, this, methodName, target, parameters));
+            PhotonServer.Rpcs.Add(new PhotonServer.RpcCall(methodName, parameters));
             var here = target == RpcTarget.All || target == RpcTarget.AllBuffered || target == RpcTarget.AllViaServer ||
                        target == RpcTarget.AllBufferedViaServer || target == RpcTarget.MasterClient && PhotonNetwork.IsMasterClient;
             if (here) Execute(methodName, parameters);
@@ -111,9 +103,7 @@ namespace Photon.Pun
 
         public virtual void OnConnected() { }
         public virtual void OnConnectedToMaster() { }
-        public virtual void OnDisconnected(DisconnectCause cause) { }
         public virtual void OnJoinedLobby() { }
-        public virtual void OnLeftLobby() { }
         public virtual void OnRoomListUpdate(List<RoomInfo> roomList) { }
         public virtual void OnCreatedRoom() { }
         public virtual void OnCreateRoomFailed(short returnCode, string message) { }

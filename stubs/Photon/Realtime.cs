@@ -9,26 +9,9 @@ namespace Photon.Realtime
 {
     public enum ReceiverGroup : byte { Others = 0, All = 1, MasterClient = 2 }
 
-    public enum EventCaching : byte
-    {
-        DoNotCache = 0, MergeCache = 1, ReplaceCache = 2, RemoveCache = 3, AddToRoomCache = 4, AddToRoomCacheGlobal = 5,
-        RemoveFromRoomCache = 6, RemoveFromRoomCacheForActorsLeft = 7, SliceIncreaseIndex = 10, SliceSetIndex = 11,
-        SlicePurgeIndex = 12, SlicePurgeUpToIndex = 13,
-    }
-
-    public enum LobbyType : byte { Default = 0, SqlLobby = 2, AsyncRandomLobby = 3 }
-
-    public enum DisconnectCause
-    {
-        None, ExceptionOnConnect, Exception, ServerTimeout, ClientTimeout, DisconnectByServerLogic,
-        DisconnectByServerReasonUnknown, InvalidAuthentication, CustomAuthenticationFailed, MaxCcuReached,
-        InvalidRegion, OperationNotAllowedInCurrentState, DisconnectByClientLogic,
-    }
-
     public class RaiseEventOptions
     {
         public static readonly RaiseEventOptions Default = new RaiseEventOptions();
-        public EventCaching CachingOption;
         public byte InterestGroup;
         public int[] TargetActors;
         public ReceiverGroup Receivers;
@@ -37,10 +20,7 @@ namespace Photon.Realtime
     public class TypedLobby
     {
         public static readonly TypedLobby Default = new TypedLobby();
-        public string Name;
-        public LobbyType Type;
         public TypedLobby() { }
-        public TypedLobby(string name, LobbyType type) { Name = name; Type = type; }
     }
 
     public class RoomOptions
@@ -50,13 +30,11 @@ namespace Photon.Realtime
         public int MaxPlayers;
         public Hashtable CustomRoomProperties;
         public string[] CustomRoomPropertiesForLobby;
-        public bool PublishUserId;
     }
 
     public class Player
     {
         internal Room room;
-        internal string userId;
 
         internal Player(string nickName, bool isLocal)
         {
@@ -68,7 +46,6 @@ namespace Photon.Realtime
         public int ActorNumber { get; internal set; } = -1;
         public bool IsLocal { get; }
         public bool IsMasterClient => room != null && room.MasterClientId == ActorNumber;
-        public string UserId => IsLocal || room != null && room.publishUserId ? userId : null;
         public Hashtable CustomProperties { get; internal set; } = new Hashtable();
 
         // In the client's room the change makes a round trip (merged, then OnPlayerPropertiesUpdate, a frame later);
@@ -109,9 +86,6 @@ namespace Photon.Realtime
         public string Name => name;
         public Hashtable CustomProperties => customProperties;
         public int PlayerCount => playerCount;
-        public int MaxPlayers => maxPlayers;
-        public bool IsOpen => isOpen;
-        public bool IsVisible => isVisible;
 
         internal bool Same(RoomInfo other) =>
             other.playerCount == playerCount && other.maxPlayers == maxPlayers && other.isOpen == isOpen && other.isVisible == isVisible &&
@@ -127,7 +101,7 @@ namespace Photon.Realtime
     public class Room : RoomInfo
     {
         internal string[] lobbyKeys;
-        internal bool listAllKeys, publishUserId;
+        internal bool listAllKeys;
         private int _nextActor = 1;
 
         internal Room(string name, RoomOptions options) : base(name)
@@ -136,7 +110,6 @@ namespace Photon.Realtime
             isVisible = options.IsVisible;
             maxPlayers = options.MaxPlayers;
             lobbyKeys = options.CustomRoomPropertiesForLobby;
-            publishUserId = options.PublishUserId;
             if (options.CustomRoomProperties != null) customProperties.Merge(options.CustomRoomProperties);
         }
 
@@ -144,9 +117,9 @@ namespace Photon.Realtime
         public int MasterClientId => Players.Count == 0 ? 0 : Players.Keys.Min();
         public Player GetPlayer(int id) => Players.TryGetValue(id, out var player) ? player : null;
 
-        public new bool IsOpen { get => isOpen; set { isOpen = value; PhotonNetwork.LobbyChanged(); } }
-        public new bool IsVisible { get => isVisible; set { isVisible = value; PhotonNetwork.LobbyChanged(); } }
-        public new int MaxPlayers { get => maxPlayers; set { maxPlayers = value; PhotonNetwork.LobbyChanged(); } }
+        public bool IsOpen { get => isOpen; set { isOpen = value; PhotonNetwork.LobbyChanged(); } }
+        public bool IsVisible { get => isVisible; set { isVisible = value; PhotonNetwork.LobbyChanged(); } }
+        public int MaxPlayers { get => maxPlayers; set { maxPlayers = value; PhotonNetwork.LobbyChanged(); } }
 
         // The client's own room: merged and OnRoomPropertiesUpdate a frame later. Any other room is the server's: merged now.
         public bool SetCustomProperties(Hashtable propertiesToSet)
@@ -205,13 +178,11 @@ namespace Photon.Realtime
     {
         void OnConnected();
         void OnConnectedToMaster();
-        void OnDisconnected(DisconnectCause cause);
     }
 
     public interface ILobbyCallbacks
     {
         void OnJoinedLobby();
-        void OnLeftLobby();
         void OnRoomListUpdate(List<RoomInfo> roomList);
     }
 

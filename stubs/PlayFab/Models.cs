@@ -7,24 +7,13 @@ namespace PlayFab.ClientModels
 {
     public enum UserDataPermission { Private, Public }
 
-    public class EntityKey { public string Id, Type; }
-    public class EntityTokenResponse { public EntityKey Entity; }
-    public class PlayerProfileModel { public string PlayFabId, DisplayName; }
-    public class PlayerProfileViewConstraints { public bool ShowDisplayName; }
-    public class GetPlayerCombinedInfoRequestParams { public bool GetPlayerProfile; public PlayerProfileViewConstraints ProfileConstraints; }
-    public class GetPlayerCombinedInfoResultPayload { public PlayerProfileModel PlayerProfile; }
-
     public class LoginWithEmailAddressRequest : PlayFabRequestCommon
     {
         public string Email, Password;
-        public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
     }
     public class LoginResult : PlayFabResultCommon
     {
-        public string PlayFabId, SessionTicket;
-        public bool NewlyCreated;
-        public GetPlayerCombinedInfoResultPayload InfoResultPayload;
-        public EntityTokenResponse EntityToken;
+        public string PlayFabId;
     }
 
     public class RegisterPlayFabUserRequest : PlayFabRequestCommon
@@ -32,7 +21,7 @@ namespace PlayFab.ClientModels
         public string Email, Password, DisplayName, Username;
         public bool? RequireBothUsernameAndEmail;
     }
-    public class RegisterPlayFabUserResult : PlayFabResultCommon { public string PlayFabId, SessionTicket, Username; }
+    public class RegisterPlayFabUserResult : PlayFabResultCommon { }
 
     public class UserDataRecord
     {
@@ -46,9 +35,9 @@ namespace PlayFab.ClientModels
         public List<string> KeysToRemove;
         public UserDataPermission? Permission;
     }
-    public class UpdateUserDataResult : PlayFabResultCommon { public uint DataVersion; }
+    public class UpdateUserDataResult : PlayFabResultCommon { }
     public class GetUserDataRequest : PlayFabRequestCommon { public List<string> Keys; public string PlayFabId; }
-    public class GetUserDataResult : PlayFabResultCommon { public Dictionary<string, UserDataRecord> Data; public uint DataVersion; }
+    public class GetUserDataResult : PlayFabResultCommon { public Dictionary<string, UserDataRecord> Data; }
 
     public class GetTitleDataRequest : PlayFabRequestCommon { public List<string> Keys; }
     public class GetTitleDataResult : PlayFabResultCommon { public Dictionary<string, string> Data; }
@@ -60,16 +49,16 @@ namespace PlayFab.ClientModels
     public class GetLeaderboardAroundPlayerResult : PlayFabResultCommon { public List<PlayerLeaderboardEntry> Leaderboard; }
 
     public class AddFriendRequest : PlayFabRequestCommon { public string FriendTitleDisplayName, FriendPlayFabId, FriendEmail, FriendUsername; }
-    public class AddFriendResult : PlayFabResultCommon { public bool Created; }
-    public class FriendInfo { public string FriendPlayFabId, TitleDisplayName, Username; }
+    public class AddFriendResult : PlayFabResultCommon { }
+    public class FriendInfo { public string FriendPlayFabId, TitleDisplayName; }
     public class GetFriendsListRequest : PlayFabRequestCommon { }
     public class GetFriendsListResult : PlayFabResultCommon { public List<FriendInfo> Friends; }
 
     public class UpdateUserTitleDisplayNameRequest : PlayFabRequestCommon { public string DisplayName; }
-    public class UpdateUserTitleDisplayNameResult : PlayFabResultCommon { public string DisplayName; }
+    public class UpdateUserTitleDisplayNameResult : PlayFabResultCommon { }
 
     public class AddUserVirtualCurrencyRequest : PlayFabRequestCommon { public string VirtualCurrency; public int Amount; }
-    public class ModifyUserVirtualCurrencyResult : PlayFabResultCommon { public string PlayFabId, VirtualCurrency; public int BalanceChange, Balance; }
+    public class ModifyUserVirtualCurrencyResult : PlayFabResultCommon { public int Balance; }
 
     public class ItemInstance { public string ItemId, ItemInstanceId, DisplayName, CatalogVersion; }
     public class GetUserInventoryRequest : PlayFabRequestCommon { }
@@ -83,13 +72,12 @@ namespace PlayFab.ClientModels
     public class GetCatalogItemsRequest : PlayFabRequestCommon { public string CatalogVersion; }
     public class GetCatalogItemsResult : PlayFabResultCommon { public List<CatalogItem> Catalog; }
     public class PurchaseItemRequest : PlayFabRequestCommon { public string ItemId, VirtualCurrency, CatalogVersion; public int Price; }
-    public class PurchaseItemResult : PlayFabResultCommon { public List<ItemInstance> Items; }
+    public class PurchaseItemResult : PlayFabResultCommon { }
 }
 
 namespace PlayFab.CloudScriptModels
 {
     public class EntityKey { public string Id, Type; }
-    public class FunctionExecutionError { public string Error, Message, StackTrace; }
 
     public class ExecuteFunctionRequest : PlayFabRequestCommon
     {
@@ -104,7 +92,6 @@ namespace PlayFab.CloudScriptModels
         public object FunctionResult;
         public bool? FunctionResultTooLarge;
         public int ExecutionTimeMilliseconds;
-        public FunctionExecutionError Error;
     }
 }
 

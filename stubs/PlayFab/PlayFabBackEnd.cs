@@ -26,7 +26,6 @@ namespace PlayFab
             public Dictionary<string, int> Stats = new(), Currency = new();
             public List<ItemInstance> Inventory = new();
             public List<string> Friends = new();
-            public uint DataVersion;
         }
 
 #pragma warning disable CS0649 // seed classes are filled by the JSON reader
@@ -60,7 +59,7 @@ namespace PlayFab
         internal static List<CloudCall> CallLog = new();
         internal static Account Me;
         internal static int Generation;
-        static long _nextId, _nextInstance, _nextTicket;
+        static long _nextId, _nextInstance;
 
         public static void Load(string seedPath = null)
         {
@@ -74,9 +73,9 @@ namespace PlayFab
                 Generation++;
                 Me = null;
                 var p = PlayFabSettings.staticPlayer ??= new PlayFabAuthenticationContext();
-                p.PlayFabId = p.EntityId = p.EntityType = p.ClientSessionTicket = null;
+                p.EntityId = p.EntityType = null;
                 CallLog = new List<CloudCall>();
-                _nextId = 0x5EED0000000000; _nextInstance = 0x1000000000000000; _nextTicket = 0;
+                _nextId = 0x5EED0000000000; _nextInstance = 0x1000000000000000;
                 TitleData = (seed.TitleData ?? new()).ToDictionary(kv => kv.Key, kv => Text(kv.Value));
                 CloudAnswers = (seed.CloudAnswers ?? new()).ToDictionary(kv => kv.Key, kv => kv.Value is JValue v ? v.Value : (object)kv.Value);
                 Catalog = (seed.Catalog ?? new()).Select(i => new CatalogItem
@@ -125,8 +124,6 @@ namespace PlayFab
             return id;
         }
 
-        internal static string NewTicket(Account a) => $"{a.PlayFabId}-{a.EntityId}-{++_nextTicket:X8}-STANDIN";
-
         internal static ItemInstance NewInstance(CatalogItem item) => new ItemInstance
         { ItemId = item.ItemId, ItemInstanceId = (++_nextInstance).ToString("X16"), DisplayName = item.DisplayName, CatalogVersion = item.CatalogVersion };
 
@@ -135,11 +132,11 @@ namespace PlayFab
         internal static Account ByName(string name) => name == null ? null : Accounts.FirstOrDefault(a => string.Equals(a.DisplayName, name, StringComparison.OrdinalIgnoreCase));
         internal static Account ByUsername(string name) => name == null ? null : Accounts.FirstOrDefault(a => string.Equals(a.Username, name, StringComparison.OrdinalIgnoreCase));
 
-        internal static void SignIn(Account a, string ticket)
+        internal static void SignIn(Account a)
         {
             Me = a;
             var p = PlayFabSettings.staticPlayer ??= new PlayFabAuthenticationContext();
-            p.PlayFabId = a.PlayFabId; p.EntityId = a.EntityId; p.EntityType = "title_player_account"; p.ClientSessionTicket = ticket;
+            p.EntityId = a.EntityId; p.EntityType = "title_player_account";
         }
 
         static T With<T>(Func<T> f) { lock (Gate) { EnsureLoaded(); return f(); } }
@@ -150,7 +147,6 @@ namespace PlayFab
         {
             if (value == null) d.Remove(key);
             else d[key] = new UserDataRecord { Value = value, LastUpdated = DateTime.UtcNow, Permission = permission };
-            a.DataVersion++;
         }
 
         public static string SignedInPlayFabId => With(() => Me?.PlayFabId);
@@ -162,10 +158,8 @@ namespace PlayFab
         public static void SetReadOnlyData(string playFabId, string key, string value, UserDataPermission permission = UserDataPermission.Private) =>
             With(() => { var a = Find(playFabId); Put(a, a.ReadOnly, key, value, permission); });
         public static string GetUserDataValue(string playFabId, string key) => With(() => Find(playFabId).Data.TryGetValue(key, out var r) ? r.Value : null);
-        public static string GetReadOnlyDataValue(string playFabId, string key) => With(() => Find(playFabId).ReadOnly.TryGetValue(key, out var r) ? r.Value : null);
 
         public static void SetStatistic(string playFabId, string name, int value) => With(() => { Find(playFabId).Stats[name] = value; });
-        public static int? GetStatistic(string playFabId, string name) => With(() => Find(playFabId).Stats.TryGetValue(name, out var v) ? v : (int?)null);
 
         public static void SetVirtualCurrency(string playFabId, string code, int amount) => With(() => { Find(playFabId).Currency[code] = amount; });
         public static int GetVirtualCurrency(string playFabId, string code) => With(() => Find(playFabId).Currency.TryGetValue(code, out var v) ? v : 0);

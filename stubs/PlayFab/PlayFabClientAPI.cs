@@ -22,7 +22,7 @@ namespace PlayFab
         internal static PlayFabFailure Fail(PlayFabErrorCode code, string message, string detailKey = null, string detail = null) =>
             new PlayFabFailure(new PlayFabError
             {
-                Error = code, ErrorMessage = message, HttpCode = code == PlayFabErrorCode.NotAuthenticated ? 401 : 400,
+                Error = code, ErrorMessage = message,
                 ErrorDetails = detailKey == null ? null : new Dictionary<string, List<string>> { { detailKey, new List<string> { detail } } }
             });
 
@@ -43,10 +43,9 @@ namespace PlayFab
                 {
                     if (signedIn && B.Me == null) throw Fail(PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method");
                     result = op(request ?? new TReq(), B.Me);
-                    result.Request = request;
                     result.CustomData = customData;
                 }
-                catch (PlayFabFailure f) { error = f.Error; error.CustomData = customData; }
+                catch (PlayFabFailure f) { error = f.Error; }
             }
             UnityEngine.Engine.Post(() =>
             {
@@ -69,7 +68,7 @@ namespace PlayFab
             foreach (var kv in readOnly ? who.ReadOnly : who.Data)
                 if ((r.Keys == null || r.Keys.Count == 0 || r.Keys.Contains(kv.Key)) && (who == me || kv.Value.Permission == UserDataPermission.Public))
                     data[kv.Key] = Copy(kv.Value);
-            return new GetUserDataResult { Data = data, DataVersion = who.DataVersion };
+            return new GetUserDataResult { Data = data };
         }
 
         internal static List<PlayerLeaderboardEntry> Ranking(string statistic)
@@ -99,16 +98,10 @@ namespace PlayFab
                 if (account == null || account.Password != r.Password) throw Fail(PlayFabErrorCode.InvalidEmailOrPassword, "Invalid email address or password");
                 var res = new LoginResult
                 {
-                    PlayFabId = account.PlayFabId, SessionTicket = B.NewTicket(account),
-                    EntityToken = new EntityTokenResponse { Entity = new ClientModels.EntityKey { Id = account.EntityId, Type = "title_player_account" } }
+                    PlayFabId = account.PlayFabId,
                 };
-                if (r.InfoRequestParameters != null)
-                    res.InfoResultPayload = new GetPlayerCombinedInfoResultPayload
-                    {
-                        PlayerProfile = r.InfoRequestParameters.GetPlayerProfile ? new PlayerProfileModel { PlayFabId = account.PlayFabId, DisplayName = account.DisplayName } : null
-                    };
                 return res;
-            }, false, res => B.SignIn(account, res.SessionTicket));
+            }, false, res => B.SignIn(account));
         }
 
         public static void RegisterPlayFabUser(RegisterPlayFabUserRequest request, Action<RegisterPlayFabUserResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
@@ -124,8 +117,8 @@ namespace PlayFab
                 if (!string.IsNullOrEmpty(r.DisplayName) && B.ByName(r.DisplayName) != null) throw Fail(PlayFabErrorCode.NameNotAvailable, "The display name entered is not available.");
                 account = B.NewAccount(B.NewPlayFabId(), r.Email, r.Password, string.IsNullOrEmpty(r.DisplayName) ? null : r.DisplayName, r.Username);
                 B.Accounts.Add(account);
-                return new RegisterPlayFabUserResult { PlayFabId = account.PlayFabId, SessionTicket = B.NewTicket(account), Username = r.Username };
-            }, false, res => B.SignIn(account, res.SessionTicket));
+                return new RegisterPlayFabUserResult();
+            }, false, res => B.SignIn(account));
         }
 
         public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
@@ -137,7 +130,7 @@ namespace PlayFab
                     if (kv.Value == null) me.Data.Remove(kv.Key);
                     else me.Data[kv.Key] = new UserDataRecord { Value = kv.Value, LastUpdated = DateTime.UtcNow, Permission = r.Permission ?? UserDataPermission.Private };
                 foreach (var key in r.KeysToRemove ?? new List<string>()) me.Data.Remove(key);
-                return new UpdateUserDataResult { DataVersion = ++me.DataVersion };
+                return new UpdateUserDataResult();
             });
 
         public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
@@ -182,14 +175,14 @@ namespace PlayFab
                 if (friend == me) throw Fail(PlayFabErrorCode.InvalidParams, "Cannot add yourself as a friend");
                 if (me.Friends.Contains(friend.PlayFabId)) throw Fail(PlayFabErrorCode.UsersAlreadyFriends, "Users are already friends");
                 me.Friends.Add(friend.PlayFabId);
-                return new AddFriendResult { Created = true };
+                return new AddFriendResult();
             });
 
         public static void GetFriendsList(GetFriendsListRequest request, Action<GetFriendsListResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
             PlayFabService.Call(request, resultCallback, errorCallback, customData, (r, me) => new GetFriendsListResult
             {
                 Friends = me.Friends.Select(B.ById).Where(f => f != null)
-                    .Select(f => new FriendInfo { FriendPlayFabId = f.PlayFabId, TitleDisplayName = f.DisplayName, Username = f.Username }).ToList()
+                    .Select(f => new FriendInfo { FriendPlayFabId = f.PlayFabId, TitleDisplayName = f.DisplayName }).ToList()
             });
 
         public static void UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request, Action<UpdateUserTitleDisplayNameResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
@@ -199,7 +192,7 @@ namespace PlayFab
                 var owner = B.ByName(r.DisplayName);
                 if (owner != null && owner != me) throw Fail(PlayFabErrorCode.NameNotAvailable, "Name not available");
                 me.DisplayName = r.DisplayName;
-                return new UpdateUserTitleDisplayNameResult { DisplayName = r.DisplayName };
+                return new UpdateUserTitleDisplayNameResult();
             });
 
         public static void AddUserVirtualCurrency(AddUserVirtualCurrencyRequest request, Action<ModifyUserVirtualCurrencyResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
@@ -208,7 +201,7 @@ namespace PlayFab
                 if (string.IsNullOrEmpty(r.VirtualCurrency) || r.Amount < 0) throw Fail(PlayFabErrorCode.InvalidParams, "Invalid input parameters");
                 me.Currency.TryGetValue(r.VirtualCurrency, out var balance);
                 me.Currency[r.VirtualCurrency] = balance += r.Amount;
-                return new ModifyUserVirtualCurrencyResult { PlayFabId = me.PlayFabId, VirtualCurrency = r.VirtualCurrency, BalanceChange = r.Amount, Balance = balance };
+                return new ModifyUserVirtualCurrencyResult { Balance = balance };
             });
 
         // Every currency the title knows (any account's or any price's) is listed, at 0 when the player has none.
@@ -242,7 +235,7 @@ namespace PlayFab
                 me.Currency[r.VirtualCurrency] = balance - (int)price;
                 var instance = B.NewInstance(item);
                 me.Inventory.Add(instance);
-                return new PurchaseItemResult { Items = new List<ItemInstance> { PlayFabService.Copy(instance) } };
+                return new PurchaseItemResult();
             });
     }
 

@@ -6,7 +6,7 @@ namespace PlayFab
 {
     public enum PlayFabErrorCode
     {
-        Success = 0, Unknown = 1, InvalidParams, NotAuthenticated, AccountNotFound, InvalidEmailOrPassword,
+        InvalidParams = 2, NotAuthenticated, AccountNotFound, InvalidEmailOrPassword,
         EmailAddressNotAvailable, NameNotAvailable, UsernameNotAvailable, UsersAlreadyFriends,
         InsufficientFunds, WrongPrice, ItemNotFound, CloudScriptNotFound
     }
@@ -15,9 +15,7 @@ namespace PlayFab
     {
         public PlayFabErrorCode Error;
         public string ErrorMessage;
-        public int HttpCode;
         public Dictionary<string, List<string>> ErrorDetails;
-        public object CustomData;
 
         public string GenerateErrorReport()
         {
@@ -32,7 +30,7 @@ namespace PlayFab
 
     public class PlayFabAuthenticationContext
     {
-        public string PlayFabId, EntityId, EntityType, ClientSessionTicket;
+        public string EntityId, EntityType;
     }
 
     public static class PlayFabSettings
@@ -47,7 +45,6 @@ namespace PlayFab.SharedModels
 
     public class PlayFabResultCommon
     {
-        public object Request;
         public object CustomData;
     }
 }

@@ -9,7 +9,6 @@ public static class BorderlessWindow
     public static Vector2 position;
 
     public static void SetFramelessWindow() => framed = false;
-    public static void SetFramedWindow() => framed = true;
 
     public static void MoveWindowPos(Vector2 posDelta, int newWidth, int newHeight)
     {

@@ -6,7 +6,6 @@ public class Joystick : MonoBehaviour
 {
     [field: NonSerialized] public float Horizontal { get; set; }
     [field: NonSerialized] public float Vertical { get; set; }
-    public Vector2 Direction => new Vector2(Horizontal, Vertical);
 }
 
 public class FixedJoystick : Joystick { }

@@ -8,15 +8,13 @@ namespace UnityEngine.Rendering.PostProcessing
     public class ParameterOverride<T>
     {
         public T value;
-        public bool overrideState;
-        public static implicit operator T(ParameterOverride<T> prop) => prop.value;
     }
 
     public sealed class BoolParameter : ParameterOverride<bool> { }
 
     public class PostProcessEffectSettings : Object
     {
-        public BoolParameter enabled = new BoolParameter { value = true, overrideState = true };
+        public BoolParameter enabled = new BoolParameter { value = true };
     }
 
     public sealed class Bloom : PostProcessEffectSettings { }
@@ -48,7 +46,5 @@ namespace UnityEngine.Rendering.PostProcessing
     public class PostProcessVolume : MonoBehaviour
     {
         public PostProcessProfile profile;
-        public bool isGlobal;
-        public float weight = 1f;
     }
 }

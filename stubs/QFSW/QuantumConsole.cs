@@ -6,7 +6,6 @@ namespace QFSW.QC
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true)]
     public sealed class CommandAttribute : Attribute
     {
-        public readonly string Alias;
-        public CommandAttribute(string alias = "") => Alias = alias;
+        public CommandAttribute(string alias = "") { }
     }
 }

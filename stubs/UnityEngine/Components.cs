@@ -14,7 +14,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public byte[] data;
         public Texture2D(int width, int height)
         {
             this.width = width;
@@ -22,41 +21,25 @@ namespace UnityEngine
         }
         public bool LoadImage(byte[] bytes)
         {
-            data = bytes;
             return bytes != null && bytes.Length > 0;
         }
     }
 
     public struct Rect
     {
-        public float x, y, width, height;
-        public Rect(float x, float y, float width, float height)
-        {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
-        }
+        public Rect(float x, float y, float width, float height) { }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Sprite(string name) => this.name = name;
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite(texture.name) { texture = texture };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite(texture.name);
     }
 
     public class Material : Object
     {
         private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
-        public Color color = Color.white;
         public Material(string name) => this.name = name;
-        public Material(Material source)
-        {
-            name = source.name;
-            color = source.color;
-            _floats = new Dictionary<string, float>(source._floats);
-        }
         public void SetFloat(string property, float value) => _floats[property] = value;
         public float GetFloat(string property) => _floats.TryGetValue(property, out var v) ? v : 0f;
     }
@@ -68,30 +51,19 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         private Material[] _materials = { new Material("Default-Material") };
 
         public Material material { get => _materials[0]; set => _materials[0] = value; }
-        public Material sharedMaterial { get => _materials[0]; set => _materials[0] = value; }
         public Material[] materials { get => _materials.ToArray(); set => _materials = value.ToArray(); }
-        public Material[] sharedMaterials { get => _materials.ToArray(); set => _materials = value.ToArray(); }
     }
 
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
 
-    public class TrailRenderer : Renderer
-    {
-        public bool emitting = true;
-        public float time = 5f;
-        public void Clear() { }
-    }
+    public class TrailRenderer : Renderer { }
 
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
 
         public static Camera main => Engine.Find<Camera>(false).FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
@@ -114,16 +86,13 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public float pitch = 1f;
         public bool loop;
-        public bool playOnAwake = true;
         public bool isPlaying { get; private set; }
         // Stand-in-only: the one-shots this source has played, latest last.
         public readonly List<AudioClip> oneShots = new List<AudioClip>();
 
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
         public void PlayOneShot(AudioClip oneShot) => oneShots.Add(oneShot);
         public void PlayOneShot(AudioClip oneShot, float volumeScale) => oneShots.Add(oneShot);
     }
@@ -140,14 +109,12 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string state;
-        public float normalizedTime;
         public bool IsName(string name) => state == name;
     }
 
     public struct AnimatorClipInfo
     {
         public AnimationClip clip;
-        public float weight;
     }
 
     public class Animator : Behaviour
@@ -158,10 +125,8 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController;
         // The current state on layer 0, set by Play; a new animator stands in its default state.
         public string state = "Idle";
-        private float _stateTime;
         private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
         private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
-        private readonly Dictionary<string, int> _ints = new Dictionary<string, int>();
         private readonly HashSet<string> _triggers = new HashSet<string>();
 
         public void SetTrigger(string name) => _triggers.Add(name);
@@ -170,8 +135,6 @@ namespace UnityEngine
         public bool IsTriggerSet(string name) => _triggers.Contains(name);
         public void SetBool(string name, bool value) => _bools[name] = value;
         public bool GetBool(string name) => _bools.TryGetValue(name, out var v) && v;
-        public void SetInteger(string name, int value) => _ints[name] = value;
-        public int GetInteger(string name) => _ints.TryGetValue(name, out var v) ? v : 0;
         public void SetFloat(string name, float value) => _floats[name] = value;
         public void SetFloat(string name, float value, float dampTime, float deltaTime) =>
             _floats[name] = dampTime <= 0 ? value : Mathf.Lerp(GetFloat(name), value, Mathf.Clamp01(deltaTime / dampTime));
@@ -180,11 +143,10 @@ namespace UnityEngine
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
         {
             state = stateName;
-            _stateTime = normalizedTime;
         }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { state = state, normalizedTime = _stateTime };
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { state = state };
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
-            string.IsNullOrEmpty(state) ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = new AnimationClip(state), weight = 1f } };
+            string.IsNullOrEmpty(state) ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = new AnimationClip(state) } };
     }
 }

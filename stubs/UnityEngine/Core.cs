@@ -7,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -16,28 +15,21 @@ namespace UnityEngine
         public static float time => (float)(Engine._inFixed ? Engine._fixedTime : Engine._time);
         public static float deltaTime => Engine._inFixed ? fixedDeltaTime : Engine.FrameTime;
         public static float fixedDeltaTime = 0.02f;
-        public static float fixedTime => (float)Engine._fixedTime;
-        public static float unscaledTime => (float)Engine._time;
-        public static float unscaledDeltaTime => Engine.FrameTime;
-        public static float realtimeSinceStartup => (float)Engine._time;
-        public static float timeScale = 1f;
-        public static int frameCount => Engine._frameCount;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended, Canceled }
 
     public struct Touch
     {
         public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
         public TouchPhase phase;
     }
 
     // Input is fed by the host between frames (Set* are stand-in-only); edges are taken at the start of each frame.
     public static class Input
     {
-        private static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>(), _was = new HashSet<KeyCode>(), _down = new HashSet<KeyCode>(), _up = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>(), _was = new HashSet<KeyCode>(), _down = new HashSet<KeyCode>();
         private static readonly HashSet<string> _buttons = new HashSet<string>(), _buttonsWas = new HashSet<string>(), _buttonsDown = new HashSet<string>();
         private static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
         private static Vector2 _scrollNext;
@@ -46,13 +38,11 @@ namespace UnityEngine
         public static Vector3 mousePosition;
         public static Vector2 mouseScrollDelta { get; private set; }
         public static bool anyKeyDown => _down.Count > 0 || _buttonsDown.Count > 0;
-        public static bool anyKey => _held.Count > 0 || _buttons.Count > 0;
         public static int touchCount => _touches.Length;
         public static Touch GetTouch(int index) => _touches[index];
 
         public static bool GetKey(KeyCode key) => _held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => _down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => _up.Contains(key);
         public static bool GetButton(string name) => _buttons.Contains(name) || (name == "Jump" && GetKey(KeyCode.Space));
         public static bool GetButtonDown(string name) => _buttonsDown.Contains(name) || (name == "Jump" && GetKeyDown(KeyCode.Space));
 
@@ -95,8 +85,6 @@ namespace UnityEngine
         {
             _down.Clear();
             _down.UnionWith(_held.Except(_was));
-            _up.Clear();
-            _up.UnionWith(_was.Except(_held));
             _was.Clear();
             _was.UnionWith(_held);
             _buttonsDown.Clear();
@@ -109,7 +97,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (var set in new[] { _held, _was, _down, _up }) set.Clear();
+            foreach (var set in new[] { _held, _was, _down }) set.Clear();
             _buttons.Clear();
             _buttonsWas.Clear();
             _buttonsDown.Clear();
@@ -134,7 +122,6 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(message?.ToString() ?? "Null");
-        public static void LogFormat(string format, params object[] args) => Write(string.Format(format, args));
         public static void LogWarning(object message) => Write("Warning: " + message);
         public static void LogError(object message) => Write("Error: " + message);
         public static void LogException(Exception exception) => Write("Exception: " + exception);
@@ -181,19 +168,7 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
-        }
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
     }
-
-    public enum RuntimePlatform { WindowsPlayer, LinuxPlayer, Android, IPhonePlayer }
 
     public static class Application
     {
@@ -202,7 +177,6 @@ namespace UnityEngine
         // Stand-in-only: set by Quit, and the host's loop ends on it.
         public static bool quitRequested;
         public static string persistentDataPath => Environment.GetEnvironmentVariable("UNITY_DATA_PATH") ?? Path.Combine(Path.GetTempPath(), "unity-player");
-        public static RuntimePlatform platform => isMobilePlatform ? RuntimePlatform.Android : RuntimePlatform.LinuxPlayer;
         public static void Quit() => quitRequested = true;
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
 
@@ -218,7 +192,7 @@ namespace UnityEngine
         public int width, height, refreshRate;
     }
 
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
+    public enum FullScreenMode { FullScreenWindow = 1, Windowed = 3 }
 
     public static class Screen
     {
@@ -250,11 +224,9 @@ namespace UnityEngine
         public static Display main { get; } = new Display();
         public int systemWidth => Screen.desktop.width;
         public int systemHeight => Screen.desktop.height;
-        public int renderingWidth => Screen.width;
-        public int renderingHeight => Screen.height;
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {
@@ -310,9 +282,7 @@ namespace UnityEngine
             { "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 },
         };
 
-        public int value;
         public static int NameToLayer(string layerName) => Layers.TryGetValue(layerName, out var layer) ? layer : -1;
-        public static string LayerToName(int layer) => Layers.FirstOrDefault(p => p.Value == layer).Key ?? "";
         // Stand-in-only: the project's own layer names, as set in its tag manager.
         public static void Register(string layerName, int layer) => Layers[layerName] = layer;
     }
@@ -320,18 +290,16 @@ namespace UnityEngine
     public static class Resources
     {
         public static T Load<T>(string path) where T : Object => Engine.LoadResource(path) as T;
-        public static Object Load(string path) => Engine.LoadResource(path);
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool IsValid() => !string.IsNullOrEmpty(name);
     }
 
     public static class SceneManager

@@ -131,12 +131,6 @@ namespace UnityEngine
             while (_time < end) Frame();
         }
 
-        public static void RunUntil(Func<bool> done, float maxSeconds = 30f)
-        {
-            var end = _time + maxSeconds;
-            while (!done() && _time < end) Frame();
-        }
-
         private static void Guard(Action action)
         {
             try { action(); }
@@ -620,17 +614,9 @@ namespace UnityEngine
         public override bool keepWaiting => !_predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) => _predicate = predicate;
-        public override bool keepWaiting => _predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal Func<bool> done = () => true;
         public bool isDone => done();
-        public float progress => isDone ? 1f : 0f;
     }
 }

@@ -18,8 +18,6 @@ namespace UnityEngine.Events
         public void AddPersistentListener(Object target, string methodName, object argument = null) =>
             _persistent.Add((target, methodName, argument));
 
-        public int GetPersistentEventCount() => _persistent.Count;
-
         internal UnityEventBase Copy(Func<Object, Object> remap)
         {
             var copy = (UnityEventBase)Activator.CreateInstance(GetType());
@@ -46,7 +44,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction> _calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => _calls.Add(call);
         public void RemoveListener(UnityAction call) => _calls.Remove(call);
-        public void RemoveAllListeners() => _calls.Clear();
         public void Invoke()
         {
             InvokePersistent(new object[0]);
@@ -58,8 +55,6 @@ namespace UnityEngine.Events
     {
         private readonly List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => _calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => _calls.Remove(call);
-        public void RemoveAllListeners() => _calls.Clear();
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });

@@ -8,7 +8,7 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
         private static HttpClient _client;
         private Task<(long code, string reason, byte[] body, string error)> _task;
@@ -26,9 +26,7 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; } = Result.InProgress;
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
         public bool isDone => _task != null && Finish();
 
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -64,7 +62,6 @@ namespace UnityEngine.Networking
                 return true;
             }
             var (code, reason, body, failure) = _task.Result;
-            responseCode = code;
             if (failure != null)
             {
                 result = Result.ConnectionError;
@@ -82,11 +79,8 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; }
-
         internal UnityWebRequestAsyncOperation(UnityWebRequest request)
         {
-            webRequest = request;
             done = request.Finish;
         }
     }

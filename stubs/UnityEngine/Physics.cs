@@ -12,44 +12,27 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public bool isTrigger;
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
     }
 
-    public class BoxCollider : Collider
-    {
-        public Vector3 center;
-        public Vector3 size = Vector3.one;
-    }
+    public class BoxCollider : Collider { }
 
     public class SphereCollider : Collider
     {
-        public Vector3 center;
         public float radius = 0.5f;
     }
 
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        public float height = 2f;
-    }
+    public class CapsuleCollider : Collider { }
 
-    public class MeshCollider : Collider
-    {
-        public bool convex;
-    }
+    public class MeshCollider : Collider { }
 
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum CollisionFlags { None = 0, Below = 4 }
 
     public class CharacterController : Collider
     {
         public float height = 2f;
-        public float radius = 0.5f;
         public float skinWidth = 0.08f;
         public float stepOffset = 0.3f;
         public float minMoveDistance = 0.001f;
-        public float slopeLimit = 45f;
-        public Vector3 center;
         public Vector3 velocity { get; private set; }
         public bool isGrounded { get; private set; }
 
@@ -69,16 +52,14 @@ namespace UnityEngine
         }
     }
 
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Force, Acceleration, Impulse }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity;
         public Vector3 angularVelocity;
         public float drag;
-        public float angularDrag = 0.05f;
         public float mass = 1f;
-        public bool useGravity = true;
         public bool isKinematic;
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
@@ -90,8 +71,6 @@ namespace UnityEngine
                 : mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : force;
 
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
-
-        public void MovePosition(Vector3 target) => position = target;
 
         internal void Step(float dt)
         {
@@ -108,23 +87,18 @@ namespace UnityEngine
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
         public Collider collider { get; }
-        public Rigidbody rigidbody => collider.attachedRigidbody;
-        public Vector3 relativeVelocity { get; }
 
         // Stand-in-only: the host makes contacts.
-        public Collision(Collider collider, Vector3 relativeVelocity = default)
+        public Collision(Collider collider)
         {
             this.collider = collider;
-            this.relativeVelocity = relativeVelocity;
         }
     }
 
     public class ControllerColliderHit
     {
-        public CharacterController controller { get; }
         public Collider collider { get; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
         public Vector3 point { get; }
         public Vector3 normal { get; }
         public Vector3 moveDirection { get; }
@@ -133,7 +107,6 @@ namespace UnityEngine
         // Stand-in-only: the host makes contacts.
         public ControllerColliderHit(CharacterController controller, Collider collider, Vector3 point, Vector3 normal, Vector3 moveDirection, float moveLength)
         {
-            this.controller = controller;
             this.collider = collider;
             this.point = point;
             this.normal = normal;

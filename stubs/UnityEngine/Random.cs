@@ -8,8 +8,6 @@ namespace UnityEngine
 
         public static void InitState(int seed) => rng = new System.Random(seed);
 
-        public static float value => rng.Next(0, Steps + 1) / (float)Steps;
-
         public static int Range(int minInclusive, int maxExclusive)
         {
             if (maxExclusive <= minInclusive) return minInclusive;

@@ -4,15 +4,13 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    // CanvasGroup and Canvas live in the UnityEngine namespace, as in Unity.
+    // CanvasGroup lives in the UnityEngine namespace, as in Unity.
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
         public bool blocksRaycasts = true;
         public bool interactable = true;
     }
-
-    public class Canvas : Behaviour { }
 }
 
 namespace UnityEngine.EventSystems
@@ -76,32 +74,23 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        private readonly EventSystem _eventSystem;
-        public BaseEventData(EventSystem eventSystem) => _eventSystem = eventSystem;
-        public GameObject selectedObject
-        {
-            get => _eventSystem?.currentSelectedGameObject;
-            set => _eventSystem.SetSelectedGameObject(value, this);
-        }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
+        public enum InputButton { Left }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public GameObject pointerDrag { get; set; }
-        public GameObject pointerEnter { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 position { get; set; }
         public InputButton button { get; set; }
     }
 
     public interface IEventSystemHandler { }
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
@@ -116,8 +105,6 @@ namespace UnityEngine.EventSystems
 
         public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter((PointerEventData)d);
         public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit((PointerEventData)d);
-        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown((PointerEventData)d);
-        public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp((PointerEventData)d);
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick((PointerEventData)d);
         public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag((PointerEventData)d);
         public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag((PointerEventData)d);
@@ -151,7 +138,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -161,7 +147,6 @@ namespace UnityEngine.UI
         private float _fillAmount = 1f;
         public Sprite sprite { get; set; }
         public float fillAmount { get => _fillAmount; set => _fillAmount = Mathf.Clamp01(value); }
-        public bool preserveAspect { get; set; }
     }
 
     public class Text : MaskableGraphic
@@ -174,27 +159,20 @@ namespace UnityEngine.UI
 
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
-        public float colorMultiplier, fadeDuration;
+        public float colorMultiplier;
 
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
-            normalColor = new Color32(255, 255, 255, 255),
-            highlightedColor = new Color32(245, 245, 245, 255),
-            pressedColor = new Color32(200, 200, 200, 255),
-            selectedColor = new Color32(245, 245, 245, 255),
-            disabledColor = new Color32(200, 200, 200, 128),
             colorMultiplier = 1f,
-            fadeDuration = 0.1f,
         };
     }
 
     public struct Navigation
     {
-        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        public enum Mode { Automatic = 3, Explicit = 4 }
 
         public Mode mode;
-        public Selectable selectOnUp, selectOnDown, selectOnLeft, selectOnRight;
+        public Selectable selectOnDown;
 
         public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
     }
@@ -217,10 +195,7 @@ namespace UnityEngine.UI
         }
 
         private Selectable Explicit(Selectable target) => navigation.mode == Navigation.Mode.Explicit ? target : null;
-        public virtual Selectable FindSelectableOnUp() => Explicit(navigation.selectOnUp);
         public virtual Selectable FindSelectableOnDown() => Explicit(navigation.selectOnDown);
-        public virtual Selectable FindSelectableOnLeft() => Explicit(navigation.selectOnLeft);
-        public virtual Selectable FindSelectableOnRight() => Explicit(navigation.selectOnRight);
 
         public virtual void Select()
         {
@@ -286,7 +261,6 @@ namespace UnityEngine.UI
         public float maxValue { get => _maxValue; set { _maxValue = value; Set(_value, true); } }
         public bool wholeNumbers { get => _wholeNumbers; set { _wholeNumbers = value; Set(_value, true); } }
         public virtual float value { get => wholeNumbers ? Mathf.Round(_value) : _value; set => Set(value, true); }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         protected virtual void Set(float input, bool sendCallback)
         {
@@ -304,7 +278,6 @@ namespace UnityEngine.UI
 
         private string _text = "";
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public bool isFocused => EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject;
 
         public string text
         {
