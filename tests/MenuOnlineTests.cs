@@ -22,15 +22,6 @@ public class MenuOnlineTests
     static void Register(string name) =>
         PlayFabClientAPI.RegisterPlayFabUser(new RegisterPlayFabUserRequest { Email = name + "@example.com", Password = "secret1", DisplayName = name }, null, null);
 
-    static void SignIn(string email, string password)
-    {
-        Engine.Frame();
-        Game.Type("EmailInput", email);
-        Game.Type("PasswordInput", password);
-        Game.Click("LoginButton");
-        Engine.Run(5f);
-    }
-
     [Fact]
     public void PagedLeaderboardOpensOnParkourAndPagesByTwelve()
     {
@@ -38,7 +29,7 @@ public class MenuOnlineTests
         for (var i = 1; i <= 11; i++) Register("P" + i);
         Engine.Frame();
         for (var i = 1; i <= 11; i++) PlayFabBackEnd.SetStatistic(PlayFabBackEnd.FindPlayFabId("P" + i), "ParkourTime", 500 - i);
-        SignIn("doge@example.com", "wow12345");
+        Play.SignIn("doge@example.com", "wow12345");
         Game.Click("LeaderboardButton");
 
         var parkour = Board("ParkourBoard");
@@ -77,7 +68,7 @@ public class MenuOnlineTests
 
         Play.Start();
         Register("Pup");
-        SignIn("Pup@example.com", "secret1");
+        Play.SignIn("Pup@example.com", "secret1");
         Assert.Equal(("You are not on the leaderboard.", ""), (Play.Text("MyRank"), Play.Text("MyName")));
     }
 
@@ -98,7 +89,7 @@ public class MenuOnlineTests
     {
         Play.Start();
         Register("Akita");
-        SignIn("doge@example.com", "wow12345");
+        Play.SignIn("doge@example.com", "wow12345");
         Assert.Contains("\"ServerLocation\":\"eu\"", PlayFabBackEnd.GetUserDataValue(Doge, "friendData"));
         Assert.Contains("\"CurrentGameMode\":\"MainMenu\"", PlayFabBackEnd.GetUserDataValue(Doge, "friendData"));
         Engine.Run(60f);

@@ -30,8 +30,14 @@ public static class Play
     public static void SignIn(bool phone = false)
     {
         Start(phone);
-        Game.Type("EmailInput", "doge@example.com");
-        Game.Type("PasswordInput", "wow12345");
+        SignIn("doge@example.com", "wow12345");
+    }
+
+    // Signs in on the login screen that is showing.
+    public static void SignIn(string email, string password)
+    {
+        Game.Type("EmailInput", email);
+        Game.Type("PasswordInput", password);
         Game.Click("LoginButton");
         Engine.Run(5f);
     }
