@@ -21,7 +21,9 @@ public static class Game
     {
         if (!_registered)
         {
-            Environment.SetEnvironmentVariable("HTTP_PROXY", NeoNode.Start());
+            var node = NeoNode.Start();
+            Environment.SetEnvironmentVariable("HTTP_PROXY", node);
+            Environment.SetEnvironmentVariable("http_proxy", node);
             Layouts.Register();
             _registered = true;
         }
