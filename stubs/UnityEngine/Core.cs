@@ -312,8 +312,15 @@ namespace UnityEngine.SceneManagement
 
         internal static void Loaded(Scene old, Scene scene)
         {
-            activeSceneChanged?.Invoke(old, scene);
-            sceneLoaded?.Invoke(scene, LoadSceneMode.Single);
+            // Each handler's exception is logged and the others still run, as in Unity.
+            foreach (var handler in activeSceneChanged?.GetInvocationList() ?? new Delegate[0]) Guard(() => handler.DynamicInvoke(old, scene));
+            foreach (var handler in sceneLoaded?.GetInvocationList() ?? new Delegate[0]) Guard(() => handler.DynamicInvoke(scene, LoadSceneMode.Single));
+        }
+
+        private static void Guard(Action call)
+        {
+            try { call(); }
+            catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
 
         internal static void ClearHandlers()

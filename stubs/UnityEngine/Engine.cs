@@ -364,8 +364,7 @@ namespace UnityEngine
             finally { _suspend--; }
             foreach (var go in _objects.Skip(first).ToArray())
                 if (go._transform._parent == null) Activate(go);
-            try { SceneManager.Loaded(old, SceneManager.GetActiveScene()); }
-            catch (Exception e) { Debug.LogException(e); }
+            SceneManager.Loaded(old, SceneManager.GetActiveScene());
         }
 
         // ---- Instantiate ----
