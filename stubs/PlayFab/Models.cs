@@ -1,5 +1,4 @@
 // Stands in for PlayFab's client SDK (a game back end and sign-in service), which can't be had here.
-using System;
 using System.Collections.Generic;
 using PlayFab.SharedModels;
 
@@ -18,7 +17,7 @@ namespace PlayFab.ClientModels
 
     public class RegisterPlayFabUserRequest : PlayFabRequestCommon
     {
-        public string Email, Password, DisplayName, Username;
+        public string Email, Password, DisplayName;
         public bool? RequireBothUsernameAndEmail;
     }
     public class RegisterPlayFabUserResult : PlayFabResultCommon { }
@@ -26,13 +25,11 @@ namespace PlayFab.ClientModels
     public class UserDataRecord
     {
         public string Value;
-        public DateTime LastUpdated;
         public UserDataPermission? Permission;
     }
     public class UpdateUserDataRequest : PlayFabRequestCommon
     {
         public Dictionary<string, string> Data;
-        public List<string> KeysToRemove;
         public UserDataPermission? Permission;
     }
     public class UpdateUserDataResult : PlayFabResultCommon { }
@@ -48,7 +45,7 @@ namespace PlayFab.ClientModels
     public class GetLeaderboardAroundPlayerRequest : PlayFabRequestCommon { public string StatisticName, PlayFabId; public int? MaxResultsCount; }
     public class GetLeaderboardAroundPlayerResult : PlayFabResultCommon { public List<PlayerLeaderboardEntry> Leaderboard; }
 
-    public class AddFriendRequest : PlayFabRequestCommon { public string FriendTitleDisplayName, FriendPlayFabId, FriendEmail, FriendUsername; }
+    public class AddFriendRequest : PlayFabRequestCommon { public string FriendTitleDisplayName; }
     public class AddFriendResult : PlayFabResultCommon { }
     public class FriendInfo { public string FriendPlayFabId, TitleDisplayName; }
     public class GetFriendsListRequest : PlayFabRequestCommon { }
@@ -60,18 +57,18 @@ namespace PlayFab.ClientModels
     public class AddUserVirtualCurrencyRequest : PlayFabRequestCommon { public string VirtualCurrency; public int Amount; }
     public class ModifyUserVirtualCurrencyResult : PlayFabResultCommon { public int Balance; }
 
-    public class ItemInstance { public string ItemId, ItemInstanceId, DisplayName, CatalogVersion; }
+    public class ItemInstance { public string ItemId; }
     public class GetUserInventoryRequest : PlayFabRequestCommon { }
     public class GetUserInventoryResult : PlayFabResultCommon { public List<ItemInstance> Inventory; public Dictionary<string, int> VirtualCurrency; }
 
     public class CatalogItem
     {
-        public string ItemId, DisplayName, Description, ItemImageUrl, CatalogVersion, CustomData;
+        public string ItemId, DisplayName, ItemImageUrl, CustomData;
         public Dictionary<string, uint> VirtualCurrencyPrices;
     }
-    public class GetCatalogItemsRequest : PlayFabRequestCommon { public string CatalogVersion; }
+    public class GetCatalogItemsRequest : PlayFabRequestCommon { }
     public class GetCatalogItemsResult : PlayFabResultCommon { public List<CatalogItem> Catalog; }
-    public class PurchaseItemRequest : PlayFabRequestCommon { public string ItemId, VirtualCurrency, CatalogVersion; public int Price; }
+    public class PurchaseItemRequest : PlayFabRequestCommon { public string ItemId, VirtualCurrency; public int Price; }
     public class PurchaseItemResult : PlayFabResultCommon { }
 }
 

@@ -21,7 +21,7 @@ namespace PlayFab
     {
         internal class Account
         {
-            public string PlayFabId, EntityId, Email, Password, DisplayName, Username;
+            public string PlayFabId, EntityId, Email, Password, DisplayName;
             public Dictionary<string, UserDataRecord> Data = new(), ReadOnly = new();
             public Dictionary<string, int> Stats = new(), Currency = new();
             public List<ItemInstance> Inventory = new();
@@ -33,19 +33,18 @@ namespace PlayFab
         {
             public List<SeedAccount> Accounts;
             public Dictionary<string, JToken> TitleData, CloudAnswers;
-            public string CatalogVersion;
             public List<SeedItem> Catalog;
         }
         class SeedAccount
         {
-            public string PlayFabId, Email, Password, DisplayName, Username;
+            public string PlayFabId, Email, Password, DisplayName;
             public Dictionary<string, JToken> UserData, ReadOnlyData;
             public Dictionary<string, int> Statistics, VirtualCurrency;
             public List<string> Inventory, Friends;
         }
         class SeedItem
         {
-            public string ItemId, DisplayName, Description, ItemImageUrl, CatalogVersion;
+            public string ItemId, DisplayName, ItemImageUrl;
             public JToken CustomData;
             public Dictionary<string, uint> VirtualCurrencyPrices;
         }
@@ -59,7 +58,7 @@ namespace PlayFab
         internal static List<CloudCall> CallLog = new();
         internal static Account Me;
         internal static int Generation;
-        static long _nextId, _nextInstance;
+        static long _nextId;
 
         public static void Load(string seedPath = null)
         {
@@ -75,25 +74,25 @@ namespace PlayFab
                 var p = PlayFabSettings.staticPlayer ??= new PlayFabAuthenticationContext();
                 p.EntityId = p.EntityType = null;
                 CallLog = new List<CloudCall>();
-                _nextId = 0x5EED0000000000; _nextInstance = 0x1000000000000000;
+                _nextId = 0x5EED0000000000;
                 TitleData = (seed.TitleData ?? new()).ToDictionary(kv => kv.Key, kv => Text(kv.Value));
                 CloudAnswers = (seed.CloudAnswers ?? new()).ToDictionary(kv => kv.Key, kv => kv.Value is JValue v ? v.Value : (object)kv.Value);
                 Catalog = (seed.Catalog ?? new()).Select(i => new CatalogItem
                 {
-                    ItemId = i.ItemId, DisplayName = i.DisplayName, Description = i.Description, ItemImageUrl = i.ItemImageUrl,
-                    CatalogVersion = i.CatalogVersion ?? seed.CatalogVersion, CustomData = Text(i.CustomData),
+                    ItemId = i.ItemId, DisplayName = i.DisplayName, ItemImageUrl = i.ItemImageUrl,
+                    CustomData = Text(i.CustomData),
                     VirtualCurrencyPrices = new Dictionary<string, uint>(i.VirtualCurrencyPrices ?? new())
                 }).ToList();
                 Accounts = new List<Account>();
                 foreach (var s in seed.Accounts ?? new())
                 {
-                    var a = NewAccount(s.PlayFabId ?? NewPlayFabId(), s.Email, s.Password, s.DisplayName, s.Username);
+                    var a = NewAccount(s.PlayFabId ?? NewPlayFabId(), s.Email, s.Password, s.DisplayName);
                     foreach (var kv in s.UserData ?? new()) a.Data[kv.Key] = Record(kv.Value);
                     foreach (var kv in s.ReadOnlyData ?? new()) a.ReadOnly[kv.Key] = Record(kv.Value);
                     a.Stats = new Dictionary<string, int>(s.Statistics ?? new());
                     a.Currency = new Dictionary<string, int>(s.VirtualCurrency ?? new());
                     foreach (var id in s.Inventory ?? new())
-                        a.Inventory.Add(NewInstance(Catalog.FirstOrDefault(c => c.ItemId == id) ?? new CatalogItem { ItemId = id, CatalogVersion = seed.CatalogVersion }));
+                        a.Inventory.Add(NewInstance(Catalog.FirstOrDefault(c => c.ItemId == id) ?? new CatalogItem { ItemId = id }));
                     a.Friends = new List<string>(s.Friends ?? new());
                     Accounts.Add(a);
                 }
@@ -109,13 +108,13 @@ namespace PlayFab
             var o = t as JObject;
             bool wrapped = o != null && o.ContainsKey("Value");
             var perm = wrapped && string.Equals((string)o["Permission"], "Public", StringComparison.OrdinalIgnoreCase) ? UserDataPermission.Public : UserDataPermission.Private;
-            return new UserDataRecord { Value = Text(wrapped ? o["Value"] : t), LastUpdated = DateTime.UtcNow, Permission = perm };
+            return new UserDataRecord { Value = Text(wrapped ? o["Value"] : t), Permission = perm };
         }
 
         internal static void EnsureLoaded() { if (Accounts == null) Load(); }
 
-        internal static Account NewAccount(string id, string email, string password, string displayName, string username) =>
-            new Account { PlayFabId = id, EntityId = "7E" + id, Email = email, Password = password, DisplayName = displayName, Username = username };
+        internal static Account NewAccount(string id, string email, string password, string displayName) =>
+            new Account { PlayFabId = id, EntityId = "7E" + id, Email = email, Password = password, DisplayName = displayName };
 
         internal static string NewPlayFabId()
         {
@@ -125,12 +124,11 @@ namespace PlayFab
         }
 
         internal static ItemInstance NewInstance(CatalogItem item) => new ItemInstance
-        { ItemId = item.ItemId, ItemInstanceId = (++_nextInstance).ToString("X16"), DisplayName = item.DisplayName, CatalogVersion = item.CatalogVersion };
+        { ItemId = item.ItemId };
 
         internal static Account ById(string id) => id == null ? null : Accounts.FirstOrDefault(a => a.PlayFabId == id);
         internal static Account ByEmail(string email) => email == null ? null : Accounts.FirstOrDefault(a => string.Equals(a.Email, email, StringComparison.OrdinalIgnoreCase));
         internal static Account ByName(string name) => name == null ? null : Accounts.FirstOrDefault(a => string.Equals(a.DisplayName, name, StringComparison.OrdinalIgnoreCase));
-        internal static Account ByUsername(string name) => name == null ? null : Accounts.FirstOrDefault(a => string.Equals(a.Username, name, StringComparison.OrdinalIgnoreCase));
 
         internal static void SignIn(Account a)
         {
@@ -146,7 +144,7 @@ namespace PlayFab
         static void Put(Account a, Dictionary<string, UserDataRecord> d, string key, string value, UserDataPermission permission)
         {
             if (value == null) d.Remove(key);
-            else d[key] = new UserDataRecord { Value = value, LastUpdated = DateTime.UtcNow, Permission = permission };
+            else d[key] = new UserDataRecord { Value = value, Permission = permission };
         }
 
         public static string SignedInPlayFabId => With(() => Me?.PlayFabId);

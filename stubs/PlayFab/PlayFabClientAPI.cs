@@ -58,8 +58,8 @@ namespace PlayFab
             });
         }
 
-        internal static UserDataRecord Copy(UserDataRecord r) => new UserDataRecord { Value = r.Value, LastUpdated = r.LastUpdated, Permission = r.Permission };
-        internal static ItemInstance Copy(ItemInstance i) => new ItemInstance { ItemId = i.ItemId, ItemInstanceId = i.ItemInstanceId, DisplayName = i.DisplayName, CatalogVersion = i.CatalogVersion };
+        internal static UserDataRecord Copy(UserDataRecord r) => new UserDataRecord { Value = r.Value, Permission = r.Permission };
+        internal static ItemInstance Copy(ItemInstance i) => new ItemInstance { ItemId = i.ItemId };
 
         internal static GetUserDataResult ReadData(GetUserDataRequest r, Account me, bool readOnly)
         {
@@ -111,11 +111,10 @@ namespace PlayFab
             {
                 if (string.IsNullOrWhiteSpace(r.Email) || !r.Email.Contains('@')) throw Fail(PlayFabErrorCode.InvalidParams, "Invalid input parameters", "Email", "Email address is not valid.");
                 if (r.Password == null || r.Password.Length < 6) throw Fail(PlayFabErrorCode.InvalidParams, "Invalid input parameters", "Password", "Password must be between 6 and 100 characters.");
-                if (r.RequireBothUsernameAndEmail == true && string.IsNullOrEmpty(r.Username)) throw Fail(PlayFabErrorCode.InvalidParams, "Invalid input parameters", "Username", "Username is required.");
+                if (r.RequireBothUsernameAndEmail == true) throw Fail(PlayFabErrorCode.InvalidParams, "Invalid input parameters", "Username", "Username is required.");
                 if (B.ByEmail(r.Email) != null) throw Fail(PlayFabErrorCode.EmailAddressNotAvailable, "Email address not available");
-                if (!string.IsNullOrEmpty(r.Username) && B.ByUsername(r.Username) != null) throw Fail(PlayFabErrorCode.UsernameNotAvailable, "Username not available");
                 if (!string.IsNullOrEmpty(r.DisplayName) && B.ByName(r.DisplayName) != null) throw Fail(PlayFabErrorCode.NameNotAvailable, "The display name entered is not available.");
-                account = B.NewAccount(B.NewPlayFabId(), r.Email, r.Password, string.IsNullOrEmpty(r.DisplayName) ? null : r.DisplayName, r.Username);
+                account = B.NewAccount(B.NewPlayFabId(), r.Email, r.Password, string.IsNullOrEmpty(r.DisplayName) ? null : r.DisplayName);
                 B.Accounts.Add(account);
                 return new RegisterPlayFabUserResult();
             }, false, res => B.SignIn(account));
@@ -124,12 +123,11 @@ namespace PlayFab
         public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
             PlayFabService.Call(request, resultCallback, errorCallback, customData, (r, me) =>
             {
-                if ((r.Data?.Keys ?? Enumerable.Empty<string>()).Concat(r.KeysToRemove ?? new List<string>()).Any(string.IsNullOrEmpty))
+                if ((r.Data?.Keys ?? Enumerable.Empty<string>()).Any(string.IsNullOrEmpty))
                     throw Fail(PlayFabErrorCode.InvalidParams, "Invalid input parameters", "Data", "Keys must not be empty.");
                 foreach (var kv in r.Data ?? new Dictionary<string, string>())
                     if (kv.Value == null) me.Data.Remove(kv.Key);
-                    else me.Data[kv.Key] = new UserDataRecord { Value = kv.Value, LastUpdated = DateTime.UtcNow, Permission = r.Permission ?? UserDataPermission.Private };
-                foreach (var key in r.KeysToRemove ?? new List<string>()) me.Data.Remove(key);
+                    else me.Data[kv.Key] = new UserDataRecord { Value = kv.Value, Permission = r.Permission ?? UserDataPermission.Private };
                 return new UpdateUserDataResult();
             });
 
@@ -166,10 +164,7 @@ namespace PlayFab
         public static void AddFriend(AddFriendRequest request, Action<AddFriendResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
             PlayFabService.Call(request, resultCallback, errorCallback, customData, (r, me) =>
             {
-                var friend = r.FriendPlayFabId != null ? B.ById(r.FriendPlayFabId)
-                    : r.FriendEmail != null ? B.ByEmail(r.FriendEmail)
-                    : r.FriendUsername != null ? B.ByUsername(r.FriendUsername)
-                    : r.FriendTitleDisplayName != null ? B.ByName(r.FriendTitleDisplayName)
+                var friend = r.FriendTitleDisplayName != null ? B.ByName(r.FriendTitleDisplayName)
                     : throw Fail(PlayFabErrorCode.InvalidParams, "Invalid input parameters", "Friend", "One way to name the friend is required.");
                 if (friend == null) throw Fail(PlayFabErrorCode.AccountNotFound, "Friend account not found");
                 if (friend == me) throw Fail(PlayFabErrorCode.InvalidParams, "Cannot add yourself as a friend");
@@ -216,9 +211,9 @@ namespace PlayFab
         public static void GetCatalogItems(GetCatalogItemsRequest request, Action<GetCatalogItemsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
             PlayFabService.Call(request, resultCallback, errorCallback, customData, (r, _) => new GetCatalogItemsResult
             {
-                Catalog = B.Catalog.Where(c => string.IsNullOrEmpty(r.CatalogVersion) || c.CatalogVersion == r.CatalogVersion).Select(c => new CatalogItem
+                Catalog = B.Catalog.Select(c => new CatalogItem
                 {
-                    ItemId = c.ItemId, DisplayName = c.DisplayName, Description = c.Description, ItemImageUrl = c.ItemImageUrl, CatalogVersion = c.CatalogVersion,
+                    ItemId = c.ItemId, DisplayName = c.DisplayName, ItemImageUrl = c.ItemImageUrl,
                     CustomData = c.CustomData, VirtualCurrencyPrices = new Dictionary<string, uint>(c.VirtualCurrencyPrices)
                 }).ToList()
             });
@@ -226,7 +221,7 @@ namespace PlayFab
         public static void PurchaseItem(PurchaseItemRequest request, Action<PurchaseItemResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
             PlayFabService.Call(request, resultCallback, errorCallback, customData, (r, me) =>
             {
-                var item = B.Catalog.FirstOrDefault(c => c.ItemId == r.ItemId && (string.IsNullOrEmpty(r.CatalogVersion) || c.CatalogVersion == r.CatalogVersion))
+                var item = B.Catalog.FirstOrDefault(c => c.ItemId == r.ItemId)
                     ?? throw Fail(PlayFabErrorCode.ItemNotFound, "Item not found");
                 if (r.VirtualCurrency == null || !item.VirtualCurrencyPrices.TryGetValue(r.VirtualCurrency, out var price) || price != r.Price)
                     throw Fail(PlayFabErrorCode.WrongPrice, "Price does not match");

@@ -7,7 +7,7 @@ namespace PlayFab
     public enum PlayFabErrorCode
     {
         InvalidParams = 2, NotAuthenticated, AccountNotFound, InvalidEmailOrPassword,
-        EmailAddressNotAvailable, NameNotAvailable, UsernameNotAvailable, UsersAlreadyFriends,
+        EmailAddressNotAvailable, NameNotAvailable, UsersAlreadyFriends,
         InsufficientFunds, WrongPrice, ItemNotFound, CloudScriptNotFound
     }
 
