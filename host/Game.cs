@@ -70,9 +70,12 @@ public static class Game
 
     private static void Touch(string a, string b, string message)
     {
-        // B is the object with the trigger, found before others of the same name.
-        GameObject first = Find(a), second = UnityEngine.Object.FindObjectsOfType<Collider>().FirstOrDefault(c => c.name == b)?.gameObject ?? Find(b);
-        first.SendMessage(message, second.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+        // B is the object with the trigger, found before others of the same name; without a collider of its own, the
+        // first collider among its children.
+        var first = Find(a);
+        var trigger = UnityEngine.Object.FindObjectsOfType<Collider>().FirstOrDefault(c => c.name == b) ?? Find(b).GetComponentInChildren<Collider>();
+        var second = trigger?.gameObject ?? Find(b);
+        first.SendMessage(message, trigger, SendMessageOptions.DontRequireReceiver);
         second.SendMessage(message, first.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
         Engine.Frame();
     }
@@ -96,9 +99,12 @@ public static class Game
         Engine.Frame();
     }
 
+    // The other player's client loads the room's scene and, as its ServerManager does, puts its "Player" in it.
     public static void Join(string nickName)
     {
         PhotonServer.AddPlayer(nickName);
+        var scene = SceneManager.GetActiveScene().name;
+        if (scene != "MainMenu" && scene != "Login") PhotonServer.InstantiateAs(nickName, "Player", Find("SpawnPoint").transform.position);
         Engine.Run(0.1f);
     }
 
@@ -108,13 +114,38 @@ public static class Game
         Engine.Run(0.1f);
     }
 
-    public static void Room(string name, string mode, string nickNames)
+    public static void Room(string name, string mode, string nickNames, int stadium = 1)
     {
         PhotonServer.MakeRoom(name, new Hashtable
         {
-            { "gameVersion", ServerManager.DogeRiftVersion }, { "gameMode", mode }, { "playersInRoom", nickNames }, { "selectedStadium", 1 }
-        }, true, 0, nickNames.Split(','));
+            { "gameVersion", ServerManager.DogeRiftVersion }, { "gameMode", mode }, { "playersInRoom", nickNames }, { "selectedStadium", stadium }
+        }, nickNames.Split(','));
         Engine.Run(0.1f);
+    }
+
+    // The phone's on-screen joystick.
+    public static void Stick(float horizontal, float vertical)
+    {
+        var stick = Find("Joystick").GetComponent<FixedJoystick>();
+        (stick.Horizontal, stick.Vertical) = (horizontal, vertical);
+        Engine.Frame();
+    }
+
+    // One finger down at screen x `from`, moved to `to` and lifted.
+    public static void Drag(float from, float to)
+    {
+        foreach (var (x, phase) in new[] { (from, TouchPhase.Began), (to, TouchPhase.Moved), (to, TouchPhase.Ended) })
+        {
+            Input.SetTouches(new Touch { position = new Vector2(x, Screen.height / 2f), phase = phase });
+            Engine.Frame();
+        }
+        Input.SetTouches();
+    }
+
+    public static void Scroll(float delta)
+    {
+        Input.Scroll(new Vector2(0, delta));
+        Engine.Frame();
     }
 
     public static string Show()
@@ -147,15 +178,18 @@ public static class Game
                 case "join": Join(parts[1]); break;
                 case "part": Part(parts[1]); break;
                 case "room":
-                    var rest = parts[2].Split(' ', 2);
-                    Room(parts[1], rest[0], rest[1]);
+                    var rest = parts[2].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    Room(parts[1], rest[0], rest[1], rest.Length > 2 ? int.Parse(rest[2]) : 1);
                     break;
+                case "stick": Stick(Seconds(parts[1]), Seconds(parts[2])); break;
+                case "drag": Drag(Seconds(parts[1]), Seconds(parts[2])); break;
+                case "scroll": Scroll(Seconds(parts[1])); break;
                 case "show": Console.WriteLine(Show()); break;
                 case "quit": return false;
-                default: Console.WriteLine("commands: click, type, key, axis, enter, leave, hit, wait, join, part, room, show, quit"); break;
+                default: Console.WriteLine("commands: click, type, key, axis, stick, drag, scroll, enter, leave, hit, wait, join, part, room, show, quit"); break;
             }
         }
-        catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException)
+        catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException || e is InvalidOperationException)
         {
             Console.WriteLine(e.Message);
         }

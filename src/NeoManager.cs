@@ -171,7 +171,7 @@ public class NeoManager : MonoBehaviour
         }
 
         _menuController.OwnedDogeFShopText.text = adventureModeUIController.KiloFormat(NM.DOGERgame);
-        _menuController.DOGEFgameText.text = adventureModeUIController.KiloFormat(DOGERgame);
+        _menuController.DOGEFgameText.text = adventureModeUIController.KiloFormat(DOGEFgame);
         print("My energy: " + obj.VirtualCurrency["EN"]);
 
         if (_menuController == null)
@@ -358,7 +358,7 @@ public class NeoManager : MonoBehaviour
                             long DogefAmount = (long)double.Parse(rawValueDogef.Insert(rawValueDogef.Length - int.Parse(Balance.decimals), "."), System.Globalization.CultureInfo.InvariantCulture);
                             DOGEFwallet = DogefAmount;
                             _menuController.CurrentNeoWalletDOGEFUIText.text = adventureModeUIController.KiloFormat(DogefAmount);
-                            _menuController.DOGEFgameText.text = adventureModeUIController.KiloFormat(DOGERgame);
+                            _menuController.DOGEFgameText.text = adventureModeUIController.KiloFormat(DOGEFgame);
                         }
                         else if(Balance.symbol == "DOGER")
                         {

@@ -52,7 +52,7 @@ public class ServerManager : MonoBehaviourPunCallbacks
     public soundManagerAdventure soundManagerAdventure;
 
     // Chests
-    public string playerChestsReadOnlyData;
+    public string playerChestsReadOnlyData = "[]";
     public List<ChestPlayerData> chestPlayerDataReadOnly = new List<ChestPlayerData>();
     public List<Chest> ChestsFromServer = new List<Chest>();
 
@@ -377,6 +377,7 @@ public class ServerManager : MonoBehaviourPunCallbacks
 
     public override void OnPlayerLeftRoom(Player otherPlayer)
     {
+        DogeServerProperties.DSP.playersInRoom.Remove(otherPlayer);
         OnPlayersInRoomChanged();
 
         var ballController = FindObjectOfType<BallController>();
@@ -402,6 +403,7 @@ public class ServerManager : MonoBehaviourPunCallbacks
 
     public override void OnLeftRoom()
     {
+        DogeServerProperties.DSP.playersInRoom.Clear();
         activeGameMode = GameModes.MainMenu;
         isGameModeActivated = false;
         SceneManager.LoadScene("MainMenu");

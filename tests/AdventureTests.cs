@@ -19,10 +19,7 @@ public class AdventureTests
         var id = PlayFabBackEnd.FindPlayFabId("doge@example.com");
         if (chests != null) PlayFabBackEnd.SetReadOnlyData(id, "Chests", chests);
         PlayFabBackEnd.SetVirtualCurrency(id, "EN", energy);
-        Game.Type("EmailInput", "doge@example.com");
-        Game.Type("PasswordInput", "wow12345");
-        Game.Click("LoginButton");
-        Engine.Run(5f);
+        Play.SignIn("doge@example.com", "wow12345");
     }
 
     private static void EnterAdventure()
@@ -33,9 +30,9 @@ public class AdventureTests
         Engine.Run(1f);
     }
 
-    private static void Open(string kind)
+    private static void Open(string chest)
     {
-        Game.Enter("Player", kind + "ChestTrigger");
+        Game.Enter("Player", chest);
         Game.Key(KeyCode.E);
     }
 
@@ -79,6 +76,15 @@ public class AdventureTests
         Assert.Equal("1/1", Play.Text("NormalChestsText"));
         Assert.Equal("0/0", Play.Text("RareChestsText"));
         Assert.Equal("1/1", Play.Text("UniqueChestsText"));
+
+        // A new account has no "Chests" record: every chest of the layout is there.
+        Play.Start();
+        Game.Click("RegisterButton");
+        Play.Register("pup@example.com", "secret1", "Pupper", new string('N', 30));
+        Engine.Run(8f);
+        Play.SignIn("pup@example.com", "secret1");
+        EnterAdventure();
+        Assert.Equal(("2/2", "1/1", "1/1"), (Play.Text("NormalChestsText"), Play.Text("RareChestsText"), Play.Text("UniqueChestsText")));
     }
 
     [Fact]
@@ -102,6 +108,9 @@ public class AdventureTests
         Engine.Run(0.5f);
         Assert.Equal("N1", Game.Find("1").GetComponent<coinController>().chestName);
         Assert.Equal(Today, ServerManager.SM.chestPlayerDataReadOnly.Single(c => c.name == "N1").lastLootDay);
+
+        Open("N2");
+        Assert.Equal(("15", "0/2"), (Play.Text("EnergyText"), Play.Text("NormalChestsText")));
     }
 
     [Fact]
@@ -109,10 +118,10 @@ public class AdventureTests
     {
         SignIn(energy: 5);
         EnterAdventure();
-        Open("Normal");
+        Open("N1");
         Assert.Equal("0", Play.Text("EnergyText"));
 
-        Open("Rare");
+        Open("R1");
         Assert.Equal("Not enough energy!", Play.Text("RareNoEnergyText"));
         Assert.Null(GameObject.Find("RareOpenPrompt"));
         Assert.Equal("1/1", Play.Text("RareChestsText"));
@@ -125,7 +134,7 @@ public class AdventureTests
     {
         SignIn();
         EnterAdventure();
-        Open("Normal");
+        Open("N1");
         Engine.Run(2.5f);
         Game.Enter("Player", "1");
         Engine.Run(3f);
@@ -138,7 +147,7 @@ public class AdventureTests
 
         // The Warrior collects every coin from afar; a million and more shows in the short form.
         Game.Key(KeyCode.Alpha7);
-        Open("Unique");
+        Open("U1");
         Engine.Run(12f);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<coinController>());
         Assert.Matches(@"^\d+\.\d+M$", Play.Text("DOGERText"));
@@ -155,7 +164,7 @@ public class AdventureTests
         Assert.Equal(new[] { "ChestMetal", "XRayNormalChest" }, Bottom("N2"));
         Assert.Equal(new[] { "ChestMetal", "ChestGold", "XRayUniqueChest" }, Bottom("U1"));
 
-        Open("Normal");
+        Open("N1");
         Assert.Equal("NormalChest", Lid("N1"));
         Assert.Equal(new[] { "ChestMetal", "NormalChest" }, Bottom("N1"));
 
@@ -198,17 +207,22 @@ public class AdventureTests
         SignIn();
         EnterAdventure();
         Game.Key(KeyCode.Alpha7);
-        Open("Normal");
+        Open("N1");
         Engine.Run(8f);
         Game.Key(KeyCode.F);
-        Engine.Run(1f);
+        Engine.Run(4f);
 
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.True(NeoManager.NM.DOGERgame >= 20000);
         Assert.Equal(adventureModeUIController.KiloFormat(NeoManager.NM.DOGERgame), Play.Text("DOGERgameText"));
+        Assert.Equal(adventureModeUIController.KiloFormat(NeoManager.NM.DOGEFgame), Play.Text("DOGEFgameText"));
 
+        // The second room of the run plays as the first: the Mage's x-ray.
         EnterAdventure();
         Assert.Null(GameObject.Find("N1"));
         Assert.Equal("1/1", Play.Text("NormalChestsText"));
+        Game.Key(KeyCode.Alpha6);
+        Engine.Run(0.2f);
+        Assert.True(GameObject.Find("Mage") != null && Lid("N2") == "XRayNormalChest");
     }
 }

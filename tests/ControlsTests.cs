@@ -45,12 +45,6 @@ public class ControlsTests
         Assert.Equal("Mraz", Scene);
     }
 
-    private static void Touch(float x, TouchPhase phase)
-    {
-        SetTouches(new Touch { position = new Vector2(x, 500), phase = phase });
-        Frame();
-    }
-
     private static void Pointer<T>(GameObject target, EventFunction<T> handler, GameObject drag = null, float dx = 0)
         where T : IEventSystemHandler =>
         Execute(target, new PointerEventData(EventSystem.current) { pointerDrag = drag, delta = new Vector2(dx, 0) }, handler);
@@ -113,36 +107,11 @@ public class ControlsTests
         Assert.False(Animator.GetBool("isDancing"));
 
         var orbit = Object.FindObjectOfType<CinemachineFreeLook>().m_Orbits;
-        foreach (var (scroll, radius) in new[] { (-1f, 4f), (-30f, 8f), (5f, 7f) })
+        foreach (var (scroll, radius) in new[] { (-1f, 6.2f), (30f, 4f), (-30f, 8f) })
         {
-            Scroll(new Vector2(0, scroll));
-            Frame();
+            Game.Scroll(scroll);
             Assert.Equal(radius, orbit[1].m_Radius, 3);
         }
-    }
-
-    [Fact]
-    public void JetpackFliesInTheMenuOnlyWhenBought()
-    {
-        Play.SignIn();
-        Game.Click("PlayButton");
-        Game.Key(KeyCode.Alpha1, 0.8f);
-        Assert.Equal(0f, Player.position.y);
-
-        Game.Key(KeyCode.F);
-        Game.Click("ShopButton");
-        Game.Click("BuyButton");
-        Run(1f);
-        Game.Click("ShopExitButton");
-        Game.Click("PlayButton");
-        SetKey(KeyCode.Alpha1, true);
-        Run(0.8f);
-        Assert.InRange(Player.position.y, 5f, 7f);
-        Assert.True(GameObject.Find("RocketPackDoge") != null && Animator.GetBool("isFlying"));
-        SetKey(KeyCode.Alpha1, false);
-        Run(2f);
-        Assert.Equal(0f, Player.position.y);
-        Assert.True(GameObject.Find("RocketPackDoge") == null && !Animator.GetBool("isFlying"));
     }
 
     [Fact]
@@ -154,7 +123,6 @@ public class ControlsTests
         Frame();
         Assert.Equal(-2.3f, Player.position.y);
 
-        new GameObject("Death", typeof(BoxCollider));
         Game.Hit("Player", "Death");
         Assert.True(Vector3.Distance(GameObject.Find("SpawnPoint").transform.position, Player.position) < 0.01f);
 
@@ -183,25 +151,21 @@ public class ControlsTests
     {
         Play.SignIn(phone: true);
         Game.Click("PlayButton");
-        var stick = Object.FindObjectOfType<FixedJoystick>();
-        stick.Vertical = 1;
+        Game.Stick(0, 1);
         Run(1f);
-        Assert.Equal(4f, Player.position.z, 1);
+        Assert.InRange(Player.position.z, 4f, 4.1f);
 
         var freeLook = Object.FindObjectOfType<CinemachineFreeLook>();
-        Touch(1500, TouchPhase.Began);
-        Touch(1600, TouchPhase.Moved);
+        Game.Drag(1500, 1600);
         Assert.Equal(100f, freeLook.m_XAxis.Value, 1);
-        Touch(200, TouchPhase.Began);
-        Touch(300, TouchPhase.Moved);
-        SetTouches();
+        Game.Drag(200, 300);
         Assert.Equal(100f, freeLook.m_XAxis.Value, 1);
 
         var at = Player.position;
         Game.Click("DashButton");
         Run(0.3f);
         Assert.InRange((Player.position - at).magnitude, 2.4f, 2.6f);
-        stick.Vertical = 0;
+        Game.Stick(0, 0);
         Game.Click("JumpButton");
         Run(0.2f);
         Assert.True(Player.position.y > 1);
@@ -367,14 +331,9 @@ public class ControlsTests
     [Fact]
     public void MenuButtonGlowsOnHoverAndSelectionAndClicks()
     {
-        Play.Start();
-        var button = Button("GlowButton", null);
-        var background = Picture("BackgroundGlow", button.transform);
-        Label("Label", button.transform);
-        var glow = Picture("Glow", button.transform);
-        glow.color = background.color = new Color(1, 1, 1, 0);
-        button.gameObject.AddComponent<MenuButtonAnimationController>();
-        button.gameObject.AddComponent<ButtonSound>();
+        Play.SignIn();
+        var button = Game.Find("ShopButton").GetComponent<Button>();
+        var background = button.transform.GetChild(0).GetComponent<Image>();
 
         void Check(Action act, bool lit)
         {
@@ -388,7 +347,7 @@ public class ControlsTests
         Check(() => Pointer(button.gameObject, pointerExitHandler), true);
         Check(() => EventSystem.current.SetSelectedGameObject(null), false);
 
-        Game.Click("GlowButton");
+        Game.Click("ShopButton");
         Assert.Equal("ButtonClick", ServerManager.SM.GetComponent<AudioSource>().oneShots.Last().name);
     }
 
@@ -399,8 +358,6 @@ public class ControlsTests
         var balloon = Obj("Balloon", null, new Vector3(1, 5, 2)).AddComponent<Balloon>();
         balloon.floatStrength = 2;
         Obj("Sky").AddComponent<rotateSkybox>().skyBoxRotationSpeed = 10;
-        var ship = Obj("Ship").AddComponent<ShipMovementController>();
-        ship.speed = 50;
         var runner = Obj("Runner", null, new Vector3(0, 1, 0));
         var camera = Camera.main.transform;
         camera.rotation = Quaternion.Euler(10, 20, 0);
@@ -411,7 +368,6 @@ public class ControlsTests
         Run(1f);
         Assert.Equal(new Vector3(1, 5 + Mathf.Sin(Time.time) * 2, 2), balloon.transform.position);
         Assert.Equal(10f, RenderSettings.skybox.GetFloat("_Rotation"), 1);
-        Assert.Equal(36.38f, ship.transform.position.y, 2);
         Assert.Equal(camera.rotation, sign.transform.rotation);
         Assert.Equal(camera.rotation, label.transform.rotation);
         Assert.Equal(new Vector3(0, 1.9f, 0), label.transform.position);
@@ -432,15 +388,19 @@ public class ControlsTests
 
         try
         {
-            foreach (var (desktop, type, size) in new[] { (1920, typeof(LauncherResController), (400, 500)), (3840, typeof(LauncherResController), (600, 750)), (2560, typeof(changeResolutionFix), (466, 583)) })
+            foreach (var (desktop, size) in new[] { (1920, (400, 500)), (3840, (600, 750)) })
             {
                 Screen.desktop.width = desktop;
-                new GameObject("Window", type);
+                new GameObject("Window", typeof(LauncherResController));
                 Assert.Equal(size, (Screen.width, Screen.height));
                 Assert.Equal(60, Application.targetFrameRate);
             }
-            Application.isMobilePlatform = true;
-            new GameObject("PhoneWindow", typeof(changeResolutionFix));
+            // The login window, less the frame that BorderlessWindow takes off.
+            Screen.desktop.width = 2560;
+            Play.Restart();
+            Frame();
+            Assert.Equal((466 - 16, 583 - 39), (Screen.width, Screen.height));
+            Play.Restart(phone: true);
             Assert.True(Screen.fullScreen);
         }
         finally

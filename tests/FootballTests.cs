@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using Photon.Pun;
@@ -16,10 +17,7 @@ public class FootballTests
     {
         Play.Start();
         if (score != null) PlayFabBackEnd.SetStatistic(PlayFabBackEnd.FindPlayFabId("doge@example.com"), "FootballScore1", score.Value);
-        Game.Type("EmailInput", "doge@example.com");
-        Game.Type("PasswordInput", "wow12345");
-        Game.Click("LoginButton");
-        Engine.Run(5f);
+        Play.SignIn("doge@example.com", "wow12345");
         Game.Click("PlayButton");
         Game.Enter("Player", "Football");
         Game.Click("FootballPlayButton");
@@ -30,6 +28,15 @@ public class FootballTests
     private static string Sprite(string name) => Game.Find(name).GetComponent<Image>().sprite?.name;
     private static string Calls(int skip) => string.Join(" ", PlayFabBackEnd.Calls.Skip(skip).Select(c => c.FunctionName + JsonConvert.SerializeObject(c.Parameter)));
     private static Vector3 Velocity(string name) => Game.Find(name).GetComponent<Rigidbody>().velocity;
+    // The ship's height once it has reached its first point.
+    private static float Ship()
+    {
+        var ship = Game.Find("Ship");
+        ship.GetComponent<ShipMovementController>().speed = 50;
+        Engine.Run(1f);
+        return ship.transform.position.y;
+    }
+
     private static string Rows(string list) => string.Join(",", Game.Find(list).transform.Cast<Transform>()
         .Select(r => r.GetChild(2).GetComponent<TMP_Text>().text + (r.GetComponent<Image>().sprite.name.EndsWith("Glow") ? "*" : "")));
 
@@ -43,8 +50,8 @@ public class FootballTests
         Assert.False(Game.Find("Player").GetComponent<DogeMovementController3D>().enabled);
         Assert.Equal("StadiumSelection", Camera.main.GetComponent<AudioSource>().clip.name);
         Assert.Equal(("Selected", "NotSelected"), (Sprite("Stadium1Button"), Sprite("Stadium3Button")));
-        Game.Click("Stadium3Button");
-        Assert.Equal(("NotSelected", "Selected"), (Sprite("Stadium1Button"), Sprite("Stadium3Button")));
+        Game.Click("Stadium5Button");
+        Assert.Equal(("NotSelected", "Selected"), (Sprite("Stadium1Button"), Sprite("Stadium5Button")));
         Game.Click("PrivateToggle");
         Game.Click("FriendsOnlyToggle");
         Assert.False(Game.Find("PrivateToggle").GetComponent<Toggle>().isOn);
@@ -53,8 +60,9 @@ public class FootballTests
         Engine.Run(0.5f);
         Assert.Equal("Footballdoge@example.com1.4.2", PhotonNetwork.CurrentRoom.Name);
         Assert.False(PhotonNetwork.CurrentRoom.IsVisible);
-        Assert.Equal("Football3", SceneManager.GetActiveScene().name);
+        Assert.Equal("Football5", SceneManager.GetActiveScene().name);
         Assert.Equal(new Vector3(0, 0, 8), Game.Find("Player").transform.position);
+        Assert.Equal(3.7f, Ship(), 2);
     }
 
     [Fact]
@@ -98,7 +106,7 @@ public class FootballTests
         Game.Enter("Player", "Football");
         Game.Click("FootballPlayButton");
         Engine.Run(4f);
-        Game.Find("Ball").SendMessage("OnTriggerEnter", Game.Find("OrangeGoal").GetComponentInChildren<Collider>());
+        Game.Enter("Ball", "OrangeGoal");
         calls = PlayFabBackEnd.Calls.Count;
         Engine.Run(119f);
         Assert.Equal("Lose", Sprite("EndGameScreen"));
@@ -192,19 +200,24 @@ public class FootballTests
     {
         ToMatch();
         foreach (var nick in new[] { "Ann", "Bob", "Cid" }) Game.Join(nick);
-        PhotonServer.InstantiateAs("Ann", "Player", new Vector3(0, 0, -8));
-        PhotonServer.InstantiateAs("Bob", "Player", new Vector3(0, 0, 8));
-        Engine.Run(0.2f);
         Assert.Equal("doge@example.com*,Bob", Rows("OrangeTeamList"));
         Assert.Equal("Ann,Cid", Rows("BlueTeamList"));
         var ui = Object.FindObjectOfType<FootballUIController>();
         Assert.Equal(ui.BlueTeamPlayerName, Game.Find("BlueTeamList").transform.GetChild(0).GetChild(2).GetComponent<TMP_Text>().color);
-        var tags = Object.FindObjectsOfType<DogeFootballController>().ToDictionary(f => f.playerNameText.text, f => f.playerNameText.color);
-        Assert.Equal((ui.BlueTeamPlayerName, ui.OrangeTeamPlayerName), (tags["Ann"], tags["Bob"]));
+        Dictionary<string, Color> Tags() => Object.FindObjectsOfType<DogeFootballController>().ToDictionary(f => f.playerNameText.text, f => f.playerNameText.color);
+        Assert.Equal((ui.BlueTeamPlayerName, ui.OrangeTeamPlayerName, ui.BlueTeamPlayerName), (Tags()["Ann"], Tags()["Bob"], Tags()["Cid"]));
 
         Game.Part("Ann");
         Assert.Equal("doge@example.com*,Cid", Rows("OrangeTeamList"));
         Assert.Equal("Bob", Rows("BlueTeamList"));
+        Assert.DoesNotContain("Ann", Tags().Keys);
+
+        // Back in the room, her skin chosen before her new character comes: it waits for that character.
+        PhotonServer.AddPlayer("Ann").SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "character", 2 } });
+        PhotonServer.InstantiateAs("Ann", "Player", Vector3.zero);
+        Engine.Run(0.5f);
+        var ann = Object.FindObjectsOfType<DogeFootballController>().Single(f => f.playerNameText.text == "Ann");
+        Assert.Equal(ServerManager.CurrentCharacter.Mage, ann.GetComponent<DogeMovementController3D>().activeDoge);
     }
 
     [Fact]
@@ -222,5 +235,6 @@ public class FootballTests
         Assert.Equal((new Vector3(0, 0, 30), 180f), (Game.Find("Player").transform.position, Game.Find("Player").transform.eulerAngles.y));
         Assert.Equal("SPECTATE", Play.Text("MatchTimeText"));
         Assert.Null(GameObject.Find("Bot(Clone)"));
+        Assert.Equal(36.38f, Ship(), 2);
     }
 }

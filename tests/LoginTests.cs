@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using PlayFab;
 using TMPro;
@@ -18,7 +19,10 @@ public class LoginTests
     [Fact]
     public void SignInLoadsTheMenuWithTheSeedPlayer()
     {
-        Play.SignIn();
+        // An empty prefs file, as mktemp makes, is no prefs.
+        File.WriteAllText(Play.Prefs, "");
+        Play.Restart();
+        Play.SignIn("doge@example.com", "wow12345");
 
         Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Equal("doge@example.com", Play.Text("UsernameText"));
@@ -51,17 +55,6 @@ public class LoginTests
         Assert.Equal("Login", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
-    static void Register(string email, string password, string nick, string wallet)
-    {
-        Engine.Run(2f);
-        Game.Type("EmailRegisterInput", email);
-        Game.Type("PasswordRegisterInput", password);
-        Game.Type("NickNameRegisterInput", nick);
-        Game.Type("NeoWalletRegisterInput", wallet);
-        Game.Click("CreateAccountButton");
-        Engine.Run(0.2f);
-    }
-
     [Fact]
     public void RegistrationRulesInOrderAndBackToLogin()
     {
@@ -78,7 +71,7 @@ public class LoginTests
             ("new@example.com", "123456", "abcd", new string('N', 51), "Wrong Neo Wallet format!"),
         })
         {
-            Register(email, password, nick, neo);
+            Play.Register(email, password, nick, neo);
             Assert.Equal(error, Play.Text("ErrorLogTextRegister"));
         }
         Assert.Null(PlayFabBackEnd.FindPlayFabId("new@example.com"));
@@ -94,7 +87,7 @@ public class LoginTests
         Play.Start();
         Game.Click("RegisterButton");
         var wallet = new string('N', 50);
-        Register("new@example.com", "123456", "Newdoge", wallet);
+        Play.Register("new@example.com", "123456", "Newdoge", wallet);
 
         var id = PlayFabBackEnd.FindPlayFabId("new@example.com");
         Assert.Equal(wallet, PlayFabBackEnd.GetUserDataValue(id, "NeoWallet"));
@@ -113,7 +106,7 @@ public class LoginTests
     {
         Play.Start();
         Game.Click("RegisterButton");
-        Register("new@example.com", "123456", "Newdoge", new string('N', 30));
+        Play.Register("new@example.com", "123456", "Newdoge", new string('N', 30));
         Engine.Run(8f);
 
         Assert.Equal(5, Debug.Lines.Count(l => l.Contains("Trying to get read only data")));
@@ -128,6 +121,8 @@ public class LoginTests
         Game.Room("R2", "Parkour", "Corgi");
 
         Assert.Equal("Online players: 3", Play.Text("OnlinePlayersText"));
+        // Mistakes are told and the program goes on.
+        Assert.True(new[] { "room R1 Mraz Pug", "join Zed", "part Nobody" }.All(Game.Command));
     }
 
     [Fact]

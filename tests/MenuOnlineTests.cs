@@ -28,15 +28,15 @@ public class MenuOnlineTests
         Play.Start();
         for (var i = 1; i <= 11; i++) Register("P" + i);
         Engine.Frame();
-        for (var i = 1; i <= 11; i++) PlayFabBackEnd.SetStatistic(PlayFabBackEnd.FindPlayFabId("P" + i), "ParkourTime", 500 - i);
+        for (var i = 1; i <= 11; i++) PlayFabBackEnd.SetStatistic(PlayFabBackEnd.FindPlayFabId("P" + i), "ParkourTime", -1000 - i);
         Play.SignIn("doge@example.com", "wow12345");
         Game.Click("LeaderboardButton");
 
         var parkour = Board("ParkourBoard");
         Assert.Equal(12, parkour.Length);
-        Assert.Equal(new[] { "Doge|-|Gold|-|-|-|-|12,34", "Shiba|-|Silver|-|-|-|-|9,87", "P1|-|Bronze|-|-|-|-|4,99", "P2|-|-|4|-|-|-|4,98" }, parkour.Take(4));
+        Assert.Equal(new[] { "Shiba|-|Gold|-|-|-|-|9,87", "P1|-|Silver|-|-|-|-|10,01", "P2|-|Bronze|-|-|-|-|10,02", "P3|-|-|4|-|-|-|10,03" }, parkour.Take(4));
         Game.Click("RightButton");
-        Assert.Equal(new[] { "P11|-|-|13|-|-|-|4,89" }, Board("ParkourBoard"));
+        Assert.Equal(new[] { "Doge|-|-|13|-|-|-|12,34" }, Board("ParkourBoard"));
         Game.Click("RightButton");
         Assert.Single(Board("ParkourBoard"));
         Game.Click("LeftButton");
@@ -57,7 +57,7 @@ public class MenuOnlineTests
         Assert.Equal(("1. Shiba", "40 POINTS", "2.", "Doge", "12 POINTS"), (Play.Text("TopName1"), Play.Text("TopValue1"), Play.Text("MyRank"), Play.Text("MyName"), Play.Text("MyValue")));
         Game.Click("ParkourTab");
         Engine.Run(0.2f);
-        Assert.Equal(("1. Doge", "12.34 SEC", "9.87 SEC"), (Play.Text("TopName1"), Play.Text("TopValue1"), Play.Text("TopValue2")));
+        Assert.Equal(("1. Shiba", "9.87 SEC", "12.34 SEC"), (Play.Text("TopName1"), Play.Text("TopValue1"), Play.Text("TopValue2")));
         Assert.Equal((Color.white, Color.green), (GameObject.Find("FootballTabText").GetComponent<TMP_Text>().color, GameObject.Find("ParkourTabText").GetComponent<TMP_Text>().color));
         Assert.True(Shown("ParkourTabSelected") && !Shown("FootballTabSelected"));
         Assert.Equal("ParkourTime1", GameObject.Find("TopBackground").GetComponent<Image>().sprite.name);
@@ -122,7 +122,7 @@ public class MenuOnlineTests
         Game.Click("FriendsExitButton");
 
         FriendIs("Football", 10);
-        PhotonServer.MakeRoom("Arena", new Hashtable { { "gameVersion", ServerManager.DogeRiftVersion }, { "gameMode", "Football" } }, true, 0, "Shiba");
+        PhotonServer.MakeRoom("Arena", new Hashtable { { "gameVersion", ServerManager.DogeRiftVersion }, { "gameMode", "Football" } }, "Shiba");
         Game.Click("FriendsButton");
         Engine.Run(0.2f);
         var join = UnityEngine.Object.FindObjectsOfType<FriendManager>().First(f => f.friendName.text == "Shiba").joinGameButton.gameObject;
@@ -198,10 +198,10 @@ public class MenuOnlineTests
     {
         Play.SignIn();
         Game.Room("Arena", "Football", "Akita,Shiba,Pug");
-        PhotonServer.MakeRoom("Cup", new Hashtable { { "gameVersion", ServerManager.DogeRiftVersion }, { "gameMode", "Football" }, { "playersInRoom", "Husky" }, { "selectedStadium", 2 } }, true, 0, "Husky");
+        Game.Command("room Cup Football Husky 2");
         Game.Room("Track", "Parkour", "Corgi");
         Game.Room("Snow", "Mraz", "Beagle");
-        PhotonServer.MakeRoom("Old", new Hashtable { { "gameVersion", "1.0" }, { "gameMode", "Mraz" }, { "playersInRoom", "Lab" } }, true, 0, "Lab");
+        PhotonServer.MakeRoom("Old", new Hashtable { { "gameVersion", "1.0" }, { "gameMode", "Mraz" }, { "playersInRoom", "Lab" } }, "Lab");
         Engine.Run(0.2f);
 
         string Portal(Transform p) => $"{p.GetChild(1).GetChild(0).GetComponent<TMP_Text>().text}|{string.Join(",", p.GetChild(1).GetChild(1).Cast<Transform>().Select(n => n.GetComponent<TMP_Text>().text))}|"

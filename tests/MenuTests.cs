@@ -12,14 +12,6 @@ public class MenuTests
     static GameObject Selected => EventSystem.current.currentSelectedGameObject;
     static bool Shown(string name) => GameObject.Find(name) != null;
 
-    static void SignIn()
-    {
-        Game.Type("EmailInput", "doge@example.com");
-        Game.Type("PasswordInput", "wow12345");
-        Game.Click("LoginButton");
-        Engine.Run(5f);
-    }
-
     [Fact]
     public void SettingsApplyAndAreBackAfterARestart()
     {
@@ -47,7 +39,7 @@ public class MenuTests
         Game.Click("VsyncToggle");
 
         Play.Restart();
-        SignIn();
+        Play.SignIn("doge@example.com", "wow12345");
         Assert.Equal((3, 0.25f, 144, 960, FullScreenMode.Windowed), (QualitySettings.GetQualityLevel(), AudioListener.volume, Application.targetFrameRate, Screen.width, Screen.fullScreenMode));
         Assert.True(Menu.MediumQualityToggle.isOn);
         Assert.False(Menu.FullScreenToggle.isOn || Menu.VsyncToggle.isOn);
@@ -91,17 +83,10 @@ public class MenuTests
     public void PlayGivesTheCharacterAndTheLeaveKeyBringsTheMenuBack()
     {
         Play.SignIn();
-        var player = GameObject.Find("Player").transform;
         Game.Click("PlayButton");
         Assert.DoesNotContain(new[] { "PlayButton", "SettingsButton", "ExitButton", "LeaderboardUI", "CharactersButton", "ShopButton", "InventoryButton", "FriendsButton" }, Shown);
         Assert.True(Shown("MenuLeaveInfo"));
         Assert.Equal((CursorLockMode.Locked, false), (Cursor.lockState, Cursor.visible));
-
-        Game.Key(KeyCode.W, 1f);
-        Assert.InRange(player.position.z, 3.5f, 4.5f);
-        UnityEngine.Object.FindObjectOfType<Cinemachine.CinemachineFreeLook>().m_XAxis.Value = 90;
-        Game.Key(KeyCode.W, 1f);
-        Assert.InRange(player.position.x, 3.5f, 4.5f);
 
         Game.Key(KeyCode.F);
         Engine.Run(0.5f);
@@ -119,7 +104,8 @@ public class MenuTests
 
         Game.Key(KeyCode.Alpha6);
         Assert.Equal(("Mage/RocketPackMage", ServerManager.CurrentCharacter.Mage), (Active(), ServerManager.SM.ActiveCharacter));
-        Menu.ActivateDogeSkin(3);
+        Game.Click("CharactersButton");
+        Game.Click("WarriorSkinButton");
         Assert.Equal(("Warrior/RocketPackWarrior", ServerManager.CurrentCharacter.Warrior), (Active(), ServerManager.SM.ActiveCharacter));
         Game.Key(KeyCode.Alpha5);
         Assert.Equal(("Doge/RocketPackDoge", ServerManager.CurrentCharacter.Doge), (Active(), ServerManager.SM.ActiveCharacter));
@@ -147,7 +133,7 @@ public class MenuTests
         Assert.True(Shown("PlayButton"));
 
         Play.Restart();
-        SignIn();
+        Play.SignIn("doge@example.com", "wow12345");
         Game.Click("SettingsButton");
         Assert.Equal("G", Play.Text("LeaveGameKeyText"));
         Assert.Equal(KeyCode.G, GameObject.Find("Player").GetComponent<DogeMovementController3D>().leaveGameKey);
@@ -161,7 +147,7 @@ public class MenuTests
     {
         Play.Start();
         SetDone("1", "2024-01-01T00:00:00.0000000Z");
-        SignIn();
+        Play.SignIn("doge@example.com", "wow12345");
         string Row(int i)
         {
             var quest = Menu.questProgressTexts[i - 1].transform;

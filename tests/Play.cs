@@ -42,6 +42,18 @@ public static class Play
         Engine.Run(5f);
     }
 
+    // Fills in the registration panel that is showing, once the 2 s block has passed, and creates the account.
+    public static void Register(string email, string password, string nick, string wallet)
+    {
+        Engine.Run(2f);
+        Game.Type("EmailRegisterInput", email);
+        Game.Type("PasswordRegisterInput", password);
+        Game.Type("NickNameRegisterInput", nick);
+        Game.Type("NeoWalletRegisterInput", wallet);
+        Game.Click("CreateAccountButton");
+        Engine.Run(0.2f);
+    }
+
     public static string Text(string name) => Game.Find(name).GetComponent<TMP_Text>().text;
 
     public static bool Logged(string text) => Debug.Lines.Any(line => line.Contains(text));

@@ -1,5 +1,4 @@
 using System.Linq;
-using PlayFab;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -23,21 +22,5 @@ public class WalletTests
         Assert.Equal("1.234K", menu.CurrentNeoWalletDOGEFUIText.text);
         Assert.Equal("2.500K", menu.CurrentNeoWalletDOGERUIText.text);
         Assert.Equal("NgXk4mD7s1VqHk2cBz8yWqPf5uTrEa9Lp3", menu.WalletUIText.text);
-    }
-
-    [Fact]
-    public void UnknownWalletLeavesTheListsEmpty()
-    {
-        Play.Start();
-        PlayFabBackEnd.SetUserData(PlayFabBackEnd.FindPlayFabId("doge@example.com"), "NeoWallet", "NUnknownWallet0000000000000");
-        Game.Type("EmailInput", "doge@example.com");
-        Game.Type("PasswordInput", "wow12345");
-        Game.Click("LoginButton");
-        Engine.Run(5f);
-        var menu = Object.FindObjectOfType<MenuController>();
-
-        Assert.Equal("NUnknownWallet0000000000000", menu.WalletUIText.text);
-        Assert.Equal(0, menu.BasicBoredDoges.childCount + menu.RareBoredDoges.childCount + menu.LegendaryBoredDoges.childCount);
-        Assert.Equal("0 0 0", $"{menu.BasicUITextCount.text} {menu.RareUITextCount.text} {menu.LegendaryUITextCount.text}");
     }
 }

@@ -82,6 +82,7 @@ public static partial class Layouts
         Attacks(Point("PlayerLookAtPos", null, new Vector3(0, 1.25f, 0)));
         CameraRig(GameObject.Find("PlayerLookAtPos").transform, true);
         Obj("BattleSceneManager").AddComponent<BattleSceneManager>().fpsText = Ui<Text>("FpsText", ui.transform);
+        Obj("Ship").AddComponent<ShipMovementController>();
         Obj("EventSystem").AddComponent<EventSystem>();
     }
 

@@ -78,6 +78,7 @@ public static partial class Layouts
         Button("MaximizeButton", canvas.transform, login, "OnMaximizeBtnClick");
 
         events.firstSelectedGameObject = login.emailInput.gameObject;
+        Obj("LoginWindow").AddComponent<changeResolutionFix>();
     }
 
     // "Main Camera", with the audio the selection screens play through.

@@ -42,14 +42,14 @@ public static partial class Layouts
         menu.MenuLeaveInfoImage = Picture("MenuLeaveInfo", ui.transform, "LeaveInfo");
         menu.MenuLeaveInfoImage.gameObject.SetActive(false);
         menu.PlayGameButtonUI = Ui("PlayGameUI", ui.transform);
-        menu.PlayButton = Button("PlayButton", menu.PlayGameButtonUI.transform, menu, "PlayGameButton").gameObject;
-        menu.DogesUIButton = Button("CharactersButton", ui.transform, menu, "ButtonSelectCharacterClick").gameObject;
-        menu.ShopUIButton = Button("ShopButton", ui.transform, menu, "OpenShop").gameObject;
-        menu.ItemsUIButton = Button("InventoryButton", ui.transform, menu, "OpenInventory").gameObject;
-        menu.FriendsUIButton = Button("FriendsButton", ui.transform, menu, "OpenFriends").gameObject;
-        menu.MenuButton1 = Button("SettingsButton", ui.transform, menu, "OpenSettings").gameObject;
-        menu.MenuButton2 = Button("ExitButton", ui.transform, menu, "ExitGame").gameObject;
-        Button("LeaderboardButton", ui.transform, menu, "OpenLeaderboard");
+        menu.PlayButton = MenuButton("Play", menu.PlayGameButtonUI.transform, menu, "PlayGameButton");
+        menu.DogesUIButton = MenuButton("Characters", ui.transform, menu, "ButtonSelectCharacterClick");
+        menu.ShopUIButton = MenuButton("Shop", ui.transform, menu, "OpenShop");
+        menu.ItemsUIButton = MenuButton("Inventory", ui.transform, menu, "OpenInventory");
+        menu.FriendsUIButton = MenuButton("Friends", ui.transform, menu, "OpenFriends");
+        menu.MenuButton1 = MenuButton("Settings", ui.transform, menu, "OpenSettings");
+        menu.MenuButton2 = MenuButton("Exit", ui.transform, menu, "ExitGame");
+        MenuButton("Leaderboard", ui.transform, menu, "OpenLeaderboard");
 
         var quests = Ui("Quests", ui.transform);
         menu.questProgressTexts = Enumerable.Range(1, 4).Select(i =>
@@ -64,6 +64,8 @@ public static partial class Layouts
         // The characters window with the NFT lists.
         menu.NFTMenuObject = Ui("CharactersWindow", ui.transform, false);
         menu.NFTMenuExitButton = Button("CharactersExitButton", menu.NFTMenuObject.transform, menu, "CloseCharacterSelect").gameObject;
+        var skins = new[] { "Doge", "Mage", "Warrior" };
+        for (var i = 0; i < 3; i++) Button(skins[i] + "SkinButton", menu.NFTMenuObject.transform, menu, "ActivateDogeSkin", i + 1);
         menu.BasicBoredDoges = Ui("BasicBoredDoges", menu.NFTMenuObject.transform).transform;
         menu.RareBoredDoges = Ui("RareBoredDoges", menu.NFTMenuObject.transform).transform;
         menu.LegendaryBoredDoges = Ui("LegendaryBoredDoges", menu.NFTMenuObject.transform).transform;
@@ -106,6 +108,19 @@ public static partial class Layouts
         GiftChest(menu);
 
         Obj("EventSystem").AddComponent<EventSystem>().firstSelectedGameObject = menu.PlayButton;
+    }
+
+    // A menu button "NameButton" with its label and, at children 0 and 2, the glows that MenuButtonAnimationController fades;
+    // ButtonSound gives it ServerManager's click.
+    private static GameObject MenuButton(string name, Transform parent, MenuController menu, string method)
+    {
+        var button = Button(name + "Button", parent, menu, method).gameObject;
+        Picture(name + "BackgroundGlow", button.transform).color = new Color(1, 1, 1, 0);
+        Label(name + "Text", button.transform, name.ToUpper());
+        Picture(name + "Glow", button.transform).color = new Color(1, 1, 1, 0);
+        button.AddComponent<MenuButtonAnimationController>();
+        button.AddComponent<ButtonSound>();
+        return button;
     }
 
     private static void Settings(Transform ui, MenuController menu)

@@ -17,6 +17,7 @@ public static partial class Layouts
     private static void Mraz()
     {
         Point("SpawnPoint", null, new Vector3(0, 0, 0));
+        Obj("Death", null, new Vector3(0, -10, 0), typeof(BoxCollider));
         Attacks(Point("PlayerLookAtPos", null, new Vector3(0, 1.25f, 0)));
         CameraRig(GameObject.Find("PlayerLookAtPos").transform, true);
         Obj("EventSystem").AddComponent<EventSystem>();

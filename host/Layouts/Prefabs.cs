@@ -145,8 +145,9 @@ public static partial class Layouts
         return character;
     }
 
-    // The camera rig: "Main Camera" at child 0, four camera positions, the free-look camera at child 5 with the phone
-    // controls' camera input; the phone controls' UI: joystick at child 0, then jump, dash, leave and respawn buttons.
+    // The camera rig: "Main Camera" at child 0, four camera positions, the free-look camera at child 5 (its middle orbit
+    // within the zoom's 4 to 8) with the phone controls' camera input; the phone controls' UI: joystick at child 0, then
+    // jump, dash, leave and respawn buttons.
     private static Camera CameraRig(Transform target, bool brain)
     {
         var rig = Obj("CameraRig");
@@ -160,6 +161,7 @@ public static partial class Layouts
         for (var i = 1; i <= 4; i++) positions.cameraPositions.Add(Point("CameraPosition" + i, rig.transform, new Vector3(i * 2, 3, -6)));
         var freeLook = Obj("FreeLookCamera", rig.transform).AddComponent<CinemachineFreeLook>();
         freeLook.Follow = freeLook.LookAt = target;
+        freeLook.m_Orbits[1].m_Radius = 6;
 
         var controls = Ui("MobileControls", null, false);
         Ui<FixedJoystick>("Joystick", controls.transform);

@@ -18,7 +18,7 @@ namespace Photon.Pun
     {
         private enum State { Disconnected, Connecting, Master, Joining, Joined, Leaving }
 
-        private const short GameIdAlreadyExists = 32766, GameFull = 32765, GameClosed = 32764, GameDoesNotExist = 32758;
+        private const short GameDoesNotExist = 32758;
 
         private static State _state;
         private static bool _inLobby, _listPending;
@@ -133,11 +133,11 @@ namespace Photon.Pun
             });
         }
 
-        // What the client has not yet been told: rooms new or changed, and rooms gone, closed or hidden (RemovedFromList).
+        // What the client has not yet been told: rooms new or changed, and rooms gone or hidden (RemovedFromList).
         private static List<RoomInfo> ListChanges()
         {
             var list = new List<RoomInfo>();
-            var now = PhotonServer.Rooms.Where(r => r.IsOpen && r.IsVisible).Select(r => r.Snapshot()).ToList();
+            var now = PhotonServer.Rooms.Where(r => r.IsVisible).Select(r => r.Snapshot()).ToList();
             foreach (var info in now)
             {
                 if (_listed.TryGetValue(info.Name, out var old) && old.Same(info)) continue;
@@ -154,12 +154,12 @@ namespace Photon.Pun
 
         // ---- rooms ----
 
-        public static bool JoinRoom(string roomName) => RoomOperation("JoinRoom", roomName, null, false, true);
+        public static bool JoinRoom(string roomName) => RoomOperation("JoinRoom", roomName, null, false);
 
         public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) =>
-            RoomOperation("JoinOrCreateRoom", roomName, roomOptions, true, true);
+            RoomOperation("JoinOrCreateRoom", roomName, roomOptions, true);
 
-        private static bool RoomOperation(string operation, string roomName, RoomOptions options, bool create, bool join)
+        private static bool RoomOperation(string operation, string roomName, RoomOptions options, bool create)
         {
             if (_state != State.Master)
             {
@@ -177,10 +177,7 @@ namespace Photon.Pun
             {
                 var room = PhotonServer.FindRoom(roomName);
                 if (room == null && !create) JoinFailed(GameDoesNotExist, "Game does not exist");
-                else if (room != null && !join) CreateFailed(GameIdAlreadyExists, "A game with the specified id already exist.");
                 else if (room == null) Enter(PhotonServer.Open(roomName, options ?? new RoomOptions()), true);
-                else if (!room.IsOpen) JoinFailed(GameClosed, "Game closed");
-                else if (room.MaxPlayers > 0 && room.PlayerCount >= room.MaxPlayers) JoinFailed(GameFull, "Game full");
                 else Enter(room, false);
             });
             return true;
@@ -190,12 +187,6 @@ namespace Photon.Pun
         {
             _state = State.Master;
             Dispatch<IMatchmakingCallbacks>(t => t.OnJoinRoomFailed(code, message));
-        }
-
-        private static void CreateFailed(short code, string message)
-        {
-            _state = State.Master;
-            Dispatch<IMatchmakingCallbacks>(t => t.OnCreateRoomFailed(code, message));
         }
 
         private static void Enter(Room room, bool created)
@@ -260,17 +251,15 @@ namespace Photon.Pun
                 return false;
             }
             var options = raiseEventOptions ?? RaiseEventOptions.Default;
-            Send(_local, eventCode, eventContent, options.Receivers, options.TargetActors, options.InterestGroup);
+            Send(_local, eventCode, eventContent, options.Receivers);
             return true;
         }
 
-        internal static void Send(Player sender, byte code, object content, ReceiverGroup receivers, int[] targetActors, byte interestGroup)
+        internal static void Send(Player sender, byte code, object content, ReceiverGroup receivers)
         {
             PhotonServer.Events.Add(new PhotonServer.RaisedEvent(code, content));
-            var toMe = targetActors != null
-                ? targetActors.Contains(_local.ActorNumber)
-                : receivers == ReceiverGroup.All || receivers == ReceiverGroup.Others && !sender.IsLocal || receivers == ReceiverGroup.MasterClient && IsMasterClient;
-            if (!toMe || interestGroup != 0) return;
+            var toMe = receivers == ReceiverGroup.All || receivers == ReceiverGroup.Others && !sender.IsLocal || receivers == ReceiverGroup.MasterClient && IsMasterClient;
+            if (!toMe) return;
             var room = _room;
             var data = new EventData { Code = code, Sender = sender.ActorNumber, CustomData = Copy(content) };
             Later(() => { if (_state == State.Joined && _room == room) Dispatch<IOnEventCallback>(t => t.OnEvent(data)); });
@@ -313,6 +302,11 @@ namespace Photon.Pun
             _instantiated.Add(go);
             if (wasActive) go.SetActive(true);
             return go;
+        }
+
+        internal static void DestroyPlayerObjects(Player owner)
+        {
+            foreach (var go in _instantiated.Where(go => go != null && go.GetComponent<PhotonView>().Owner == owner)) UnityEngine.Object.Destroy(go);
         }
 
         internal static int NextSceneViewId() => ++_sceneViewCount;

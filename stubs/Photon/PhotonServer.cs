@@ -29,10 +29,10 @@ namespace Photon.Pun
         public static Room FindRoom(string name) => Rooms.FirstOrDefault(r => r.Name == name);
 
         // A room of other clients, listed for the lobby with all its property keys.
-        public static Room MakeRoom(string name, Hashtable properties, bool isVisible = true, int maxPlayers = 0, params string[] nicknames)
+        public static Room MakeRoom(string name, Hashtable properties, params string[] nicknames)
         {
             if (FindRoom(name) != null) throw new InvalidOperationException("Room '" + name + "' exists already.");
-            var room = Open(name, new RoomOptions { IsVisible = isVisible, MaxPlayers = maxPlayers, CustomRoomProperties = properties });
+            var room = Open(name, new RoomOptions { CustomRoomProperties = properties });
             room.listAllKeys = true;
             foreach (var nickname in nicknames) room.Add(Other(nickname));
             PhotonNetwork.LobbyChanged();
@@ -48,7 +48,8 @@ namespace Photon.Pun
             return player;
         }
 
-        // From the client's room (or else any room) → OnMasterClientSwitched when it was the master, then OnPlayerLeftRoom.
+        // From the client's room (or else any room) → OnMasterClientSwitched when it was the master, then OnPlayerLeftRoom;
+        // the objects the player instantiated go with them.
         public static void RemovePlayer(string nickname)
         {
             var player = Other(nickname, out var room);
@@ -60,6 +61,7 @@ namespace Photon.Pun
             {
                 if (master != null) PhotonNetwork.Notify(room, t => t.OnMasterClientSwitched(master));
                 PhotonNetwork.Notify(room, t => t.OnPlayerLeftRoom(player));
+                PhotonNetwork.DestroyPlayerObjects(player);
             });
         }
 
@@ -68,7 +70,7 @@ namespace Photon.Pun
         {
             var room = PhotonNetwork.InRoom ? PhotonNetwork.CurrentRoom : throw new InvalidOperationException("The client is in no room.");
             var player = room.Find(nickname) ?? throw new InvalidOperationException("No player '" + nickname + "' in room '" + room.Name + "'.");
-            PhotonNetwork.Send(player, code, content, receivers, null, 0);
+            PhotonNetwork.Send(player, code, content, receivers);
         }
 
         // Another player's PhotonNetwork.Instantiate, as this client receives it: the copy is owned by that player.

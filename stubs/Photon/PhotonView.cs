@@ -106,7 +106,6 @@ namespace Photon.Pun
         public virtual void OnJoinedLobby() { }
         public virtual void OnRoomListUpdate(List<RoomInfo> roomList) { }
         public virtual void OnCreatedRoom() { }
-        public virtual void OnCreateRoomFailed(short returnCode, string message) { }
         public virtual void OnJoinedRoom() { }
         public virtual void OnJoinRoomFailed(short returnCode, string message) { }
         public virtual void OnLeftRoom() { }

@@ -12,8 +12,6 @@ namespace Photon.Realtime
     public class RaiseEventOptions
     {
         public static readonly RaiseEventOptions Default = new RaiseEventOptions();
-        public byte InterestGroup;
-        public int[] TargetActors;
         public ReceiverGroup Receivers;
     }
 
@@ -26,8 +24,6 @@ namespace Photon.Realtime
     public class RoomOptions
     {
         public bool IsVisible = true;
-        public bool IsOpen = true;
-        public int MaxPlayers;
         public Hashtable CustomRoomProperties;
         public string[] CustomRoomPropertiesForLobby;
     }
@@ -78,8 +74,7 @@ namespace Photon.Realtime
         public bool RemovedFromList;
         internal string name;
         internal Hashtable customProperties = new Hashtable();
-        internal int maxPlayers, playerCount;
-        internal bool isOpen = true, isVisible = true;
+        internal int playerCount;
 
         internal RoomInfo(string name) => this.name = name;
 
@@ -88,13 +83,8 @@ namespace Photon.Realtime
         public int PlayerCount => playerCount;
 
         internal bool Same(RoomInfo other) =>
-            other.playerCount == playerCount && other.maxPlayers == maxPlayers && other.isOpen == isOpen && other.isVisible == isVisible &&
-            other.customProperties.Count == customProperties.Count &&
+            other.playerCount == playerCount && other.customProperties.Count == customProperties.Count &&
             customProperties.All(p => other.customProperties.TryGetValue(p.Key, out var v) && Equals(v, p.Value));
-
-        public override string ToString() =>
-            "Room: '" + name + "' " + (isVisible ? "visible" : "hidden") + "," + (isOpen ? "open" : "closed") + " " + playerCount + "/" + maxPlayers + " players." +
-            (RemovedFromList ? " (removed)" : "");
     }
 
     // One object per room, shared by the stand-in's server and the local client.
@@ -106,9 +96,7 @@ namespace Photon.Realtime
 
         internal Room(string name, RoomOptions options) : base(name)
         {
-            isOpen = options.IsOpen;
-            isVisible = options.IsVisible;
-            maxPlayers = options.MaxPlayers;
+            IsVisible = options.IsVisible;
             lobbyKeys = options.CustomRoomPropertiesForLobby;
             if (options.CustomRoomProperties != null) customProperties.Merge(options.CustomRoomProperties);
         }
@@ -117,9 +105,7 @@ namespace Photon.Realtime
         public int MasterClientId => Players.Count == 0 ? 0 : Players.Keys.Min();
         public Player GetPlayer(int id) => Players.TryGetValue(id, out var player) ? player : null;
 
-        public bool IsOpen { get => isOpen; set { isOpen = value; PhotonNetwork.LobbyChanged(); } }
-        public bool IsVisible { get => isVisible; set { isVisible = value; PhotonNetwork.LobbyChanged(); } }
-        public int MaxPlayers { get => maxPlayers; set { maxPlayers = value; PhotonNetwork.LobbyChanged(); } }
+        public bool IsVisible { get; }
 
         // The client's own room: merged and OnRoomPropertiesUpdate a frame later. Any other room is the server's: merged now.
         public bool SetCustomProperties(Hashtable propertiesToSet)
@@ -166,7 +152,7 @@ namespace Photon.Realtime
 
         internal RoomInfo Snapshot()
         {
-            var info = new RoomInfo(name) { maxPlayers = maxPlayers, playerCount = playerCount, isOpen = isOpen, isVisible = isVisible };
+            var info = new RoomInfo(name) { playerCount = playerCount };
             foreach (var pair in customProperties)
                 if (pair.Key is string key && (listAllKeys || lobbyKeys != null && Array.IndexOf(lobbyKeys, key) >= 0))
                     info.customProperties[key] = pair.Value;
@@ -189,7 +175,6 @@ namespace Photon.Realtime
     public interface IMatchmakingCallbacks
     {
         void OnCreatedRoom();
-        void OnCreateRoomFailed(short returnCode, string message);
         void OnJoinedRoom();
         void OnJoinRoomFailed(short returnCode, string message);
         void OnLeftRoom();

@@ -140,7 +140,8 @@ namespace UnityEngine
         {
             var values = new Dictionary<string, object>();
             if (!File.Exists(FilePath)) return values;
-            var stored = JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath));
+            // An empty file holds no prefs.
+            var stored = JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath)) ?? new Dictionary<string, object>();
             foreach (var pair in stored)
                 values[pair.Key] = pair.Value is long l ? (int)l : pair.Value is double d ? (float)d : pair.Value;
             return values;
