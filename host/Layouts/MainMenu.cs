@@ -64,8 +64,7 @@ public static partial class Layouts
         // The characters window with the NFT lists.
         menu.NFTMenuObject = Ui("CharactersWindow", ui.transform, false);
         menu.NFTMenuExitButton = Button("CharactersExitButton", menu.NFTMenuObject.transform, menu, "CloseCharacterSelect").gameObject;
-        var skins = new[] { "Doge", "Mage", "Warrior" };
-        for (var i = 0; i < 3; i++) Button(skins[i] + "SkinButton", menu.NFTMenuObject.transform, menu, "ActivateDogeSkin", i + 1);
+        for (var i = 0; i < Skins.Length; i++) Button(Skins[i] + "SkinButton", menu.NFTMenuObject.transform, menu, "ActivateDogeSkin", i + 1);
         menu.BasicBoredDoges = Ui("BasicBoredDoges", menu.NFTMenuObject.transform).transform;
         menu.RareBoredDoges = Ui("RareBoredDoges", menu.NFTMenuObject.transform).transform;
         menu.LegendaryBoredDoges = Ui("LegendaryBoredDoges", menu.NFTMenuObject.transform).transform;

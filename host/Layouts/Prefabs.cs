@@ -11,6 +11,9 @@ public static partial class Layouts
 {
     private static GameObject _friendRow, _shopRow, _nftCard, _leaderboardEntry, _portal, _portalName;
 
+    // The character's models, in the order that SetActiveDoge numbers them from 1.
+    private static readonly string[] Skins = { "Doge", "Mage", "Warrior" };
+
     private static GameObject FriendRow => _friendRow ??= Prefab(() =>
     {
         var row = Ui("FriendRow", null);
@@ -112,7 +115,7 @@ public static partial class Layouts
         var skins = character.AddComponent<DogeAnimationOverrideController>();
         skins.dogeCharacters = new System.Collections.Generic.List<GameObject>();
         skins.rocketPacks = new System.Collections.Generic.List<GameObject>();
-        foreach (var skin in new[] { "Doge", "Mage", "Warrior" })
+        foreach (var skin in Skins)
         {
             var model = Obj(skin, models.transform);
             var look = model.AddComponent<DogeAnimationOverride>();
