@@ -107,7 +107,7 @@ public class CameraControlerMobile : MonoBehaviour, AxisState.IInputAxisProvider
                 Touch touch = Input.GetTouch(i);
             
                 movementFound = true;
-                if (touch.position.x > Screen.width / 2)
+                if (touch.position.x > Screen.width / 2 || touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
                 {
                     switch (touch.phase)
                     {

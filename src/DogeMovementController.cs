@@ -118,10 +118,10 @@ public class DogeMovementController : MonoBehaviour
             // Gravity is three times Physics.gravity. A dummy never reads input and keeps
             // accumulating fall speed.
             var gravity = Physics.gravity * Time.deltaTime * 3.0f;
-            velocity += gravity;
+            velocity += transform.InverseTransformDirection(gravity);
             
-            velocity = transform.TransformDirection(velocity);
-            controller.Move(velocity * Time.deltaTime);
+            var worldVelocity = transform.TransformDirection(velocity);
+            controller.Move(worldVelocity * Time.deltaTime);
             return;
         }
         
@@ -152,7 +152,7 @@ public class DogeMovementController : MonoBehaviour
             }
 
             // The jump speed is set before this frame's gravity is added.
-            if (Input.GetKeyDown(KeyCode.Space) && _jumpDelay < 0)
+            if (Input.GetKeyDown(KeyCode.Space) && !_chatInput.isFocused && _jumpDelay < 0)
                 velocity.y = 12f;
             
             // While the chat field has focus, input.y and the x/z velocity are not updated, so

@@ -446,7 +446,7 @@ public class DogeMovementController3D : MonoBehaviour
             }
         }
 
-        if (Input.GetKey(leaveGameKey) || Input.GetButton(leaveGameButton))
+        if (!ServerManager.SM.isChatOn && (Input.GetKey(leaveGameKey) || Input.GetButton(leaveGameButton)))
         {
             // The charge is set straight to 1, so holding the key leaves the room on the first
             // frame. -1 stops the same frame from calling it again.
@@ -599,7 +599,7 @@ public class DogeMovementController3D : MonoBehaviour
         _isStartingToFly = Time.time - _timeFromFlyStart < 1;
 
         //Check for JP input
-        if ((Input.GetKey(jetpackKey) || Input.GetButton(jetpackButton)) && !_isLanded)
+        if (!ServerManager.SM.isChatOn && (Input.GetKey(jetpackKey) || Input.GetButton(jetpackButton)) && !_isLanded)
         {
             // The jetpack works only for the Football master client, or in Adventure and MainMenu
             // with a Jetpack item in the inventory.
@@ -714,8 +714,8 @@ public class DogeMovementController3D : MonoBehaviour
 
         DogeServerProperties.DSP.isDogeMoving = true;
         // Near-zero x and z get a tiny alternating nudge of ±0.01, so Move is never called with a
-        // zero horizontal component. Positive values up to 0.1 are overwritten too.
-        if (velocity.x > -.01f && velocity.x < .1f)
+        // zero horizontal component.
+        if (velocity.x > -.01f && velocity.x < .01f)
         {
             if (_xShift % 2 == 0)
             {
@@ -727,7 +727,7 @@ public class DogeMovementController3D : MonoBehaviour
             }
             _xShift += 1;
         }
-        if (velocity.z > -.01f && velocity.z < .1f)
+        if (velocity.z > -.01f && velocity.z < .01f)
         {
             if (_zShift % 2 == 0)
             {

@@ -15,10 +15,10 @@ public class dogeDummy : MonoBehaviour
         Vector3 gravityVector;
         // Gravity is three times the project setting and adds to velocity every frame.
         gravityVector = Time.deltaTime * 3f* Physics.gravity;
-        velocity += gravityVector;
+        velocity += transform.InverseTransformDirection(gravityVector);
 
-        velocity = transform.TransformDirection(velocity);
+        var worldVelocity = transform.TransformDirection(velocity);
         // The accumulated velocity is scaled by frame time again to become a displacement.
-        controller.Move(velocity * Time.deltaTime);
+        controller.Move(worldVelocity * Time.deltaTime);
     }
 }

@@ -137,6 +137,11 @@ public class ControlsTests
         Run(0.1f);
         Assert.Equal(3, PhotonServer.Events.Count(e => e.Code == 1 && ((object[])e.Content)[0].Equals(new Vector3(10, 2, 5))));
 
+        ServerManager.SM.isChatOn = true;
+        Game.Key(KeyCode.F);
+        Run(0.5f);
+        Assert.Equal("Mraz", Scene);
+        ServerManager.SM.isChatOn = false;
         Game.Key(KeyCode.F);
         Run(0.5f);
         Assert.Equal("MainMenu", Scene);
@@ -160,6 +165,9 @@ public class ControlsTests
         Assert.Equal(100f, freeLook.m_XAxis.Value, 1);
         Game.Drag(200, 300);
         Assert.Equal(100f, freeLook.m_XAxis.Value, 1);
+        Game.Drag(1500, 200);
+        Game.Drag(1700, 1800);
+        Assert.Equal(200f, freeLook.m_XAxis.Value, 1);
 
         var at = Player.position;
         Game.Click("DashButton");
@@ -222,6 +230,9 @@ public class ControlsTests
         SetAxis("Vertical", 1);
         Run(1f);
         Assert.Equal(25f, doge.position.z, 1);
+        Game.Key(KeyCode.Space);
+        Run(0.2f);
+        Assert.Equal(0f, doge.position.y, 1);
     }
 
     [Fact]
