@@ -380,11 +380,13 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
 
     private void ScoreGoalEvent(string whichGoal) // ("Blue") or ("Orange")
     {
-        // Index 0 is the goal id and index 1 is the network time. Receivers read by these indices.
+        // Index 0 is the goal id, index 1 the network time and index 2 whether a bot kicked last.
+        // Receivers read by these indices.
         object[] eventPackedData = new object[]
         {
             whichGoal, // Which team scored ?
             PhotonNetwork.Time, // Time when it scored
+            _isBotKick, // Only the scoring client knows whether a bot kicked last
         };
 
         // All includes the sender, so the scorer's client also runs the goal handling in OnEvent.
@@ -548,8 +550,8 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
                 _lastPlayerHitBall = PhotonNetwork.CurrentRoom.GetPlayer(photonEvent.Sender).NickName;
             }
 
-            // The first time stamp stored per sender is never updated. Later events are dropped
-            // only if they are older than that first one.
+            // The latest time stamp is stored per sender. Events older than that one arrived out
+            // of order and are dropped.
             if (!PlayerSendTimes.ContainsKey(photonEvent.Sender))
             {
                 PlayerSendTimes.Add(photonEvent.Sender, sendTime);
@@ -559,6 +561,7 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
             {
                 return;
             }
+            PlayerSendTimes[photonEvent.Sender] = sendTime;
             _lag = Mathf.Abs((float)(PhotonNetwork.Time - sendTime));
 
             _ballPosOtherPlayer = ballPos;
@@ -629,6 +632,7 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
 
             _timeWhenGoalScored = Time.time;
             _isGoal = true;
+            _isBotKick = (bool)data[2];
             StartCoroutine(goalScoreTextDisplay(
                 PhotonNetwork.CurrentRoom.GetPlayer(photonEvent.Sender)
                 .NickName, // Second value is player nickname who scored

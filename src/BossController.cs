@@ -41,8 +41,8 @@ public class BossController : MonoBehaviour
 
     private void TakeDamage()
     {
-        // Hits within 0.7 s of the last counted one are ignored.
-        if (_dmgCooldown > 0) return;
+        // Hits within 0.7 s of the last counted one, and hits on a dead boss, are ignored.
+        if (_dmgCooldown > 0 || _health <= 0) return;
         
         // 25 per hit: 100 → 75 → 50 → 25 → 0, shown as fill amounts 0.75, 0.5, 0.25, 0.
         _health -= 25f;

@@ -76,7 +76,11 @@ public class Bot : MonoBehaviour
             transform.rotation =
                 Quaternion.Slerp(transform.rotation, bLookRotationn, rotateSpeed * Time.deltaTime);
 
-            // Gravity builds up only in the chase branch, and velocity is never reset here.
+            // Gravity builds up only in the chase branch, and is reset while the bot is grounded.
+            if (cc.isGrounded && velocity.y < 0)
+            {
+                velocity.y = 0;
+            }
             velocity.y -= gravity * Time.deltaTime;
 
             if (directionToBall.magnitude < closeToBallDistance)

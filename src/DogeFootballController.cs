@@ -51,8 +51,9 @@ using Random = UnityEngine.Random;
         {
             if (!SceneManager.GetActiveScene().name.StartsWith("Football"))
             {
-                // Destroy takes effect at the end of the frame, so the rest of Start still runs.
+                // Destroy takes effect at the end of the frame, so Start returns here.
                 Destroy(this);
+                return;
             }
 
             _view = GetComponent<PhotonView>();

@@ -182,7 +182,7 @@ public class ReplayManager : MonoBehaviour
 
         // A personal best whose final time equals the global best's is treated as the same run, so
         // only the Champion ghost is shown.
-        if (personalBestReplayData != null && personalBestReplayData.Last().Time == globalBestReplayData.Last().Time)
+        if (personalBestReplayData != null && globalBestReplayData != null && personalBestReplayData.Last().Time == globalBestReplayData.Last().Time)
         {
             personalBestGhost.SetActive(false);
             _isPersonalActive = false;
@@ -227,6 +227,20 @@ public class ReplayManager : MonoBehaviour
             // physics step and test again.
             if (elapsedTime >= 0)
             {
+                // Update animations based on frame data, once per frame so the state is not
+                // restarted on every physics step
+                if (currentFrame.AnimationNo != nextFrame.AnimationNo && ghost != null)
+                {
+                    SetAnimationState(ghost, nextFrame.AnimationNo);
+                }
+
+                // Play the dancing animation at the end of the replay; the last frame has no
+                // duration, so this runs before the inner loop
+                if (frameIndex == replayData.Count - 1 && ghost != null)
+                {
+                    SetAnimationState(ghost, 6); // Set Dancing at the end
+                }
+
                 while (elapsedTime < frameDuration)
                 {
                     float t = frameDuration > 0 ? elapsedTime / frameDuration : 1f;
@@ -241,18 +255,6 @@ public class ReplayManager : MonoBehaviour
                     // is damped over 0.07 s. Example: 0.3 units across a 0.5 s frame gives 0.6.
                     float inputMagnitude = Mathf.Clamp(Vector3.Distance(currentFrame.Position, nextFrame.Position) / frameDuration, 0, 1);
                     _animator.SetFloat("Input Magnitue", inputMagnitude, 0.07f, Time.deltaTime);
-
-                    // Update animations based on frame data
-                    if (currentFrame.AnimationNo != nextFrame.AnimationNo)
-                    {
-                        SetAnimationState(ghost, nextFrame.AnimationNo);
-                    }
-
-                    // Play the dancing animation at the end of the replay
-                    if (frameIndex == replayData.Count - 1 && Mathf.Approximately(elapsedTime, frameDuration))
-                    {
-                        SetAnimationState(ghost, 6); // Set Dancing at the end
-                    }
 
                     // Playback advances once per physics step, so the pose updates at the fixed
                     // timestep.

@@ -16,15 +16,20 @@ public class ScoreboardParkour : MonoBehaviourPunCallbacks
     public TextMeshProUGUI countDownText;
 
     /// <summary>
-    /// Each receiver replaces its three dictionaries with the received ones, then rebuilds a row
-    /// for every player in the room. Players without a start time keep a zero start.
+    /// Each receiver replaces its best and finish dictionaries with the received ones and merges
+    /// the received start times into its own, then rebuilds a row for every player in the room.
+    /// Players without a start time keep a zero start.
     /// </summary>
     [PunRPC]
     void UpdateScoreboard(Dictionary<string, double> individualStartTimes, Dictionary<string, double> bestTimes, Dictionary<string, double> finishTimes)
     {
         GameManagerParkour.instance.playerFinishBestTimes = bestTimes;
         GameManagerParkour.instance.playerFinishTimes = finishTimes;
-        GameManagerParkour.instance.individualStartTimes = individualStartTimes;
+        foreach (var startTime in new Dictionary<string, double>(individualStartTimes))
+        {
+            GameManagerParkour.instance.individualStartTimes[startTime.Key] = startTime.Value;
+        }
+        individualStartTimes = GameManagerParkour.instance.individualStartTimes;
 
         GameManagerParkour.instance.DestroyChildren(gameObject);
         foreach (var p in PhotonNetwork.CurrentRoom.Players)
@@ -43,8 +48,8 @@ public class ScoreboardParkour : MonoBehaviourPunCallbacks
     }
 
     /// <summary>
-    /// Stamps the local player's start at the current network time and sends all three tables to
-    /// everyone, including this client.
+    /// Stamps the local player's start at the current network time and sends only that start
+    /// time, with the best and finish tables, to everyone, including this client.
     /// </summary>
     public void StartRound()
     {
@@ -53,7 +58,7 @@ public class ScoreboardParkour : MonoBehaviourPunCallbacks
 
         GameManagerParkour.instance.SetIndividualStartTime(localPlayerName, startTime);
 
-        photonView.RPC("UpdateScoreboard", RpcTarget.All, GameManagerParkour.instance.individualStartTimes, GameManagerParkour.instance.playerFinishBestTimes, GameManagerParkour.instance.playerFinishTimes);
+        photonView.RPC("UpdateScoreboard", RpcTarget.All, new Dictionary<string, double> { { localPlayerName, startTime } }, GameManagerParkour.instance.playerFinishBestTimes, GameManagerParkour.instance.playerFinishTimes);
     }
 
     /// <summary>
@@ -79,7 +84,8 @@ public class ScoreboardParkour : MonoBehaviourPunCallbacks
     public override void OnPlayerLeftRoom(Player otherPlayer)
     {
         // Every client drops the leaver locally, but only the master broadcasts the result, so the
-        // master's tables replace everyone else's.
+        // master's best and finish tables replace everyone else's and its start times overwrite
+        // theirs.
         GameManagerParkour.instance.playerFinishTimes.Remove(otherPlayer.NickName);
         GameManagerParkour.instance.playerFinishBestTimes.Remove(otherPlayer.NickName);
         GameManagerParkour.instance.individualStartTimes.Remove(otherPlayer.NickName);

@@ -150,6 +150,39 @@ public class ParkourTests
     }
 
     [Fact]
+    public void APersonalBestRunsWithoutAChampion()
+    {
+        Play.SignIn();
+        PlayFabBackEnd.SetReadOnlyData(PlayFabBackEnd.FindPlayFabId("doge@example.com"), "BestParkourReplay2", "\"0|0,0,0|0,0,0|0;2|2,0,0|0,0,0|0;\"");
+        Game.Click("PlayButton");
+        Game.Enter("Player", "Parkour");
+        Game.Click("Course2Button");
+        Game.Click("ParkourPlayButton");
+        Engine.Run(6f);
+        Assert.Null(GameObject.Find("GlobalBestGhost"));
+        Assert.Equal(1.5, Game.Find("PersonalBestGhost").transform.position.x, 0.1);
+    }
+
+    [Fact]
+    public void RoundsStartedAtOnceKeepEachPlayersStartTime()
+    {
+        Course();
+        Game.Join("Bob");
+        var mine = GameManagerParkour.instance.individualStartTimes["doge@example.com"];
+        // This player's round start sends its own start time only, so it can't undo Bob's newer one elsewhere.
+        Assert.Equal(new[] { "doge@example.com" }, ((Dictionary<string, double>)PhotonServer.Rpcs.First(r => r.Method == "UpdateScoreboard").Args[0]).Keys);
+
+        // Bob starts his round: his start comes in and this player's is kept.
+        var board = Object.FindObjectOfType<ScoreboardParkour>();
+        typeof(ScoreboardParkour).GetMethod("UpdateScoreboard", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(board, new object[]
+            { new Dictionary<string, double> { { "Bob", PhotonNetwork.Time } }, GameManagerParkour.instance.playerFinishBestTimes, GameManagerParkour.instance.playerFinishTimes });
+        Engine.Run(1f);
+        var rows = Object.FindObjectsOfType<Score>().ToDictionary(s => s.playerName, s => s.individualStartTime);
+        Assert.Equal(mine, rows["doge@example.com"]);
+        Assert.Equal(PhotonNetwork.Time - 1, rows["Bob"], 2);
+    }
+
+    [Fact]
     public void PlatformsTurnAndCarryObstaclesSweepBothResetAndTheSpectatorCameraSwitches()
     {
         var player = Course();
