@@ -17,10 +17,11 @@ public class CardActivationManager : MonoBehaviour, IDropHandler
 
     void Awake()
     {
-        // Destroys only the earlier instance's component, and this newer one does not become CM.
+        // The earlier instance stays CM; a newer one removes its own object.
         if (CM != null)
         {
-            Destroy(CM);
+            Destroy(gameObject);
+            return;
         }
         else
         {
@@ -37,7 +38,7 @@ public class CardActivationManager : MonoBehaviour, IDropHandler
             // Set the anchors and pivot to the centre after placing, so later layout uses the
             // centre point.
             eventData.pointerDrag.transform.parent = this.transform;
-            eventData.pointerDrag.GetComponent<RectTransform>().anchoredPosition = GetComponent<RectTransform>().anchoredPosition;
+            eventData.pointerDrag.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
             eventData.pointerDrag.GetComponent<DogeCardController>().isDropCorrect = true;
             eventData.pointerDrag.GetComponent<DogeCardController>().isDropDone = true;
             eventData.pointerDrag.GetComponent<RectTransform>().anchorMin = new Vector2(0.5f, 0.5f);

@@ -34,6 +34,7 @@ public class MenuButtonAnimationController : MonoBehaviour, IPointerEnterHandler
 
     public void OnPointerEnter(PointerEventData eventData)
     {
+        if (_isSelected) return;
         // Stops the running fade so two fades never fight over the same alpha.
         if (_changeAlphaCoroutine != null) StopCoroutine(_changeAlphaCoroutine);
         _changeAlphaCoroutine = ChangeAlpha(true);
@@ -42,6 +43,7 @@ public class MenuButtonAnimationController : MonoBehaviour, IPointerEnterHandler
 
     public void OnPointerExit(PointerEventData eventData)
     {
+        if (_isSelected) return;
         if (_changeAlphaCoroutine != null) StopCoroutine(_changeAlphaCoroutine);
         _changeAlphaCoroutine = ChangeAlpha(false);
         StartCoroutine(_changeAlphaCoroutine);

@@ -170,7 +170,7 @@ public class NeoManager : MonoBehaviour
             }
         }
 
-        _menuController.OwnedDogeFShopText.text = adventureModeUIController.KiloFormat(NM.DOGERgame);
+        _menuController.OwnedDogeFShopText.text = adventureModeUIController.KiloFormat(NM.DOGEFgame);
         _menuController.DOGEFgameText.text = adventureModeUIController.KiloFormat(DOGEFgame);
         print("My energy: " + obj.VirtualCurrency["EN"]);
 
@@ -232,7 +232,7 @@ public class NeoManager : MonoBehaviour
             // Request and wait for the desired page.
             yield return webRequest.SendWebRequest();
 
-            if (webRequest.isNetworkError)
+            if (webRequest.result != UnityWebRequest.Result.Success)
             {
                 print("Error retrieving NEO wallet: " + webRequest.error);
             }
@@ -327,7 +327,7 @@ public class NeoManager : MonoBehaviour
             // Request and wait for the desired page.
             yield return webRequest.SendWebRequest();
 
-            if (webRequest.isNetworkError)
+            if (webRequest.result != UnityWebRequest.Result.Success)
             {
                 print("Error retrieving NEO wallet: " + webRequest.error);
             }
@@ -419,6 +419,8 @@ public class NeoManager : MonoBehaviour
             (PlayFab.PlayFabError error) =>
             {
                 Debug.Log("Opps Something went wrong: " + error.GenerateErrorReport());
+                // Back in the queue, so the next loop sends these coins again.
+                CoinQueueList.AddRange(JsonConvert.DeserializeObject<List<CoinQueue>>(coinQueue));
             });
     }
 

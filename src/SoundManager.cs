@@ -11,7 +11,8 @@ public class SoundManager : MonoBehaviour
     {
         if(SM!= null)
         {
-            Destroy(SM);
+            Destroy(gameObject);
+            return;
         } else
         {
             SM = this;

@@ -307,7 +307,7 @@ public class ControlsTests
 
         Drag(card, slot.gameObject);
         Assert.Same(slot.transform, card.transform.parent);
-        Assert.Equal(new Vector2(300, 0), rect.anchoredPosition);
+        Assert.Equal(Vector2.zero, rect.anchoredPosition);
 
         var item = Ui("Item", canvas);
         item.AddComponent<CanvasGroup>();

@@ -166,4 +166,21 @@ public class MenuTests
         Assert.Equal(new[] { "{\"questId\":1}" }, PlayFabBackEnd.Calls.Where(c => c.FunctionName == "UpdateQuestCompletion").Select(c => Newtonsoft.Json.JsonConvert.SerializeObject(c.Parameter)));
         Assert.Equal("<color=#55ff3b>Open the gift chest</color> checked 1/1 on", Row(1));
     }
+
+    [Fact]
+    public void KeptManagersStayOneWhenAnotherWakes()
+    {
+        Play.Start();
+        var sound = SoundManager.SM;
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Login");
+        Engine.Run(0.1f);
+        Assert.True(sound != null && sound == SoundManager.SM);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<SoundManager>());
+
+        var cards = new GameObject("Cards").AddComponent<CardActivationManager>();
+        new GameObject("Cards").AddComponent<CardActivationManager>();
+        Engine.Run(0.1f);
+        Assert.True(cards != null && cards == CardActivationManager.CM);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<CardActivationManager>());
+    }
 }

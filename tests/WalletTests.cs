@@ -23,4 +23,20 @@ public class WalletTests
         Assert.Equal("2.500K", menu.CurrentNeoWalletDOGERUIText.text);
         Assert.Equal("NgXk4mD7s1VqHk2cBz8yWqPf5uTrEa9Lp3", menu.WalletUIText.text);
     }
+
+    [Fact]
+    public void LootedCoinsStayQueuedWhenTheCloudCallFailsAndGoOutWithTheNextLoop()
+    {
+        Play.SignIn();
+        PlayFab.PlayFabBackEnd.DropCloudAnswer("LootCoin");
+        NeoManager.NM.CoinQueueList.Add(new CoinQueue { chestName = "N1", coinNumber = "1" });
+        Engine.Run(5.5f);
+        Assert.True(Play.Logged("Function not found: LootCoin"));
+
+        PlayFab.PlayFabBackEnd.SetCloudAnswer("LootCoin", "ok");
+        NeoManager.NM.CoinQueueList.Add(new CoinQueue { chestName = "N1", coinNumber = "2" });
+        Engine.Run(5.5f);
+        Assert.Equal("{\"coinQueue\":\"[{\\\"chestName\\\":\\\"N1\\\",\\\"coinNumber\\\":\\\"1\\\"},{\\\"chestName\\\":\\\"N1\\\",\\\"coinNumber\\\":\\\"2\\\"}]\"}",
+            Newtonsoft.Json.JsonConvert.SerializeObject(PlayFab.PlayFabBackEnd.Calls.Last(c => c.FunctionName == "LootCoin").Parameter));
+    }
 }

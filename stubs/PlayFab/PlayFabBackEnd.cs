@@ -165,5 +165,6 @@ namespace PlayFab
         public static IReadOnlyList<string> InventoryItemIds(string playFabId) => With(() => Find(playFabId).Inventory.Select(i => i.ItemId).ToList());
 
         public static void SetCloudAnswer(string functionName, object result) => With(() => { CloudAnswers[functionName] = result; });
+        public static void DropCloudAnswer(string functionName) => With(() => { CloudAnswers.Remove(functionName); });
     }
 }
