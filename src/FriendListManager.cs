@@ -36,6 +36,8 @@ public class FriendListManager : MonoBehaviour
     private Button _addFriendButtonClick;
 
     private int _numberOfFriends = 0;
+    private int _refreshCount;
+    private Coroutine _waitForFriendData;
     
     private void OnDestroy()
     {
@@ -109,6 +111,9 @@ public class FriendListManager : MonoBehaviour
 
     private void UpdateFriendsData()
     {
+        // Replies and the wait from an earlier refresh are dropped, so only this one fills the list.
+        var refresh = ++_refreshCount;
+        if (_waitForFriendData != null) StopCoroutine(_waitForFriendData);
         friendDataList.Clear();
 
         foreach (Transform child in _friendsContent)
@@ -121,6 +126,7 @@ public class FriendListManager : MonoBehaviour
             
         }, result =>
         {
+            if (refresh != _refreshCount) return;
             _numberOfFriends = result.Friends.Count;
             foreach (var friend in result.Friends)
             {
@@ -131,6 +137,7 @@ public class FriendListManager : MonoBehaviour
                 GetUserDataRequest request = new GetUserDataRequest() { PlayFabId = friend.FriendPlayFabId, Keys = new List<string> { "friendData" } };
                 PlayFabClientAPI.GetUserData(request, userDataResult =>
                 {
+                    if (refresh != _refreshCount) return;
                     if (userDataResult.Data.ContainsKey("friendData"))
                     {
                         string jsonData = userDataResult.Data["friendData"].Value;
@@ -152,12 +159,15 @@ public class FriendListManager : MonoBehaviour
                 }, error =>
                 {
                     Debug.LogError(error.GenerateErrorReport());
+                    if (refresh != _refreshCount) return;
+                    // A friend whose data can't be read gets a row with the display name only.
+                    friendData.DisplayName = friend.TitleDisplayName;
+                    friendDataList.Add(friendData);
                 });
             }
 
-            // Waits until every per-friend reply has been added. If one request fails, the count
-            // is never reached and the list is never drawn.
-            StartCoroutine(WaitForFriendData());
+            // Waits until every per-friend reply has been added.
+            _waitForFriendData = StartCoroutine(WaitForFriendData());
         }, error =>
         {
             Debug.LogError(error.GenerateErrorReport());

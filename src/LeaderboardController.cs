@@ -22,6 +22,7 @@ public class LeaderboardController : MonoBehaviour
     private string[] statisticNames = { "FootballGoalsScored", "DogeFoodCollected", "ParkourTime" };
     private int[] startPos;  // Track start positions for each leaderboard
     private bool[] canGoRight;  // Track whether we can go right for each leaderboard
+    private Coroutine _footballFill;
 
     void Start()
     {
@@ -107,8 +108,9 @@ public class LeaderboardController : MonoBehaviour
         if (index == 0)
         {
             // Football runs as a coroutine because each row waits for two extra requests before
-            // moving on to the next.
-            StartCoroutine(UpdateFootballLeaderboard(response.Leaderboard));
+            // moving on to the next. A fill still running from an earlier page is stopped first.
+            if (_footballFill != null) StopCoroutine(_footballFill);
+            _footballFill = StartCoroutine(UpdateFootballLeaderboard(response.Leaderboard));
             return;
         }
 
@@ -146,9 +148,9 @@ public class LeaderboardController : MonoBehaviour
             i++;
         }
 
-        // A full page of 12 permits paging right. An exact multiple, or an empty page when i is 0,
-        // also sets this, so the next page may turn out empty.
-        canGoRight[index] = i % 12 == 0;
+        // A full page of 12 permits paging right, so after a last page of exactly 12 the next page
+        // may turn out empty; an empty page does not.
+        canGoRight[index] = i > 0 && i % 12 == 0;
     }
 
     IEnumerator UpdateFootballLeaderboard(List<PlayerLeaderboardEntry> leaderboardEntries)
@@ -169,7 +171,7 @@ public class LeaderboardController : MonoBehaviour
             i++;
         }
 
-        canGoRight[0] = i % 12 == 0;
+        canGoRight[0] = i > 0 && i % 12 == 0;
     }
 
     private void SetMedalAndPosition(GameObject leaderboardEntryUI, int i, int index)
@@ -211,6 +213,7 @@ public class LeaderboardController : MonoBehaviour
         int draws = 0;
         bool winsReceived = false;
         bool drawsReceived = false;
+        bool failed = false;
 
         GetLeaderboardAroundPlayerRequest winsRequest = new GetLeaderboardAroundPlayerRequest
         {
@@ -231,21 +234,20 @@ public class LeaderboardController : MonoBehaviour
             // An empty result counts as 0 wins rather than an error.
             wins = response.Leaderboard.FirstOrDefault()?.StatValue ?? 0;
             winsReceived = true;
-        }, OnGetLeaderboardDataError);
+        }, error => { OnGetLeaderboardDataError(error); failed = true; });
 
         PlayFabClientAPI.GetLeaderboardAroundPlayer(drawsRequest, response =>
         {
             draws = response.Leaderboard.FirstOrDefault()?.StatValue ?? 0;
             drawsReceived = true;
-        }, OnGetLeaderboardDataError);
+        }, error => { OnGetLeaderboardDataError(error); failed = true; });
 
-        // If either request fails its flag stays false and this coroutine, along with the football
-        // page fill, waits forever.
-        yield return new WaitUntil(() => winsReceived && drawsReceived);
+        // If either request fails the wait ends and the row keeps its wins and draws hidden.
+        yield return new WaitUntil(() => (winsReceived && drawsReceived) || failed);
 
         // The row can be destroyed while waiting, for example by a page change, so it is checked
         // again before it is written to.
-        if (leaderboardEntryUI == null) yield break;
+        if (leaderboardEntryUI == null || failed) yield break;
 
         leaderboardEntryUI.transform.GetChild(5).GetComponent<TextMeshProUGUI>().text = "<color=orange>" + wins;
         leaderboardEntryUI.transform.GetChild(5).gameObject.SetActive(true);

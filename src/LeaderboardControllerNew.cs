@@ -31,6 +31,8 @@ public class LeaderboardControllerNew : MonoBehaviour
     public GameObject SelectedObject2;
     public GameObject SelectedObject3;
 
+    private string _currentLeaderboard;
+
     /// <summary>
     /// Each Activate method sets its own tab active and highlighted and the other two inactive,
     /// then loads that tab's statistic and moves UI selection to its button.
@@ -131,13 +133,15 @@ public class LeaderboardControllerNew : MonoBehaviour
             MaxResultsCount = 5
         };
 
-        // Responses are not checked against the current tab, so a late reply from an earlier tab
-        // can overwrite the display.
+        // Replies are checked against the current tab, so a late reply from an earlier tab is
+        // dropped.
+        _currentLeaderboard = leaderboardName;
         PlayFabClientAPI.GetLeaderboard(request, result => OnGetLeaderboardSuccess(result, leaderboardName), OnGetLeaderboardFailure);
     }
 
     private void OnGetLeaderboardSuccess(GetLeaderboardResult result, string leaderboardName)
     {
+        if (leaderboardName != _currentLeaderboard) return;
         // Writes one row per returned entry; more results than top5PlayerEntries slots would
         // throw, and any unused slots stay blank.
         for (int i = 0; i < result.Leaderboard.Count; i++)
@@ -186,6 +190,7 @@ public class LeaderboardControllerNew : MonoBehaviour
 
     private void OnGetCurrentPlayerRankSuccess(GetLeaderboardAroundPlayerResult result, string leaderboardName)
     {
+        if (leaderboardName != _currentLeaderboard) return;
         if (result.Leaderboard.Count > 0)
         {
             var playerEntry = result.Leaderboard[0];

@@ -324,13 +324,13 @@ public class LoginController : MonoBehaviour
     IEnumerator delayButtonClick(float delay){
         yield return new WaitForSeconds(delay);
  
-        if (emailRegisterInput.text == "")
+        if (emailInputRegister.text == "")
         {
             errorLogTextRegister.text = "Please enter your email address!";
             yield break;
         }
 
-        if (!IsValid(emailRegisterInput.text))
+        if (!IsValid(emailInputRegister.text))
         {
             errorLogTextRegister.text = "Wrong email format!";
             yield break;
@@ -466,6 +466,7 @@ public class LoginController : MonoBehaviour
     private void ErrorCallback(PlayFabError obj)
     {
         print(obj.ErrorMessage);
+        OpenErrorLog(obj.ErrorMessage, 4);
     }
 
     private void ResultCallback(UpdateUserDataResult obj)

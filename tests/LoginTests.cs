@@ -142,4 +142,16 @@ public class LoginTests
         Game.Click("CloseButton");
         Assert.True(Application.quitRequested);
     }
+
+    [Fact]
+    public void RegistrationChecksTheEmailFieldItSends()
+    {
+        Play.Start();
+        Game.Click("RegisterButton");
+        Object.FindObjectOfType<LoginController>().emailRegisterInput = new GameObject("OtherEmailInput").AddComponent<TMP_InputField>();
+        Play.Register("new", "123456", "Newdoge", new string('N', 30));
+        Assert.Equal("Wrong email format!", Play.Text("ErrorLogTextRegister"));
+        Play.Register("new@example.com", "123456", "Newdoge", new string('N', 30));
+        Assert.NotNull(PlayFabBackEnd.FindPlayFabId("new@example.com"));
+    }
 }

@@ -217,4 +217,34 @@ public class MenuOnlineTests
         Engine.Run(0.2f);
         Assert.Equal(("Arena", "Football"), (PhotonNetwork.CurrentRoom?.Name, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name));
     }
+
+    [Fact]
+    public void FootballBoardFillsOnceAfterQuickModeChangesAndWhenWinsAndDrawsFail()
+    {
+        Play.SignIn();
+        Game.Click("LeaderboardButton");
+        var board = UnityEngine.Object.FindObjectOfType<LeaderboardController>();
+        board.ChangeMode();
+        Engine.Frame();
+        for (var i = 0; i < 3; i++) board.ChangeMode();
+        Engine.Run(0.5f);
+        Assert.Equal(new[] { "Shiba|-|Gold|-|5|0|11|-", "Doge|-|Silver|-|3|1|7|-" }, Board("FootballBoard"));
+
+        // The board's page comes back, then the network drops before each row's wins and draws.
+        for (var i = 0; i < 3; i++) board.ChangeMode();
+        PlayFabBackEnd.SetOffline(true);
+        Engine.Run(0.5f);
+        Assert.Equal(new[] { "Shiba|-|Gold|-|-|-|11|-", "Doge|-|Silver|-|-|-|7|-" }, Board("FootballBoard"));
+    }
+
+    [Fact]
+    public void FriendListShowsWhenAFriendsDataCannotBeRead()
+    {
+        Play.SignIn();
+        UnityEngine.Object.FindObjectOfType<MenuController>().OpenFriends();
+        PlayFabBackEnd.SetOffline(true);
+        Engine.Run(0.5f);
+        Assert.Equal(new[] { "Shiba|Offline||False" }, UnityEngine.Object.FindObjectsOfType<FriendManager>()
+            .Select(f => $"{f.friendName.text}|{f.onlineStatus.text}|{f.currentGameMode.text}|{f.joinGameButton.interactable}"));
+    }
 }

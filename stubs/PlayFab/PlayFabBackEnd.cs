@@ -58,6 +58,7 @@ namespace PlayFab
         internal static List<CloudCall> CallLog = new();
         internal static Account Me;
         internal static int Generation;
+        internal static bool Offline;
         static long _nextId;
 
         public static void Load(string seedPath = null)
@@ -71,6 +72,7 @@ namespace PlayFab
             {
                 Generation++;
                 Me = null;
+                Offline = false;
                 var p = PlayFabSettings.staticPlayer ??= new PlayFabAuthenticationContext();
                 p.EntityId = p.EntityType = null;
                 CallLog = new List<CloudCall>();
@@ -165,5 +167,8 @@ namespace PlayFab
         public static IReadOnlyList<string> InventoryItemIds(string playFabId) => With(() => Find(playFabId).Inventory.Select(i => i.ItemId).ToList());
 
         public static void SetCloudAnswer(string functionName, object result) => With(() => { CloudAnswers[functionName] = result; });
+
+        // While offline every call fails, as the real SDK's calls do when the network is down.
+        public static void SetOffline(bool offline) => With(() => { Offline = offline; });
     }
 }

@@ -41,6 +41,7 @@ namespace PlayFab
                 generation = B.Generation;
                 try
                 {
+                    if (B.Offline) throw Fail(PlayFabErrorCode.ConnectionError, "Cannot connect to destination host");
                     if (signedIn && B.Me == null) throw Fail(PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method");
                     result = op(request ?? new TReq(), B.Me);
                     result.CustomData = customData;

@@ -8,7 +8,7 @@ namespace PlayFab
     {
         InvalidParams = 2, NotAuthenticated, AccountNotFound, InvalidEmailOrPassword,
         EmailAddressNotAvailable, NameNotAvailable, UsersAlreadyFriends,
-        InsufficientFunds, WrongPrice, ItemNotFound, CloudScriptNotFound
+        InsufficientFunds, WrongPrice, ItemNotFound, CloudScriptNotFound, ConnectionError
     }
 
     public class PlayFabError
