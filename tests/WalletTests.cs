@@ -28,12 +28,12 @@ public class WalletTests
     public void LootedCoinsStayQueuedWhenTheCloudCallFailsAndGoOutWithTheNextLoop()
     {
         Play.SignIn();
-        PlayFab.PlayFabBackEnd.DropCloudAnswer("LootCoin");
+        PlayFab.PlayFabBackEnd.SetOffline(true);
         NeoManager.NM.CoinQueueList.Add(new CoinQueue { chestName = "N1", coinNumber = "1" });
         Engine.Run(5.5f);
-        Assert.True(Play.Logged("Function not found: LootCoin"));
+        Assert.True(Play.Logged("Cannot connect to destination host"));
 
-        PlayFab.PlayFabBackEnd.SetCloudAnswer("LootCoin", "ok");
+        PlayFab.PlayFabBackEnd.SetOffline(false);
         NeoManager.NM.CoinQueueList.Add(new CoinQueue { chestName = "N1", coinNumber = "2" });
         Engine.Run(5.5f);
         Assert.Equal("{\"coinQueue\":\"[{\\\"chestName\\\":\\\"N1\\\",\\\"coinNumber\\\":\\\"1\\\"},{\\\"chestName\\\":\\\"N1\\\",\\\"coinNumber\\\":\\\"2\\\"}]\"}",
