@@ -62,8 +62,12 @@ public class GoalkeeperBot : MonoBehaviour
         
         Vector3 direction = ballRigidbody.position - transform.position;
         
-        // Gravity builds up in velocity.y for the whole match with no grounded reset;
+        // Gravity builds up in velocity.y and is reset while the bot is grounded;
         // CharacterController.Move handles the collision with the floor.
+        if (cc.isGrounded && velocity.y < 0)
+        {
+            velocity.y = 0;
+        }
         velocity.y -= 9.81f * Time.deltaTime;
 
         if (direction.magnitude < defendRadius)
