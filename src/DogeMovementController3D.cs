@@ -34,7 +34,7 @@ public class DogeMovementController3D : MonoBehaviour
     private bool _wasFlying;
     private bool _isStartingToFly;
     private bool _isLanded;
-    private float _timeFromFlyStart;
+    private float _flyStartTime;
     private float _flyStartSpeed;
     private bool _isDancing;
     private float _danceType;
@@ -596,7 +596,7 @@ public class DogeMovementController3D : MonoBehaviour
 
 
         // Take-off lasts 1 s from the flight start.
-        _isStartingToFly = Time.time - _timeFromFlyStart < 1;
+        _isStartingToFly = Time.time - _flyStartTime < 1;
 
         //Check for JP input
         if (!ServerManager.SM.isChatOn && (Input.GetKey(jetpackKey) || Input.GetButton(jetpackButton)) && !_isLanded)
@@ -609,17 +609,17 @@ public class DogeMovementController3D : MonoBehaviour
                 if (_controller.isGrounded && _isFlying == false)
                 {
                     _isFlying = true;
-                    _timeFromFlyStart = Time.time;
+                    _flyStartTime = Time.time;
                     _flyStartSpeed = 15f;
                 }
 
-                _isStartingToFly = Time.time - _timeFromFlyStart < 1;
+                _isStartingToFly = Time.time - _flyStartTime < 1;
 
                 if (!_isStartingToFly)
                 {
                     // After take-off, forward speed ramps up with flight time, capped at full
                     // input.
-                    inputMagnitude = Mathf.Clamp(Time.time - _timeFromFlyStart, 0f, 1f);
+                    inputMagnitude = Mathf.Clamp(Time.time - _flyStartTime, 0f, 1f);
 
                     if (_controller.isGrounded)
                     {
@@ -631,7 +631,7 @@ public class DogeMovementController3D : MonoBehaviour
             }
         }
         //if were executing a move or end the flying 
-        else if (Time.time - _timeFromFlyStart > 1 || _isLanded ||
+        else if (Time.time - _flyStartTime > 1 || _isLanded ||
                  (SceneManager.GetActiveScene().name.StartsWith("Football") && PhotonNetwork.IsMasterClient))
         {
             if (_isFlying)
@@ -695,7 +695,7 @@ public class DogeMovementController3D : MonoBehaviour
         // s mark about 4.5 remains.
         if (_isStartingToFly)
         {
-            if (Time.time - _timeFromFlyStart < .3f)
+            if (Time.time - _flyStartTime < .3f)
             {
                 velocity = new Vector3(0, 0, 0f);
             }
@@ -745,12 +745,12 @@ public class DogeMovementController3D : MonoBehaviour
             if(_isSwimmingStarted == false)
             {
                 _isSwimmingStarted = true;
-                _timeSinceSwimingStarted = Time.time;
+                _swimStartTime = Time.time;
             }
 
             // After 0.3 s in water, upward drift grows by 1 unit/s every second. The vertical
             // speed is replaced with this value.
-            if(Time.time - _timeSinceSwimingStarted > .3f)
+            if(Time.time - _swimStartTime > .3f)
             {
                 _swimUplift += 1f * Time.deltaTime;
             }
@@ -761,7 +761,7 @@ public class DogeMovementController3D : MonoBehaviour
         else
         {
             _swimUplift = 0;
-            if(Time.time - _timeSinceSwimingStarted > .3f)
+            if(Time.time - _swimStartTime > .3f)
             {
                 _isSwimmingStarted = false;
             }
@@ -1018,6 +1018,6 @@ public class DogeMovementController3D : MonoBehaviour
     private float _swimUplift;
     public bool isSwimming;
     bool _isSwimmingStarted;
-    private float _timeSinceSwimingStarted;
+    private float _swimStartTime;
     private float _lastSwimTime;
 }
