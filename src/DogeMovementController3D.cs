@@ -938,8 +938,7 @@ public class DogeMovementController3D : MonoBehaviour
 
     private void OnControllerColliderHit(ControllerColliderHit hit)
     {
-        var transformPosition = _controller.transform.position;
-        var bottomOfPlayer = transformPosition;
+        var bottomOfPlayer = _controller.transform.position;
         // The reference point is raised 0.56 above the capsule's base. Only contacts less than
         // 0.33 above that point update the surface normal, so wall hits are ignored.
         bottomOfPlayer.y -= (_controller.height / 2) - _controller.skinWidth;
