@@ -404,14 +404,14 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
     /// are blue. The same parity rule is used in OnEvent and DogeFootballController, so they must
     /// stay matched.
     /// </summary>
-    IEnumerator goalScoreTextDisplay(string playerName, string whichGaol)
+    IEnumerator goalScoreTextDisplay(string playerName, string whichGoal)
     {
         string playerNameColor = "";
-        int teamCounterr = 1;
+        int teamCounter = 1;
         foreach (string key in ServerManager.SM.playersInRoomList)
         {
-            string teamColor = teamCounterr % 2 == 0 ? "blue" : "orange";
-            teamCounterr++;
+            string teamColor = teamCounter % 2 == 0 ? "blue" : "orange";
+            teamCounter++;
             if (key == playerName)
             {
                 if (teamColor == "orange")
@@ -432,9 +432,9 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
             }
         }
 
-        print("Which goal?" + whichGaol);
+        print("Which goal?" + whichGoal);
         goalScoreText.text = playerNameColor + " <color=white>scored for " +
-                             (whichGaol == "Blue" ? "<color=orange>Orange" : "<color=#5B96FF>Blue");
+                             (whichGoal == "Blue" ? "<color=orange>Orange" : "<color=#5B96FF>Blue");
 
         yield return new WaitForSeconds(2f);
         goalScoreText.text = "";
@@ -595,21 +595,21 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
 
 
             string whichGoal = (string)data[0];
-            int teamCounterrr = 1;
-            string teamColorr = "";
+            int teamCounter = 1;
+            string localTeamColor = "";
             foreach (string key in ServerManager.SM.playersInRoomList)
             {
-                string teamColor = teamCounterrr % 2 == 0 ? "Blue" : "Orange";
-                teamCounterrr++;
+                string teamColor = teamCounter % 2 == 0 ? "Blue" : "Orange";
+                teamCounter++;
                 if (key == ServerManager.SM.playerName) // If player on that team is the same as mine, remember the team
                 {
-                    teamColorr = teamColor;
+                    localTeamColor = teamColor;
                 }
             }
 
             // Every client moves only its own local player back to its team side. Players with no
             // team found go blue.
-            if (teamColorr == "Orange")
+            if (localTeamColor == "Orange")
             {
                 ServerManager.SM.localPlayer.GetComponent<DogeMovementController3D>().ChangeDogePosition(
                     orangeTeamSpawnPos.position + new Vector3(Random.Range(-1f, 1f), 0, Random.Range(-1f, 1f)), 2f);
