@@ -42,7 +42,7 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
     private bool _isBotKick;
     private bool _isCollisionDetected; //If Ball Hits something (Player/Terrain)
 
-    private bool _isSoundPlay;
+    private bool _skipBounceSound;
 
     private playerScoreGoalData playerScoreData = new playerScoreGoalData();
     private bool _isGoal;
@@ -199,7 +199,7 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
             return;
         }
 
-        _isSoundPlay = false;
+        _skipBounceSound = false;
         // Objects without a PhotonView throw here. The catch lets them fall through as a plain
         // bounce with sound.
         try
@@ -224,7 +224,7 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
 
             // This is reached only when no exception was thrown, so collisions with networked
             // objects play no bounce sound.
-            _isSoundPlay = true;
+            _skipBounceSound = true;
         }
         catch (Exception e)
         {
@@ -233,7 +233,7 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
 
         // The bounce clip depends on speed: below 3, below 6, or faster. Bounce sounds are at
         // least 0.1 s apart.
-        if (!_isSoundPlay && Time.time - _lastSoundPlayTime > 0.1f)
+        if (!_skipBounceSound && Time.time - _lastSoundPlayTime > 0.1f)
         {
             if (_rigidBody.velocity.magnitude < 3)
             {
