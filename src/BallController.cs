@@ -71,10 +71,10 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
     private float _lastSoundTime; // Save time of the last sound played
 
 
-    private float _tempDistance;
-    private float _tempRotation;
+    private float _distanceToTarget;
+    private float _angleToTarget;
 
-    private string _tempPlayerBallOwner;
+    private string _shownBallOwner;
 
     #region <-- Event Subscribe/Desubscribe-->
 
@@ -151,9 +151,9 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
     private void Update()
     {
         // The UI is only told when the owner name changes, so it is not updated every frame.
-        if (_lastPlayerHitBall != _tempPlayerBallOwner)
+        if (_lastPlayerHitBall != _shownBallOwner)
         {
-            _tempPlayerBallOwner = _lastPlayerHitBall;
+            _shownBallOwner = _lastPlayerHitBall;
             footballUiController.UpdateBallOwner(_lastPlayerHitBall);
         }
 
@@ -727,19 +727,19 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
 
     private void UpdateBallPositionOtherPlayer()
     {
-        _tempDistance = Vector3.Distance(_rigidBody.position, _ballPosOtherPlayer);
-        _tempRotation = Quaternion.Angle(_rigidBody.rotation, _ballRotation);
+        _distanceToTarget = Vector3.Distance(_rigidBody.position, _ballPosOtherPlayer);
+        _angleToTarget = Quaternion.Angle(_rigidBody.rotation, _ballRotation);
 
         // Each step covers 10% of the remaining gap, which gives exponential smoothing. A 1 unit
         // gap closes by 0.1, then by 0.09.
         _rigidBody.position =
-            Vector3.MoveTowards(_rigidBody.position, _ballPosOtherPlayer, _tempDistance * 0.1f);
-        if (_tempRotation == 0)
+            Vector3.MoveTowards(_rigidBody.position, _ballPosOtherPlayer, _distanceToTarget * 0.1f);
+        if (_angleToTarget == 0)
         {
             return;
         }
 
-        _rigidBody.rotation = Quaternion.RotateTowards(_rigidBody.rotation, _ballRotation, _tempRotation * 0.1f);
+        _rigidBody.rotation = Quaternion.RotateTowards(_rigidBody.rotation, _ballRotation, _angleToTarget * 0.1f);
     }
 
     #endregion <-- END of OtherClientsUpdate Methods -->
