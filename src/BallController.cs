@@ -627,7 +627,7 @@ public class BallController : MonoBehaviourPunCallbacks, IOnEventCallback
                 footballUiController.RespawnBotsAfterGoal();
             }
 
-            footballUiController.ScoreGoal((string)data[0]);
+            footballUiController.ScoreGoal(whichGoal);
             StartCoroutine(scoreGoalPlaySounds());
 
             _timeWhenGoalScored = Time.time;
