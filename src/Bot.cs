@@ -57,24 +57,24 @@ public class Bot : MonoBehaviour
         {
             Vector3 interceptTarget = ballRigidbody.position +
                                       Quaternion.Euler(0, 90, 0) * directionToBall.normalized * 2f;
-            Quaternion bLookRotationn = Quaternion.LookRotation(interceptTarget - transform.position);
-            bLookRotationn = Quaternion.Euler(0f, bLookRotationn.eulerAngles.y, 0f);
+            Quaternion lookRotation = Quaternion.LookRotation(interceptTarget - transform.position);
+            lookRotation = Quaternion.Euler(0f, lookRotation.eulerAngles.y, 0f);
 
             transform.rotation =
-                Quaternion.Slerp(transform.rotation, bLookRotationn, rotateSpeed * Time.deltaTime);
+                Quaternion.Slerp(transform.rotation, lookRotation, rotateSpeed * Time.deltaTime);
 
-            Vector3 bMovee = (interceptTarget - transform.position).normalized * moveSpeed + velocity;
-            cc.Move(bMovee * Time.deltaTime);
+            Vector3 movement = (interceptTarget - transform.position).normalized * moveSpeed + velocity;
+            cc.Move(movement * Time.deltaTime);
         }
         else
         {
             // If not, move towards the ball
             // Direction to the ball
-            Quaternion bLookRotationn = Quaternion.LookRotation(directionToBall);
-            bLookRotationn = Quaternion.Euler(0f, bLookRotationn.eulerAngles.y, 0f);
+            Quaternion lookRotation = Quaternion.LookRotation(directionToBall);
+            lookRotation = Quaternion.Euler(0f, lookRotation.eulerAngles.y, 0f);
             // Sets player rotation to his movement direction so that Doge's front always face his movement
             transform.rotation =
-                Quaternion.Slerp(transform.rotation, bLookRotationn, rotateSpeed * Time.deltaTime);
+                Quaternion.Slerp(transform.rotation, lookRotation, rotateSpeed * Time.deltaTime);
 
             // Gravity builds up only in the chase branch, and is reset while the bot is grounded.
             if (cc.isGrounded && velocity.y < 0)
@@ -85,13 +85,13 @@ public class Bot : MonoBehaviour
 
             if (directionToBall.magnitude < closeToBallDistance)
             {
-                Vector3 bMovez = directionToBall.normalized * moveSpeed + velocity;
-                cc.Move(bMovez * Time.deltaTime);
+                Vector3 movement = directionToBall.normalized * moveSpeed + velocity;
+                cc.Move(movement * Time.deltaTime);
             }
             else
             {
-                Vector3 bMoven = directionToBall.normalized * moveSpeed + velocity;
-                cc.Move(bMoven * Time.deltaTime);
+                Vector3 movement = directionToBall.normalized * moveSpeed + velocity;
+                cc.Move(movement * Time.deltaTime);
             }
         }
 
