@@ -407,7 +407,7 @@ public class FootballUIController : MonoBehaviourPunCallbacks
     /// <summary>
     /// The name is the goal that was hit: a ball in the "Blue" goal scores for orange.
     /// </summary>
-    public void ScoreGoal(string team)
+    public void ScoreGoal(string whichGoal)
     {
         if (isGameEnded)
         {
@@ -417,7 +417,7 @@ public class FootballUIController : MonoBehaviourPunCallbacks
         // Other scripts may read lastGoalTime to tell how long ago the last goal was.
         lastGoalTime = Time.time;
         
-        if (team == "Blue")
+        if (whichGoal == "Blue")
         {
             print("Orange team scored goal");
             _orangeScore++;
