@@ -11,7 +11,7 @@ public class BallEventController : MonoBehaviour, IOnEventCallback
     /// this payload on all clients.
     /// </summary>
     public const byte MoveUnitsToTargetPositionEventCode = 1;
-    int i;
+    int _fixedUpdateCount;
     private void OnEnable()
     {
         PhotonNetwork.AddCallbackTarget(this);
@@ -25,8 +25,8 @@ public class BallEventController : MonoBehaviour, IOnEventCallback
     private void FixedUpdate()
     {
         // Sends only on every second physics step.
-        i++;
-        if (i % 2 == 0)
+        _fixedUpdateCount++;
+        if (_fixedUpdateCount % 2 == 0)
         {
             return;
         }
