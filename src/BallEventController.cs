@@ -37,10 +37,9 @@ public class BallEventController : MonoBehaviour, IOnEventCallback
     private void MovePlayerAndBall()
     {
         // The payload is fixed, and only the Vector3 at index 0 is read back.
-        string sample = "supyo";
         object[] content = new object[]
         {
-            new Vector3(10, 2, 5), 1,2,5,10,sample
+            new Vector3(10, 2, 5), 1,2,5,10,"supyo"
         };
 
         RaiseEventOptions raiseEventOptions = new RaiseEventOptions()
