@@ -103,10 +103,8 @@ public class GoalkeeperBot : MonoBehaviour
     {
         if (hit.gameObject.CompareTag("Ball") && PhotonNetwork.IsMasterClient)
         {
-            var ballController = hit.gameObject.GetComponent<BallController>();
-
             // Kicks back along the reverse of its own motion.
-            ballController.SendKickBallEvent(transform.position, 5, -cc.velocity.normalized, true, 3);
+            hit.gameObject.GetComponent<BallController>().SendKickBallEvent(transform.position, 5, -cc.velocity.normalized, true, 3);
         }
     }
 }
