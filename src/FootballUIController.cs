@@ -61,7 +61,7 @@ public class FootballUIController : MonoBehaviourPunCallbacks
     private GoalkeeperBot _goalKeeper;
     private Bot _striker;
 
-    private GameObject _tempPlayer;
+    private GameObject _playerRow;
 
     public float timer;
 
@@ -221,12 +221,12 @@ public class FootballUIController : MonoBehaviourPunCallbacks
     /// </summary>
     public void AddPlayerJoinOrLeftToUI(string playerName, string color)
     {
-        _tempPlayer = Instantiate(playerUiTemplate, color == "orange" ? orangeTeamUI : blueTeamUI);
+        _playerRow = Instantiate(playerUiTemplate, color == "orange" ? orangeTeamUI : blueTeamUI);
         
-        _tempPlayer.transform.GetChild(2).GetComponent<TextMeshProUGUI>().text = playerName;
-        _tempPlayer.transform.GetChild(2).GetComponent<TextMeshProUGUI>().color = color == "orange" ? OrangeTeamPlayerName : BlueTeamPlayerName;
+        _playerRow.transform.GetChild(2).GetComponent<TextMeshProUGUI>().text = playerName;
+        _playerRow.transform.GetChild(2).GetComponent<TextMeshProUGUI>().color = color == "orange" ? OrangeTeamPlayerName : BlueTeamPlayerName;
 
-        _tempPlayer.GetComponent<Image>().sprite = color == "orange" ? orangeBorderImage : blueBorderImage;
+        _playerRow.GetComponent<Image>().sprite = color == "orange" ? orangeBorderImage : blueBorderImage;
     }
 
     /// <summary>
