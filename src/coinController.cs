@@ -19,7 +19,7 @@ public class coinController : MonoBehaviour
     private bool _isPlayerClose = false;
     private bool _isCoinCollected = false;
 
-    private float _timeSinceCoinSpawned = 0;
+    private float _coinSpawnTime = 0;
     private AudioSource _audioSource;
     public AudioClip pickupSound;
     public AudioClip coinCollectedSound;
@@ -62,7 +62,7 @@ public class coinController : MonoBehaviour
                 throw new ArgumentOutOfRangeException();
         }
 
-        _timeSinceCoinSpawned = Time.time;
+        _coinSpawnTime = Time.time;
         _audioSource = GetComponent<AudioSource>();
 
         // Upward push of 1000 to 2000 applied slightly off-centre, which makes the coin spin as it
@@ -91,7 +91,7 @@ public class coinController : MonoBehaviour
     private void CollectingCoin()
     {
         // For the first second after spawning, the coin cannot be collected.
-        if (Time.time - _timeSinceCoinSpawned < 1)
+        if (Time.time - _coinSpawnTime < 1)
         {
             return;
         }
