@@ -10,7 +10,7 @@ public class RatHitAnimationController : MonoBehaviour
 {
     public Transform outOfScreenPosition;
     private Vector3 _startOutOfScreenPos;
-    private Transform ratStartTransform;
+    private Transform ratTransform;
     public Transform CameraTransform;
     private DogeMovementController _ratMovementController;
     private float ratMovementSpeed = 25f;
@@ -21,7 +21,7 @@ public class RatHitAnimationController : MonoBehaviour
         // The target is captured once, so moving outOfScreenPosition later has no effect.
         _startOutOfScreenPos = outOfScreenPosition.position;
         _ratMovementController = GetComponent<DogeMovementController>();
-        ratStartTransform = GetComponent<Transform>();
+        ratTransform = GetComponent<Transform>();
     }
 
     public void HitRat(float duration)
@@ -45,10 +45,10 @@ public class RatHitAnimationController : MonoBehaviour
         yield return new WaitForSeconds(duration);
 
         // Moves 25 units/s and spins 800°/s about z until it is within 0.5 units of the target.
-        while (Vector3.Distance(ratStartTransform.position, _startOutOfScreenPos) > 0.5f)
+        while (Vector3.Distance(ratTransform.position, _startOutOfScreenPos) > 0.5f)
         {
-            ratStartTransform.position = Vector3.MoveTowards(ratStartTransform.position, _startOutOfScreenPos, ratMovementSpeed * Time.deltaTime);
-            ratStartTransform.Rotate(0f, 0f, -ratRotationSpeed * Time.deltaTime);
+            ratTransform.position = Vector3.MoveTowards(ratTransform.position, _startOutOfScreenPos, ratMovementSpeed * Time.deltaTime);
+            ratTransform.Rotate(0f, 0f, -ratRotationSpeed * Time.deltaTime);
             yield return null;
         }
     }
