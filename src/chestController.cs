@@ -148,8 +148,7 @@ public class chestController : MonoBehaviour
 
 
         // The upper bound is exclusive for integers, so with the defaults 1 to 99 coins spawn.
-        int coinExplosion = Random.Range(coinSpawnMin, coinSpawnMax);
-        StartCoroutine(delayCoinSpawner(coinExplosion));
+        StartCoroutine(delayCoinSpawner(Random.Range(coinSpawnMin, coinSpawnMax)));
     }
     public void LootXmasChest(string chestName) {
         ExecuteFunctionRequest request = new ExecuteFunctionRequest() {
@@ -234,8 +233,7 @@ public class chestController : MonoBehaviour
             coin.GetComponent<coinController>().chestName = gameObject.name;
 
             // Range with integers excludes 4, so one of the three sounds is picked evenly.
-            var coinSpawn = Random.Range(1, 4);
-            switch (coinSpawn)
+            switch (Random.Range(1, 4))
             {
                 case 1:
                     _audioSource.PlayOneShot(_coinSpawnSound1);
