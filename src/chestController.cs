@@ -203,10 +203,10 @@ public class chestController : MonoBehaviour
     /// Waits two seconds for the opening animation, then spawns coins one at a time with a short
     /// random gap, each named by its 1-based index and tagged with this chest's name.
     /// </summary>
-    IEnumerator delayCoinSpawner(int i)
+    IEnumerator delayCoinSpawner(int coinCount)
     {
         yield return new WaitForSeconds(2f);
-        for (var j = 0; j < i; j++)
+        for (var j = 0; j < coinCount; j++)
         {
             var coin = Instantiate(DogeCoin, _coinSpawnPoint.position, Quaternion.identity);
             coin.gameObject.name = (j + 1).ToString();
