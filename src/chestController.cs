@@ -209,21 +209,21 @@ public class chestController : MonoBehaviour
         for (var j = 0; j < coinCount; j++)
         {
             var coin = Instantiate(DogeCoin, _coinSpawnPoint.position, Quaternion.identity);
-            coin.gameObject.name = (j + 1).ToString();
+            coin.name = (j + 1).ToString();
 
             switch (ChestType)
             {
                 case ChestTypeEnum.Normal:
                     // Rare coins keep the prefab's scale; normal and unique coins are set to 70
                     // and 140.
-                    coin.gameObject.transform.localScale = new Vector3(70f, 70f, 70f);
+                    coin.transform.localScale = new Vector3(70f, 70f, 70f);
                     coin.GetComponent<coinController>().CoinRarity = coinController.coinRarity.normal;
                     break;
                 case ChestTypeEnum.Rare:
                     coin.GetComponent<coinController>().CoinRarity = coinController.coinRarity.rare;
                     break;
                 case ChestTypeEnum.Unique:
-                    coin.gameObject.transform.localScale = new Vector3(140f, 140f, 140f);
+                    coin.transform.localScale = new Vector3(140f, 140f, 140f);
                     coin.GetComponent<coinController>().CoinRarity = coinController.coinRarity.unique;
                     break;
                 default:
