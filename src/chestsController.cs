@@ -195,7 +195,7 @@ public class chestsController : MonoBehaviour
             {
                 // Parent order is fixed: child 0 holds normal chests, 1 rare and 2 unique, and
                 // UploadAllChestLocations reads them in the same order.
-                GameObject newChest = Instantiate(NormalChestPrefab, this.transform.GetChild(0).transform);
+                GameObject newChest = Instantiate(NormalChestPrefab, this.transform.GetChild(0));
                 newChest.name = chest.name;
                 newChest.transform.position = new Vector3(chest.PosX, chest.PosY, chest.PosZ);
                 newChest.transform.rotation = Quaternion.Euler(chest.RotX, chest.RotY, chest.RotZ);
@@ -205,7 +205,7 @@ public class chestsController : MonoBehaviour
             
             if (chest.name[0] == 'R' && !isLooted)
             {
-                GameObject newChest = Instantiate(RareChestPrefab, this.transform.GetChild(1).transform);
+                GameObject newChest = Instantiate(RareChestPrefab, this.transform.GetChild(1));
                 newChest.name = chest.name;
             
                 newChest.transform.position = new Vector3(chest.PosX, chest.PosY, chest.PosZ);
@@ -216,7 +216,7 @@ public class chestsController : MonoBehaviour
 
             if (chest.name[0] == 'U' && !isLooted)
             {
-                GameObject newChest = Instantiate(UniqueChestPrefab, this.transform.GetChild(2).transform);
+                GameObject newChest = Instantiate(UniqueChestPrefab, this.transform.GetChild(2));
                 newChest.name = chest.name;
             
                 newChest.transform.position = new Vector3(chest.PosX, chest.PosY, chest.PosZ);
@@ -380,13 +380,13 @@ public class chestsController : MonoBehaviour
         {
             _chestGenerator = new Chest();
             _chestGenerator.name = child.gameObject.name;
-            _chestGenerator.PosX = (float)Math.Round(child.transform.position.x, 2);
-            _chestGenerator.PosY = (float)Math.Round(child.transform.position.y, 2);
-            _chestGenerator.PosZ = (float)Math.Round(child.transform.position.z, 2);
+            _chestGenerator.PosX = (float)Math.Round(child.position.x, 2);
+            _chestGenerator.PosY = (float)Math.Round(child.position.y, 2);
+            _chestGenerator.PosZ = (float)Math.Round(child.position.z, 2);
             // Euler angles from a quaternion lie in 0 to 360, so -90 is stored as 270.
-            _chestGenerator.RotX = (float)Math.Round(child.transform.rotation.eulerAngles.x, 2);
-            _chestGenerator.RotY = (float)Math.Round(child.transform.rotation.eulerAngles.y, 2);
-            _chestGenerator.RotZ = (float)Math.Round(child.transform.rotation.eulerAngles.z, 2);
+            _chestGenerator.RotX = (float)Math.Round(child.rotation.eulerAngles.x, 2);
+            _chestGenerator.RotY = (float)Math.Round(child.rotation.eulerAngles.y, 2);
+            _chestGenerator.RotZ = (float)Math.Round(child.rotation.eulerAngles.z, 2);
             _chestGenerator.rarity = "Normal";
             ChestsOnMap.Add(_chestGenerator);
         }
@@ -395,12 +395,12 @@ public class chestsController : MonoBehaviour
         {
             _chestGenerator = new Chest();
             _chestGenerator.name = child.gameObject.name;
-            _chestGenerator.PosX = (float)Math.Round(child.transform.position.x, 2);
-            _chestGenerator.PosY = (float)Math.Round(child.transform.position.y, 2);
-            _chestGenerator.PosZ = (float)Math.Round(child.transform.position.z, 2);
-            _chestGenerator.RotX = (float)Math.Round(child.transform.rotation.eulerAngles.x, 2);
-            _chestGenerator.RotY = (float)Math.Round(child.transform.rotation.eulerAngles.y, 2);
-            _chestGenerator.RotZ = (float)Math.Round(child.transform.rotation.eulerAngles.z, 2);
+            _chestGenerator.PosX = (float)Math.Round(child.position.x, 2);
+            _chestGenerator.PosY = (float)Math.Round(child.position.y, 2);
+            _chestGenerator.PosZ = (float)Math.Round(child.position.z, 2);
+            _chestGenerator.RotX = (float)Math.Round(child.rotation.eulerAngles.x, 2);
+            _chestGenerator.RotY = (float)Math.Round(child.rotation.eulerAngles.y, 2);
+            _chestGenerator.RotZ = (float)Math.Round(child.rotation.eulerAngles.z, 2);
             _chestGenerator.rarity = "Rare";
             ChestsOnMap.Add(_chestGenerator);
         }
@@ -408,12 +408,12 @@ public class chestsController : MonoBehaviour
         {
             _chestGenerator = new Chest();
             _chestGenerator.name = child.gameObject.name;
-            _chestGenerator.PosX = (float)Math.Round(child.transform.position.x, 2);
-            _chestGenerator.PosY = (float)Math.Round(child.transform.position.y, 2);
-            _chestGenerator.PosZ = (float)Math.Round(child.transform.position.z, 2);
-            _chestGenerator.RotX = (float)Math.Round(child.transform.rotation.eulerAngles.x, 2);
-            _chestGenerator.RotY = (float)Math.Round(child.transform.rotation.eulerAngles.y, 2);
-            _chestGenerator.RotZ = (float)Math.Round(child.transform.rotation.eulerAngles.z, 2);
+            _chestGenerator.PosX = (float)Math.Round(child.position.x, 2);
+            _chestGenerator.PosY = (float)Math.Round(child.position.y, 2);
+            _chestGenerator.PosZ = (float)Math.Round(child.position.z, 2);
+            _chestGenerator.RotX = (float)Math.Round(child.rotation.eulerAngles.x, 2);
+            _chestGenerator.RotY = (float)Math.Round(child.rotation.eulerAngles.y, 2);
+            _chestGenerator.RotZ = (float)Math.Round(child.rotation.eulerAngles.z, 2);
             _chestGenerator.rarity = "Unique";
             ChestsOnMap.Add(_chestGenerator);
         }
