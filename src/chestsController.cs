@@ -92,7 +92,7 @@ public class chestsController : MonoBehaviour
     /// </summary>
     public List<Chest> ChestsOnMap;
     
-    private Chest _chestGenerator;
+    private Chest _chestRecord;
     
     // Start is called before the first frame update
     void Start()
@@ -378,44 +378,44 @@ public class chestsController : MonoBehaviour
         ChestsOnMap = new List<Chest>();
         foreach (Transform child in transform.GetChild(0))
         {
-            _chestGenerator = new Chest();
-            _chestGenerator.name = child.gameObject.name;
-            _chestGenerator.PosX = (float)Math.Round(child.position.x, 2);
-            _chestGenerator.PosY = (float)Math.Round(child.position.y, 2);
-            _chestGenerator.PosZ = (float)Math.Round(child.position.z, 2);
+            _chestRecord = new Chest();
+            _chestRecord.name = child.gameObject.name;
+            _chestRecord.PosX = (float)Math.Round(child.position.x, 2);
+            _chestRecord.PosY = (float)Math.Round(child.position.y, 2);
+            _chestRecord.PosZ = (float)Math.Round(child.position.z, 2);
             // Euler angles from a quaternion lie in 0 to 360, so -90 is stored as 270.
-            _chestGenerator.RotX = (float)Math.Round(child.rotation.eulerAngles.x, 2);
-            _chestGenerator.RotY = (float)Math.Round(child.rotation.eulerAngles.y, 2);
-            _chestGenerator.RotZ = (float)Math.Round(child.rotation.eulerAngles.z, 2);
-            _chestGenerator.rarity = "Normal";
-            ChestsOnMap.Add(_chestGenerator);
+            _chestRecord.RotX = (float)Math.Round(child.rotation.eulerAngles.x, 2);
+            _chestRecord.RotY = (float)Math.Round(child.rotation.eulerAngles.y, 2);
+            _chestRecord.RotZ = (float)Math.Round(child.rotation.eulerAngles.z, 2);
+            _chestRecord.rarity = "Normal";
+            ChestsOnMap.Add(_chestRecord);
         }
         
         foreach (Transform child in transform.GetChild(1))
         {
-            _chestGenerator = new Chest();
-            _chestGenerator.name = child.gameObject.name;
-            _chestGenerator.PosX = (float)Math.Round(child.position.x, 2);
-            _chestGenerator.PosY = (float)Math.Round(child.position.y, 2);
-            _chestGenerator.PosZ = (float)Math.Round(child.position.z, 2);
-            _chestGenerator.RotX = (float)Math.Round(child.rotation.eulerAngles.x, 2);
-            _chestGenerator.RotY = (float)Math.Round(child.rotation.eulerAngles.y, 2);
-            _chestGenerator.RotZ = (float)Math.Round(child.rotation.eulerAngles.z, 2);
-            _chestGenerator.rarity = "Rare";
-            ChestsOnMap.Add(_chestGenerator);
+            _chestRecord = new Chest();
+            _chestRecord.name = child.gameObject.name;
+            _chestRecord.PosX = (float)Math.Round(child.position.x, 2);
+            _chestRecord.PosY = (float)Math.Round(child.position.y, 2);
+            _chestRecord.PosZ = (float)Math.Round(child.position.z, 2);
+            _chestRecord.RotX = (float)Math.Round(child.rotation.eulerAngles.x, 2);
+            _chestRecord.RotY = (float)Math.Round(child.rotation.eulerAngles.y, 2);
+            _chestRecord.RotZ = (float)Math.Round(child.rotation.eulerAngles.z, 2);
+            _chestRecord.rarity = "Rare";
+            ChestsOnMap.Add(_chestRecord);
         }
         foreach (Transform child in transform.GetChild(2))
         {
-            _chestGenerator = new Chest();
-            _chestGenerator.name = child.gameObject.name;
-            _chestGenerator.PosX = (float)Math.Round(child.position.x, 2);
-            _chestGenerator.PosY = (float)Math.Round(child.position.y, 2);
-            _chestGenerator.PosZ = (float)Math.Round(child.position.z, 2);
-            _chestGenerator.RotX = (float)Math.Round(child.rotation.eulerAngles.x, 2);
-            _chestGenerator.RotY = (float)Math.Round(child.rotation.eulerAngles.y, 2);
-            _chestGenerator.RotZ = (float)Math.Round(child.rotation.eulerAngles.z, 2);
-            _chestGenerator.rarity = "Unique";
-            ChestsOnMap.Add(_chestGenerator);
+            _chestRecord = new Chest();
+            _chestRecord.name = child.gameObject.name;
+            _chestRecord.PosX = (float)Math.Round(child.position.x, 2);
+            _chestRecord.PosY = (float)Math.Round(child.position.y, 2);
+            _chestRecord.PosZ = (float)Math.Round(child.position.z, 2);
+            _chestRecord.RotX = (float)Math.Round(child.rotation.eulerAngles.x, 2);
+            _chestRecord.RotY = (float)Math.Round(child.rotation.eulerAngles.y, 2);
+            _chestRecord.RotZ = (float)Math.Round(child.rotation.eulerAngles.z, 2);
+            _chestRecord.rarity = "Unique";
+            ChestsOnMap.Add(_chestRecord);
         }
         
         print(JsonConvert.SerializeObject(ChestsOnMap));
