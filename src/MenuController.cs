@@ -114,17 +114,17 @@ public class MenuController : MonoBehaviour
         }
 
         // Clean boreddoge NFTs
-        foreach (Transform items in BasicBoredDoges.transform)
+        foreach (Transform items in BasicBoredDoges)
         {
             // Destroying children while iterating is fine because Destroy takes effect at the end
             // of the frame, after the loop has finished.
             Destroy(items.gameObject);
         }
-        foreach (Transform items in RareBoredDoges.transform)
+        foreach (Transform items in RareBoredDoges)
         {
             Destroy(items.gameObject);
         }
-        foreach (Transform items in LegendaryBoredDoges.transform)
+        foreach (Transform items in LegendaryBoredDoges)
         {
             Destroy(items.gameObject);
         }
@@ -520,8 +520,8 @@ public class MenuController : MonoBehaviour
         FindObjectOfType<Camera>().gameObject.AddComponent<CinemachineBrain>();
         // Child 5 of the camera's parent is turned off and back on so it activates again after the
         // brain is added.
-        FindObjectOfType<Camera>().gameObject.transform.parent.GetChild(5).gameObject.SetActive(false);
-        FindObjectOfType<Camera>().gameObject.transform.parent.GetChild(5).gameObject.SetActive(true);
+        FindObjectOfType<Camera>().transform.parent.GetChild(5).gameObject.SetActive(false);
+        FindObjectOfType<Camera>().transform.parent.GetChild(5).gameObject.SetActive(true);
 
 
         PlayGameButtonUI.SetActive(false);
