@@ -114,19 +114,19 @@ public class MenuController : MonoBehaviour
         }
 
         // Clean boreddoge NFTs
-        foreach (Transform items in BasicBoredDoges)
+        foreach (Transform child in BasicBoredDoges)
         {
             // Destroying children while iterating is fine because Destroy takes effect at the end
             // of the frame, after the loop has finished.
-            Destroy(items.gameObject);
+            Destroy(child.gameObject);
         }
-        foreach (Transform items in RareBoredDoges)
+        foreach (Transform child in RareBoredDoges)
         {
-            Destroy(items.gameObject);
+            Destroy(child.gameObject);
         }
-        foreach (Transform items in LegendaryBoredDoges)
+        foreach (Transform child in LegendaryBoredDoges)
         {
-            Destroy(items.gameObject);
+            Destroy(child.gameObject);
         }
 
         // Refresh starting UI values
