@@ -87,9 +87,9 @@ public class adventureModeUIController : MonoBehaviour
         }
 
         // A fractional value gets three decimals, a whole one two.
-        var digits = Math.Abs(value - Math.Floor(value)) > 0 ? "0.000" : "0.00";
+        var format = Math.Abs(value - Math.Floor(value)) > 0 ? "0.000" : "0.00";
 
-        return value.ToString(digits) + units[unitIndex];
+        return value.ToString(format) + units[unitIndex];
     }
 
 
