@@ -148,8 +148,7 @@ public class chestController : MonoBehaviour
 
 
         // The upper bound is exclusive for integers, so with the defaults 1 to 99 coins spawn.
-        int coinExplosion = Random.Range(coinSpawnMin, coinSpawnMax);
-        StartCoroutine(delayCoinSpawner(coinExplosion));
+        StartCoroutine(delayCoinSpawner(Random.Range(coinSpawnMin, coinSpawnMax)));
     }
     public void LootXmasChest(string chestName) {
         ExecuteFunctionRequest request = new ExecuteFunctionRequest() {
@@ -204,27 +203,27 @@ public class chestController : MonoBehaviour
     /// Waits two seconds for the opening animation, then spawns coins one at a time with a short
     /// random gap, each named by its 1-based index and tagged with this chest's name.
     /// </summary>
-    IEnumerator delayCoinSpawner(int i)
+    IEnumerator delayCoinSpawner(int coinCount)
     {
         yield return new WaitForSeconds(2f);
-        for (var j = 0; j < i; j++)
+        for (var j = 0; j < coinCount; j++)
         {
             var coin = Instantiate(DogeCoin, _coinSpawnPoint.position, Quaternion.identity);
-            coin.gameObject.name = (j + 1).ToString();
+            coin.name = (j + 1).ToString();
 
             switch (ChestType)
             {
                 case ChestTypeEnum.Normal:
                     // Rare coins keep the prefab's scale; normal and unique coins are set to 70
                     // and 140.
-                    coin.gameObject.transform.localScale = new Vector3(70f, 70f, 70f);
+                    coin.transform.localScale = new Vector3(70f, 70f, 70f);
                     coin.GetComponent<coinController>().CoinRarity = coinController.coinRarity.normal;
                     break;
                 case ChestTypeEnum.Rare:
                     coin.GetComponent<coinController>().CoinRarity = coinController.coinRarity.rare;
                     break;
                 case ChestTypeEnum.Unique:
-                    coin.gameObject.transform.localScale = new Vector3(140f, 140f, 140f);
+                    coin.transform.localScale = new Vector3(140f, 140f, 140f);
                     coin.GetComponent<coinController>().CoinRarity = coinController.coinRarity.unique;
                     break;
                 default:
@@ -234,8 +233,7 @@ public class chestController : MonoBehaviour
             coin.GetComponent<coinController>().chestName = gameObject.name;
 
             // Range with integers excludes 4, so one of the three sounds is picked evenly.
-            var coinSpawn = Random.Range(1, 4);
-            switch (coinSpawn)
+            switch (Random.Range(1, 4))
             {
                 case 1:
                     _audioSource.PlayOneShot(_coinSpawnSound1);
