@@ -20,7 +20,7 @@ public class changeResolutionFix : MonoBehaviour
             {
                 // Wider screens grow it at half the rate: 2560 gives 1.333, then 1.167, so
                 // 466x583.
-                ratio = (float)(1f + (ratio - 1) / 2f);
+                ratio = 1f + (ratio - 1) / 2f;
             }
             Screen.SetResolution((int)(400f * ratio), (int)(500f * ratio), false);
         }
