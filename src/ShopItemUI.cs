@@ -27,11 +27,11 @@ public class ShopItemUI : MonoBehaviour
 
         ItemName.text = catalogItem.DisplayName;
 
-        Dictionary<string, object> lmao = inventoryManager.GetCustomData(catalogItem);
+        Dictionary<string, object> customData = inventoryManager.GetCustomData(catalogItem);
 
         // "cost" is unboxed straight to long, so it must be stored as a long or this throws.
-        ItemCost.text = adventureModeUIController.KiloFormat((long)lmao["cost"]);
-        ItemLimit.text = "Limit: "+lmao["limit"].ToString();
+        ItemCost.text = adventureModeUIController.KiloFormat((long)customData["cost"]);
+        ItemLimit.text = "Limit: "+customData["limit"].ToString();
 
         // The picture loads into the first child, so the image object must stay child 0.
         inventoryManager.LoadItemImageV(gameObject.transform.GetChild(0).gameObject, catalogItem.ItemImageUrl);
