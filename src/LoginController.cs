@@ -142,7 +142,7 @@ public class LoginController : MonoBehaviour
             _eventSystem.SetSelectedGameObject(nextSelected.gameObject, new BaseEventData(_eventSystem));
         }
 
-        StartCoroutine(closeGame());
+        StartCoroutine(delayRemoveBorder());
         onlinePlayersText.text = "";
     }
 
@@ -162,7 +162,7 @@ public class LoginController : MonoBehaviour
         }
     }
 
-    private IEnumerator closeGame()
+    private IEnumerator delayRemoveBorder()
     {
         // The border is removed two frames after Start, not immediately.
         yield return new WaitForEndOfFrame();
