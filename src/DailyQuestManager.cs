@@ -57,11 +57,11 @@ public class DailyQuestManager : MonoBehaviour
         
         if (ServerManager.SM.isMenu)
         {
-            StartCoroutine(delayTestStart());
+            StartCoroutine(delayGetQuestDescriptions());
         }
     }
 
-    private System.Collections.IEnumerator delayTestStart()
+    private System.Collections.IEnumerator delayGetQuestDescriptions()
     {
         yield return new WaitForSeconds(3);
         GetQuestDescriptions();
