@@ -276,27 +276,27 @@ public class NeoManager : MonoBehaviour
                                     {
                                         if (_legendaryBoredDoges.Contains(BoredDogeName))
                                         {
-                                            GameObject Image = Instantiate(_menuController.NFT_UI_Prefab, _menuController.LegendaryBoredDoges);
-                                            Image.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = nftToken;
-                                            Image.transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = BoredDogeName;
-                                            Image.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = "100";
+                                            GameObject nftCard = Instantiate(_menuController.NFT_UI_Prefab, _menuController.LegendaryBoredDoges);
+                                            nftCard.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = nftToken;
+                                            nftCard.transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = BoredDogeName;
+                                            nftCard.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = "100";
 
                                             countLegendaryBoredDoges++;
                                         }
                                         else if (_rareBoredDoges.Contains(BoredDogeName))
                                         {
-                                            GameObject Image = Instantiate(_menuController.NFT_UI_Prefab, _menuController.RareBoredDoges);
-                                            Image.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = nftToken;
-                                            Image.transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = BoredDogeName;
-                                            Image.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = "30";
+                                            GameObject nftCard = Instantiate(_menuController.NFT_UI_Prefab, _menuController.RareBoredDoges);
+                                            nftCard.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = nftToken;
+                                            nftCard.transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = BoredDogeName;
+                                            nftCard.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = "30";
                                             countRareBoredDoges++;
                                         }
                                         else
                                         {
-                                            GameObject Image = Instantiate(_menuController.NFT_UI_Prefab, _menuController.BasicBoredDoges);
-                                            Image.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = nftToken;
-                                            Image.transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = BoredDogeName;
-                                            Image.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = "10";
+                                            GameObject nftCard = Instantiate(_menuController.NFT_UI_Prefab, _menuController.BasicBoredDoges);
+                                            nftCard.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = nftToken;
+                                            nftCard.transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = BoredDogeName;
+                                            nftCard.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = "10";
 
                                             countBasicDoges++;
                                         }
