@@ -258,11 +258,11 @@ public class NeoManager : MonoBehaviour
                 if (nftBallance.result != null)
                 {
                     // Returns all DOGER NFT
-                    foreach (var Balance in nftBallance.result.balance)
+                    foreach (var balance in nftBallance.result.balance)
                     {
-                        if (Balance.assethash == _dogeNftAssetHash)
+                        if (balance.assethash == _dogeNftAssetHash)
                         {
-                            foreach (var token in Balance.tokens)
+                            foreach (var token in balance.tokens)
                             {
                                 // Change from hex to decimal then to ASCII
                                 string BoredDogeName = HexStringToString(token.tokenid);
@@ -350,20 +350,20 @@ public class NeoManager : MonoBehaviour
                 
                 if (neoWalletBallance.result != null)
                 {
-                    foreach (var Balance in neoWalletBallance.result.balance)
+                    foreach (var balance in neoWalletBallance.result.balance)
                     {
-                        if(Balance.symbol == "DOGEF")
+                        if(balance.symbol == "DOGEF")
                         {
-                            string rawValueDogef = Balance.amount.PadLeft(int.Parse(Balance.decimals) + 1, '0');
-                            long DogefAmount = (long)double.Parse(rawValueDogef.Insert(rawValueDogef.Length - int.Parse(Balance.decimals), "."), System.Globalization.CultureInfo.InvariantCulture);
+                            string rawValueDogef = balance.amount.PadLeft(int.Parse(balance.decimals) + 1, '0');
+                            long DogefAmount = (long)double.Parse(rawValueDogef.Insert(rawValueDogef.Length - int.Parse(balance.decimals), "."), System.Globalization.CultureInfo.InvariantCulture);
                             DOGEFwallet = DogefAmount;
                             _menuController.CurrentNeoWalletDOGEFUIText.text = adventureModeUIController.KiloFormat(DogefAmount);
                             _menuController.DOGEFgameText.text = adventureModeUIController.KiloFormat(DOGEFgame);
                         }
-                        else if(Balance.symbol == "DOGER")
+                        else if(balance.symbol == "DOGER")
                         {
-                            string rawValueDoger = Balance.amount.PadLeft(int.Parse(Balance.decimals) + 1, '0');
-                            long DogerAmount = (long)double.Parse(rawValueDoger.Insert(rawValueDoger.Length - int.Parse(Balance.decimals), "."), System.Globalization.CultureInfo.InvariantCulture);
+                            string rawValueDoger = balance.amount.PadLeft(int.Parse(balance.decimals) + 1, '0');
+                            long DogerAmount = (long)double.Parse(rawValueDoger.Insert(rawValueDoger.Length - int.Parse(balance.decimals), "."), System.Globalization.CultureInfo.InvariantCulture);
                             DOGERwallet = DogerAmount;
                             _menuController.CurrentNeoWalletDOGERUIText.text = adventureModeUIController.KiloFormat(DogerAmount);
                             _menuController.DOGERgameText.text = adventureModeUIController.KiloFormat(DOGERgame);
