@@ -155,11 +155,11 @@ public class NeoManager : MonoBehaviour
 
     }
 
-    private void ErrorCallback(PlayFabError obj)
+    private void ErrorCallback(PlayFabError error)
     {
-        print("Eror: " + obj.ErrorMessage);
+        print("Eror: " + error.ErrorMessage);
     }
-     IEnumerator waitForMenuLoad(GetUserInventoryResult obj)
+     IEnumerator waitForMenuLoad(GetUserInventoryResult inventoryResult)
     {
         while (SceneManager.GetActiveScene().name == "Login" || _menuController == null)
         {
@@ -172,20 +172,20 @@ public class NeoManager : MonoBehaviour
 
         _menuController.OwnedDogeFShopText.text = adventureModeUIController.KiloFormat(NM.DOGEFgame);
         _menuController.DOGEFgameText.text = adventureModeUIController.KiloFormat(DOGEFgame);
-        print("My energy: " + obj.VirtualCurrency["EN"]);
+        print("My energy: " + inventoryResult.VirtualCurrency["EN"]);
 
         if (_menuController == null)
         {
             _menuController = FindObjectOfType<MenuController>();
         }
 
-        ServerManager.SM.currentEnergy = obj.VirtualCurrency["EN"];
+        ServerManager.SM.currentEnergy = inventoryResult.VirtualCurrency["EN"];
         _menuController.CurrentEnergyUIText.text = ServerManager.SM.currentEnergy.ToString();
     }
 
-    private void ResultCallback(GetUserInventoryResult obj)
+    private void ResultCallback(GetUserInventoryResult inventoryResult)
     {
-        StartCoroutine(waitForMenuLoad(obj));
+        StartCoroutine(waitForMenuLoad(inventoryResult));
     }
 
     public void GetEnergyLogin()
