@@ -463,10 +463,10 @@ public class LoginController : MonoBehaviour
         }
     }
     
-    private void ErrorCallback(PlayFabError obj)
+    private void ErrorCallback(PlayFabError error)
     {
-        print(obj.ErrorMessage);
-        OpenErrorLog(obj.ErrorMessage, 4);
+        print(error.ErrorMessage);
+        OpenErrorLog(error.ErrorMessage, 4);
     }
 
     private void ResultCallback(UpdateUserDataResult obj)
