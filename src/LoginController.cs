@@ -207,7 +207,7 @@ public class LoginController : MonoBehaviour
         {
             // Any string the MailAddress parser accepts counts as valid, including forms with a
             // display name.
-            var m = new MailAddress(emailAddress);
+            new MailAddress(emailAddress);
             return true;
         }
         catch (System.FormatException)
