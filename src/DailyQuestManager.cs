@@ -165,11 +165,11 @@ public class DailyQuestManager : MonoBehaviour
                 // With no description, the label falls back to e.g. "Quest 3".
                 var questDescription = questDescriptions.ContainsKey(questId) ? questDescriptions[questId] : $"Quest {questId}";
                 DateTime completedDate = DateTime.UtcNow;
-                string completedDateOld = "";
+                string completedDateText = "";
                 // "o" is the round-trip format. Both styles keep the result in UTC, which matches
                 // the UtcNow comparison below.
-                if (questCompletionDates.TryGetValue(questId.ToString(), out completedDateOld) &&
-                    DateTime.TryParseExact(completedDateOld, "o", CultureInfo.InvariantCulture,
+                if (questCompletionDates.TryGetValue(questId.ToString(), out completedDateText) &&
+                    DateTime.TryParseExact(completedDateText, "o", CultureInfo.InvariantCulture,
                         DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out completedDate))
                 {
                     // A quest counts as done only on the UTC day it was completed, so it reopens
@@ -204,7 +204,7 @@ public class DailyQuestManager : MonoBehaviour
                     FindObjectOfType<MenuController>().questProgressTexts[questId - 1].transform.GetChild(2).GetComponent<Toggle>().isOn = false;
                 }
 
-                print(completedDateOld);
+                print(completedDateText);
                 print(completedDate);
             }
         }
