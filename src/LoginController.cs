@@ -142,7 +142,7 @@ public class LoginController : MonoBehaviour
             _eventSystem.SetSelectedGameObject(nextSelected.gameObject, new BaseEventData(_eventSystem));
         }
 
-        StartCoroutine(closeGame());
+        StartCoroutine(delayRemoveBorder());
         onlinePlayersText.text = "";
     }
 
@@ -162,7 +162,7 @@ public class LoginController : MonoBehaviour
         }
     }
 
-    private IEnumerator closeGame()
+    private IEnumerator delayRemoveBorder()
     {
         // The border is removed two frames after Start, not immediately.
         yield return new WaitForEndOfFrame();
@@ -207,7 +207,7 @@ public class LoginController : MonoBehaviour
         {
             // Any string the MailAddress parser accepts counts as valid, including forms with a
             // display name.
-            var m = new MailAddress(emailAddress);
+            new MailAddress(emailAddress);
             return true;
         }
         catch (System.FormatException)
@@ -463,10 +463,10 @@ public class LoginController : MonoBehaviour
         }
     }
     
-    private void ErrorCallback(PlayFabError obj)
+    private void ErrorCallback(PlayFabError error)
     {
-        print(obj.ErrorMessage);
-        OpenErrorLog(obj.ErrorMessage, 4);
+        print(error.ErrorMessage);
+        OpenErrorLog(error.ErrorMessage, 4);
     }
 
     private void ResultCallback(UpdateUserDataResult obj)

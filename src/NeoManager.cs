@@ -155,11 +155,11 @@ public class NeoManager : MonoBehaviour
 
     }
 
-    private void ErrorCallback(PlayFabError obj)
+    private void ErrorCallback(PlayFabError error)
     {
-        print("Eror: " + obj.ErrorMessage);
+        print("Eror: " + error.ErrorMessage);
     }
-     IEnumerator waitForMenuLoad(GetUserInventoryResult obj)
+     IEnumerator waitForMenuLoad(GetUserInventoryResult inventoryResult)
     {
         while (SceneManager.GetActiveScene().name == "Login" || _menuController == null)
         {
@@ -172,20 +172,20 @@ public class NeoManager : MonoBehaviour
 
         _menuController.OwnedDogeFShopText.text = adventureModeUIController.KiloFormat(NM.DOGEFgame);
         _menuController.DOGEFgameText.text = adventureModeUIController.KiloFormat(DOGEFgame);
-        print("My energy: " + obj.VirtualCurrency["EN"]);
+        print("My energy: " + inventoryResult.VirtualCurrency["EN"]);
 
         if (_menuController == null)
         {
             _menuController = FindObjectOfType<MenuController>();
         }
 
-        ServerManager.SM.currentEnergy = obj.VirtualCurrency["EN"];
+        ServerManager.SM.currentEnergy = inventoryResult.VirtualCurrency["EN"];
         _menuController.CurrentEnergyUIText.text = ServerManager.SM.currentEnergy.ToString();
     }
 
-    private void ResultCallback(GetUserInventoryResult obj)
+    private void ResultCallback(GetUserInventoryResult inventoryResult)
     {
-        StartCoroutine(waitForMenuLoad(obj));
+        StartCoroutine(waitForMenuLoad(inventoryResult));
     }
 
     public void GetEnergyLogin()
@@ -258,11 +258,11 @@ public class NeoManager : MonoBehaviour
                 if (nftBallance.result != null)
                 {
                     // Returns all DOGER NFT
-                    foreach (var Balance in nftBallance.result.balance)
+                    foreach (var balance in nftBallance.result.balance)
                     {
-                        if (Balance.assethash == _dogeNftAssetHash)
+                        if (balance.assethash == _dogeNftAssetHash)
                         {
-                            foreach (var token in Balance.tokens)
+                            foreach (var token in balance.tokens)
                             {
                                 // Change from hex to decimal then to ASCII
                                 string BoredDogeName = HexStringToString(token.tokenid);
@@ -276,27 +276,27 @@ public class NeoManager : MonoBehaviour
                                     {
                                         if (_legendaryBoredDoges.Contains(BoredDogeName))
                                         {
-                                            GameObject Image = Instantiate(_menuController.NFT_UI_Prefab, _menuController.LegendaryBoredDoges);
-                                            Image.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = nftToken;
-                                            Image.transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = BoredDogeName;
-                                            Image.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = "100";
+                                            GameObject nftCard = Instantiate(_menuController.NFT_UI_Prefab, _menuController.LegendaryBoredDoges);
+                                            nftCard.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = nftToken;
+                                            nftCard.transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = BoredDogeName;
+                                            nftCard.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = "100";
 
                                             countLegendaryBoredDoges++;
                                         }
                                         else if (_rareBoredDoges.Contains(BoredDogeName))
                                         {
-                                            GameObject Image = Instantiate(_menuController.NFT_UI_Prefab, _menuController.RareBoredDoges);
-                                            Image.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = nftToken;
-                                            Image.transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = BoredDogeName;
-                                            Image.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = "30";
+                                            GameObject nftCard = Instantiate(_menuController.NFT_UI_Prefab, _menuController.RareBoredDoges);
+                                            nftCard.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = nftToken;
+                                            nftCard.transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = BoredDogeName;
+                                            nftCard.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = "30";
                                             countRareBoredDoges++;
                                         }
                                         else
                                         {
-                                            GameObject Image = Instantiate(_menuController.NFT_UI_Prefab, _menuController.BasicBoredDoges);
-                                            Image.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = nftToken;
-                                            Image.transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = BoredDogeName;
-                                            Image.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = "10";
+                                            GameObject nftCard = Instantiate(_menuController.NFT_UI_Prefab, _menuController.BasicBoredDoges);
+                                            nftCard.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = nftToken;
+                                            nftCard.transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = BoredDogeName;
+                                            nftCard.transform.GetChild(0).GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = "10";
 
                                             countBasicDoges++;
                                         }
@@ -350,20 +350,20 @@ public class NeoManager : MonoBehaviour
                 
                 if (neoWalletBallance.result != null)
                 {
-                    foreach (var Balance in neoWalletBallance.result.balance)
+                    foreach (var balance in neoWalletBallance.result.balance)
                     {
-                        if(Balance.symbol == "DOGEF")
+                        if(balance.symbol == "DOGEF")
                         {
-                            string rawValueDogef = Balance.amount.PadLeft(int.Parse(Balance.decimals) + 1, '0');
-                            long DogefAmount = (long)double.Parse(rawValueDogef.Insert(rawValueDogef.Length - int.Parse(Balance.decimals), "."), System.Globalization.CultureInfo.InvariantCulture);
+                            string rawValueDogef = balance.amount.PadLeft(int.Parse(balance.decimals) + 1, '0');
+                            long DogefAmount = (long)double.Parse(rawValueDogef.Insert(rawValueDogef.Length - int.Parse(balance.decimals), "."), System.Globalization.CultureInfo.InvariantCulture);
                             DOGEFwallet = DogefAmount;
                             _menuController.CurrentNeoWalletDOGEFUIText.text = adventureModeUIController.KiloFormat(DogefAmount);
                             _menuController.DOGEFgameText.text = adventureModeUIController.KiloFormat(DOGEFgame);
                         }
-                        else if(Balance.symbol == "DOGER")
+                        else if(balance.symbol == "DOGER")
                         {
-                            string rawValueDoger = Balance.amount.PadLeft(int.Parse(Balance.decimals) + 1, '0');
-                            long DogerAmount = (long)double.Parse(rawValueDoger.Insert(rawValueDoger.Length - int.Parse(Balance.decimals), "."), System.Globalization.CultureInfo.InvariantCulture);
+                            string rawValueDoger = balance.amount.PadLeft(int.Parse(balance.decimals) + 1, '0');
+                            long DogerAmount = (long)double.Parse(rawValueDoger.Insert(rawValueDoger.Length - int.Parse(balance.decimals), "."), System.Globalization.CultureInfo.InvariantCulture);
                             DOGERwallet = DogerAmount;
                             _menuController.CurrentNeoWalletDOGERUIText.text = adventureModeUIController.KiloFormat(DogerAmount);
                             _menuController.DOGERgameText.text = adventureModeUIController.KiloFormat(DOGERgame);
