@@ -96,11 +96,11 @@ public class GameManagerParkour : MonoBehaviour
     {
         if (!playerFinishTimes.ContainsKey(playerName))
         {
-            playerFinishTimes[playerName] = (double)finishTime;
+            playerFinishTimes[playerName] = finishTime;
 
             if (!playerFinishBestTimes.ContainsKey(playerName) || playerFinishBestTimes[playerName] > finishTime)
             {
-                playerFinishBestTimes[playerName] = (double)finishTime;
+                playerFinishBestTimes[playerName] = finishTime;
 
                 foreach (Transform score in scoreboard.transform)
                 {

@@ -220,7 +220,7 @@ public class ReplayManager : MonoBehaviour
             // run and the replay ends.
             var nextFrame = (frameIndex < replayData.Count - 1) ? replayData[frameIndex + 1] : currentFrame;
 
-            float frameDuration = (float)(nextFrame.Time - currentFrame.Time);
+            float frameDuration = nextFrame.Time - currentFrame.Time;
             float elapsedTime = (float)(Photon.Pun.PhotonNetwork.Time - _replayStartedTime - currentFrame.Time);
 
             // A negative value means this frame's timestamp has not been reached yet, so wait one
