@@ -258,9 +258,7 @@ public class GameManagerParkour : MonoBehaviour
 
         print("Send finish time: " + playerScoreData.finishTime);
 
-        var myPlayerData = playerScoreData;
-
-        var jsonData = JsonConvert.SerializeObject(myPlayerData);
+        var jsonData = JsonConvert.SerializeObject(playerScoreData);
 
         ExecuteFunctionRequest request = new ExecuteFunctionRequest()
         {
