@@ -37,7 +37,6 @@ public class ScoreboardParkour : MonoBehaviourPunCallbacks
             Score s = Instantiate(scorePrefab, transform).GetComponent<Score>();
 
             s.playerName = p.Value.NickName;
-            s.playerName = p.Value.NickName;
 
             if (individualStartTimes.ContainsKey(p.Value.NickName))
             {
