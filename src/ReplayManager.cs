@@ -83,13 +83,13 @@ public class ReplayManager : MonoBehaviour
         // The global best is read from title data under the "BestPlayerReplay" key and the
         // personal best from user read-only data under "BestParkourReplay". The success handlers
         // rebuild these same strings, so both places must stay in step.
-        string playerReplayKey = $"BestPlayerReplay{ServerManager.SM.selectedParkour}";
-        string parkourReplayKey = $"BestParkourReplay{ServerManager.SM.selectedParkour}";
+        string globalBestReplayKey = $"BestPlayerReplay{ServerManager.SM.selectedParkour}";
+        string personalBestReplayKey = $"BestParkourReplay{ServerManager.SM.selectedParkour}";
 
         // Load Global Best Replay
         PlayFabClientAPI.GetTitleData(new GetTitleDataRequest()
         {
-            Keys = new List<string> { playerReplayKey }
+            Keys = new List<string> { globalBestReplayKey }
         },
         OnGetGlobalBestReplaySuccess,
         OnPlayFabError);
@@ -98,7 +98,7 @@ public class ReplayManager : MonoBehaviour
         PlayFabClientAPI.GetUserReadOnlyData(new GetUserDataRequest()
         {
             PlayFabId = ServerManager.SM.myPlayFabId,
-            Keys = new List<string> { parkourReplayKey }
+            Keys = new List<string> { personalBestReplayKey }
         },
         OnGetPersonalBestReplaySuccess,
         OnPlayFabError);
@@ -135,11 +135,11 @@ public class ReplayManager : MonoBehaviour
 
     private void OnGetPersonalBestReplaySuccess(GetUserDataResult result)
     {
-        string parkourReplayKey = $"BestParkourReplay{ServerManager.SM.selectedParkour}";
+        string personalBestReplayKey = $"BestParkourReplay{ServerManager.SM.selectedParkour}";
 
-        if (result.Data.ContainsKey(parkourReplayKey))
+        if (result.Data.ContainsKey(personalBestReplayKey))
         {
-            var jsonData = result.Data[parkourReplayKey].Value;
+            var jsonData = result.Data[personalBestReplayKey].Value;
             personalBestReplayData = GhostRecorder.DeserializeFrames(JsonConvert.DeserializeObject<string>(jsonData));
 
             // Spawn Personal Best Ghost
