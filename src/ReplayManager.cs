@@ -207,7 +207,7 @@ public class ReplayManager : MonoBehaviour
     /// </summary>
     private IEnumerator PlayReplay(GameObject ghost, List<GhostRecorder.FrameData> replayData)
     {
-        Animator _animator = ghost.GetComponent<Animator>();
+        Animator animator = ghost.GetComponent<Animator>();
         int frameIndex = 0;
         // Both ghosts share this field, and each call resets it, so both read the most recent
         // start time.
@@ -254,7 +254,7 @@ public class ReplayManager : MonoBehaviour
                     // Speed in units per second, clamped to 0..1, drives the locomotion blend and
                     // is damped over 0.07 s. Example: 0.3 units across a 0.5 s frame gives 0.6.
                     float inputMagnitude = Mathf.Clamp(Vector3.Distance(currentFrame.Position, nextFrame.Position) / frameDuration, 0, 1);
-                    _animator.SetFloat("Input Magnitue", inputMagnitude, 0.07f, Time.deltaTime);
+                    animator.SetFloat("Input Magnitue", inputMagnitude, 0.07f, Time.deltaTime);
 
                     // Playback advances once per physics step, so the pose updates at the fixed
                     // timestep.
