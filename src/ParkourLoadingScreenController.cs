@@ -21,9 +21,9 @@ public class ParkourLoadingScreenController : MonoBehaviour
 
     private void OnEnable()
     {
-        AudioSource _audioSource = Camera.main.GetComponent<AudioSource>();
-        _audioSource.clip = StageSelectioAudioClip;
-        _audioSource.Play();
+        AudioSource audioSource = Camera.main.GetComponent<AudioSource>();
+        audioSource.clip = StageSelectioAudioClip;
+        audioSource.Play();
     }
 
     void Start()
