@@ -57,17 +57,17 @@ public class ParkourLoadingScreenController : MonoBehaviour
             var image = parkourImages[i];
             Color color = image.color;
 
-            var cardComponent = parkourButtons[i].GetComponent<Image>();
+            var buttonImage = parkourButtons[i].GetComponent<Image>();
 
             if (i == ServerManager.SM.selectedParkour - 1)
             {
                 color = Color.white;
-                cardComponent.sprite = selectedImage;
+                buttonImage.sprite = selectedImage;
             }
             else
             {
                 color = initialColor; // Unselected stadium, color to default.
-                cardComponent.sprite = notSelectedImage;
+                buttonImage.sprite = notSelectedImage;
             }
 
             image.color = color;
