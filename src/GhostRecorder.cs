@@ -81,11 +81,11 @@ public class GhostRecorder : MonoBehaviour
             currentTime = (float)(PhotonNetwork.Time - startRoundTime);
 
             Vector3 roundedPosition = RoundVector3(transform.position, 2);
-            var roundingEulerAngles = RoundVector3(transform.rotation.eulerAngles, 0);
+            var roundedEulerAngles = RoundVector3(transform.rotation.eulerAngles, 0);
 
             previousAnimationNo = currentAnimationNo;
 
-            frames.Append(FormattableString.Invariant($"{currentTime}|{roundedPosition.x},{roundedPosition.y},{roundedPosition.z}|{roundingEulerAngles.x},{roundingEulerAngles.y},{roundingEulerAngles.z}|{currentAnimationNo};"));
+            frames.Append(FormattableString.Invariant($"{currentTime}|{roundedPosition.x},{roundedPosition.y},{roundedPosition.z}|{roundedEulerAngles.x},{roundedEulerAngles.y},{roundedEulerAngles.z}|{currentAnimationNo};"));
         }
     }
 
