@@ -132,7 +132,7 @@ public class GhostRecorder : MonoBehaviour
 
     public static List<FrameData> DeserializeFrames(string framesString)
     {
-        List<FrameData> Frames = new List<FrameData>();
+        List<FrameData> parsedFrames = new List<FrameData>();
 
         string[] frames = framesString.Split(';');
 
@@ -154,11 +154,11 @@ public class GhostRecorder : MonoBehaviour
 
                 int animationNo = int.Parse(components[3], CultureInfo.InvariantCulture);
 
-                // Create a Frame and add it to the Frames list
-                Frames.Add(new FrameData(time, position, eulerAngles, animationNo));
+                // Create a Frame and add it to the parsedFrames list
+                parsedFrames.Add(new FrameData(time, position, eulerAngles, animationNo));
             }
         }
 
-        return Frames;
+        return parsedFrames;
     }
 }
