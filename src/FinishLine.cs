@@ -12,9 +12,9 @@ public class FinishLine : MonoBehaviour
     public PhotonView photonView;
     public AudioClip PlayerFinishedAudioClip;
 
-    public void PlayerSurrender(string actorNumber)
+    public void PlayerSurrender(string nickName)
     {
-        if (actorNumber == PhotonNetwork.LocalPlayer.NickName)
+        if (nickName == PhotonNetwork.LocalPlayer.NickName)
         {
             var finishTime = 121d;
             string playerName = PhotonNetwork.LocalPlayer.NickName;
