@@ -96,11 +96,11 @@ public class GameManagerParkour : MonoBehaviour
     {
         if (!playerFinishTimes.ContainsKey(playerName))
         {
-            playerFinishTimes[playerName] = (double)finishTime;
+            playerFinishTimes[playerName] = finishTime;
 
             if (!playerFinishBestTimes.ContainsKey(playerName) || playerFinishBestTimes[playerName] > finishTime)
             {
-                playerFinishBestTimes[playerName] = (double)finishTime;
+                playerFinishBestTimes[playerName] = finishTime;
 
                 foreach (Transform score in scoreboard.transform)
                 {
@@ -258,9 +258,7 @@ public class GameManagerParkour : MonoBehaviour
 
         print("Send finish time: " + playerScoreData.finishTime);
 
-        var myPlayerData = playerScoreData;
-
-        var jsonData = JsonConvert.SerializeObject(myPlayerData);
+        var jsonData = JsonConvert.SerializeObject(playerScoreData);
 
         ExecuteFunctionRequest request = new ExecuteFunctionRequest()
         {

@@ -81,11 +81,11 @@ public class GhostRecorder : MonoBehaviour
             currentTime = (float)(PhotonNetwork.Time - startRoundTime);
 
             Vector3 roundedPosition = RoundVector3(transform.position, 2);
-            var roundingEulerAngles = RoundVector3(transform.rotation.eulerAngles, 0);
+            var roundedEulerAngles = RoundVector3(transform.rotation.eulerAngles, 0);
 
             previousAnimationNo = currentAnimationNo;
 
-            frames.Append(FormattableString.Invariant($"{currentTime}|{roundedPosition.x},{roundedPosition.y},{roundedPosition.z}|{roundingEulerAngles.x},{roundingEulerAngles.y},{roundingEulerAngles.z}|{currentAnimationNo};"));
+            frames.Append(FormattableString.Invariant($"{currentTime}|{roundedPosition.x},{roundedPosition.y},{roundedPosition.z}|{roundedEulerAngles.x},{roundedEulerAngles.y},{roundedEulerAngles.z}|{currentAnimationNo};"));
         }
     }
 
@@ -132,7 +132,7 @@ public class GhostRecorder : MonoBehaviour
 
     public static List<FrameData> DeserializeFrames(string framesString)
     {
-        List<FrameData> Frames = new List<FrameData>();
+        List<FrameData> parsedFrames = new List<FrameData>();
 
         string[] frames = framesString.Split(';');
 
@@ -154,11 +154,11 @@ public class GhostRecorder : MonoBehaviour
 
                 int animationNo = int.Parse(components[3], CultureInfo.InvariantCulture);
 
-                // Create a Frame and add it to the Frames list
-                Frames.Add(new FrameData(time, position, eulerAngles, animationNo));
+                // Create a Frame and add it to the parsedFrames list
+                parsedFrames.Add(new FrameData(time, position, eulerAngles, animationNo));
             }
         }
 
-        return Frames;
+        return parsedFrames;
     }
 }

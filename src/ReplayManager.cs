@@ -83,13 +83,13 @@ public class ReplayManager : MonoBehaviour
         // The global best is read from title data under the "BestPlayerReplay" key and the
         // personal best from user read-only data under "BestParkourReplay". The success handlers
         // rebuild these same strings, so both places must stay in step.
-        string playerReplayKey = $"BestPlayerReplay{ServerManager.SM.selectedParkour}";
-        string parkourReplayKey = $"BestParkourReplay{ServerManager.SM.selectedParkour}";
+        string globalBestReplayKey = $"BestPlayerReplay{ServerManager.SM.selectedParkour}";
+        string personalBestReplayKey = $"BestParkourReplay{ServerManager.SM.selectedParkour}";
 
         // Load Global Best Replay
         PlayFabClientAPI.GetTitleData(new GetTitleDataRequest()
         {
-            Keys = new List<string> { playerReplayKey }
+            Keys = new List<string> { globalBestReplayKey }
         },
         OnGetGlobalBestReplaySuccess,
         OnPlayFabError);
@@ -98,7 +98,7 @@ public class ReplayManager : MonoBehaviour
         PlayFabClientAPI.GetUserReadOnlyData(new GetUserDataRequest()
         {
             PlayFabId = ServerManager.SM.myPlayFabId,
-            Keys = new List<string> { parkourReplayKey }
+            Keys = new List<string> { personalBestReplayKey }
         },
         OnGetPersonalBestReplaySuccess,
         OnPlayFabError);
@@ -135,11 +135,11 @@ public class ReplayManager : MonoBehaviour
 
     private void OnGetPersonalBestReplaySuccess(GetUserDataResult result)
     {
-        string parkourReplayKey = $"BestParkourReplay{ServerManager.SM.selectedParkour}";
+        string personalBestReplayKey = $"BestParkourReplay{ServerManager.SM.selectedParkour}";
 
-        if (result.Data.ContainsKey(parkourReplayKey))
+        if (result.Data.ContainsKey(personalBestReplayKey))
         {
-            var jsonData = result.Data[parkourReplayKey].Value;
+            var jsonData = result.Data[personalBestReplayKey].Value;
             personalBestReplayData = GhostRecorder.DeserializeFrames(JsonConvert.DeserializeObject<string>(jsonData));
 
             // Spawn Personal Best Ghost
@@ -207,7 +207,7 @@ public class ReplayManager : MonoBehaviour
     /// </summary>
     private IEnumerator PlayReplay(GameObject ghost, List<GhostRecorder.FrameData> replayData)
     {
-        Animator _animator = ghost.GetComponent<Animator>();
+        Animator animator = ghost.GetComponent<Animator>();
         int frameIndex = 0;
         // Both ghosts share this field, and each call resets it, so both read the most recent
         // start time.
@@ -220,7 +220,7 @@ public class ReplayManager : MonoBehaviour
             // run and the replay ends.
             var nextFrame = (frameIndex < replayData.Count - 1) ? replayData[frameIndex + 1] : currentFrame;
 
-            float frameDuration = (float)(nextFrame.Time - currentFrame.Time);
+            float frameDuration = nextFrame.Time - currentFrame.Time;
             float elapsedTime = (float)(Photon.Pun.PhotonNetwork.Time - _replayStartedTime - currentFrame.Time);
 
             // A negative value means this frame's timestamp has not been reached yet, so wait one
@@ -254,7 +254,7 @@ public class ReplayManager : MonoBehaviour
                     // Speed in units per second, clamped to 0..1, drives the locomotion blend and
                     // is damped over 0.07 s. Example: 0.3 units across a 0.5 s frame gives 0.6.
                     float inputMagnitude = Mathf.Clamp(Vector3.Distance(currentFrame.Position, nextFrame.Position) / frameDuration, 0, 1);
-                    _animator.SetFloat("Input Magnitue", inputMagnitude, 0.07f, Time.deltaTime);
+                    animator.SetFloat("Input Magnitue", inputMagnitude, 0.07f, Time.deltaTime);
 
                     // Playback advances once per physics step, so the pose updates at the fixed
                     // timestep.
