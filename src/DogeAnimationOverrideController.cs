@@ -78,19 +78,19 @@ public class DogeAnimationOverrideController : MonoBehaviour
                 VirtualCurrency = "DF",
                 Amount = amount
             },
-            _Result,
-            _Error);
+            OnAddDfResult,
+            OnAddDfError);
     }
 
 
-    private void _Error(PlayFabError obj)
+    private void OnAddDfError(PlayFabError error)
     {
-        print(obj.ErrorMessage);
+        print(error.ErrorMessage);
     }
 
-    private void _Result(ModifyUserVirtualCurrencyResult obj)
+    private void OnAddDfResult(ModifyUserVirtualCurrencyResult result)
     {
-        print(obj.Balance);
+        print(result.Balance);
     }
 
 
