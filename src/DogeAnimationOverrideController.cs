@@ -94,11 +94,11 @@ public class DogeAnimationOverrideController : MonoBehaviour
     }
 
 
-    public void ChangeSkin(int num)
+    public void ChangeSkin(int charNum)
     {
         if (_view != null && SceneManager.GetActiveScene().name != "MainMenu")
         {
-            switch (num)
+            switch (charNum)
             {
                 case 1:
                     GetComponent<DogeMovementController3D>().activeDoge = ServerManager.CurrentCharacter.Doge;
@@ -151,7 +151,7 @@ public class DogeAnimationOverrideController : MonoBehaviour
         else
         {
             print("WE ARE IN MENU!!! NEED TO UPDATE!");
-            switch (num)
+            switch (charNum)
             {
                 case 1:
                     GetComponent<DogeMovementController3D>().activeDoge = ServerManager.CurrentCharacter.Doge;
@@ -168,9 +168,9 @@ public class DogeAnimationOverrideController : MonoBehaviour
             }
         }
 
-        _doge.jetPackGameobject = rocketPacks[num - 1];
+        _doge.jetPackGameobject = rocketPacks[charNum - 1];
         _currentActive.SetActive(false);
-        _currentActive = dogeCharacters[num - 1];
+        _currentActive = dogeCharacters[charNum - 1];
         _currentActive.SetActive(true);
         
         if (SceneManager.GetActiveScene().name == "MainMenu")
@@ -187,14 +187,14 @@ public class DogeAnimationOverrideController : MonoBehaviour
         print("Skin changed!");
     }
 
-    public void SetActiveDoge(int num)
+    public void SetActiveDoge(int charNum)
     {
-        if (_currentActive == dogeCharacters[num - 1])
+        if (_currentActive == dogeCharacters[charNum - 1])
         {
             print("Doge already active");
             return;
         }
         
-        DogeServerProperties.DSP.ChangeCharacter(num);
+        DogeServerProperties.DSP.ChangeCharacter(charNum);
     }
 }

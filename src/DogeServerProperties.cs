@@ -27,16 +27,16 @@ public class DogeServerProperties : MonoBehaviourPunCallbacks
         }
         DontDestroyOnLoad(this);
     }
-    public void ChangeCharacter(int num)
+    public void ChangeCharacter(int charNum)
     {
         if (SceneManager.GetActiveScene().name == "MainMenu")
         {
-            FindObjectOfType<DogeAnimationOverrideController>().ChangeSkin(num);
+            FindObjectOfType<DogeAnimationOverrideController>().ChangeSkin(charNum);
         }
         else
         {
             _dogeProperties = new Hashtable();
-            _dogeProperties["character"] = num;
+            _dogeProperties["character"] = charNum;
             PhotonNetwork.SetPlayerCustomProperties(_dogeProperties);
             print("Sending new player properties: " + PhotonNetwork.LocalPlayer.ToStringFull());
             print("Postavljeni properties: " + _dogeProperties);
