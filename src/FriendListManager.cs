@@ -33,7 +33,7 @@ public class FriendListManager : MonoBehaviour
     private RectTransform _friendsContent;
     
     private TMP_InputField _friendNameInputField;
-    private Button _addFriendButtonClick;
+    private Button _addFriendButton;
 
     private int _numberOfFriends = 0;
     private int _refreshCount;
@@ -45,7 +45,7 @@ public class FriendListManager : MonoBehaviour
         {
             // Throws if SetupFriendsUI never ran, because the button is then null; the catch
             // covers that.
-            _addFriendButtonClick.onClick.RemoveListener(AddFriend);
+            _addFriendButton.onClick.RemoveListener(AddFriend);
         }
         catch (Exception e)
         {
@@ -75,11 +75,11 @@ public class FriendListManager : MonoBehaviour
         // 5/0/0.
         _friendsContent = friendsUI.transform.GetChild(5).GetChild(0).GetChild(0).GetComponent<RectTransform>();
         _friendNameInputField = friendsUI.transform.GetChild(3).GetComponent<TMP_InputField>();
-        _addFriendButtonClick = friendsUI.transform.GetChild(4).GetComponent<Button>();
+        _addFriendButton = friendsUI.transform.GetChild(4).GetComponent<Button>();
 
         // Adds another listener on each call, so calling this more than once makes one click add
         // the friend several times.
-        _addFriendButtonClick.onClick.AddListener(AddFriend);
+        _addFriendButton.onClick.AddListener(AddFriend);
         foreach (Transform child in _friendsContent)
         {
             Destroy(child.gameObject);
