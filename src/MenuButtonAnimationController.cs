@@ -49,12 +49,12 @@ public class MenuButtonAnimationController : MonoBehaviour, IPointerEnterHandler
         StartCoroutine(_changeAlphaCoroutine);
     }
 
-    private IEnumerator ChangeAlpha(bool onOrOff)
+    private IEnumerator ChangeAlpha(bool fadeIn)
     {
         // While selected, pointer fades exit at once and the glow stays as it is.
         if (_isSelected) yield break;
         _tempColor = _glowImage.color;
-        if (onOrOff)
+        if (fadeIn)
         {
             while (_tempColor.a < 1)
             {
