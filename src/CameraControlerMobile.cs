@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 public class CameraControlerMobile : MonoBehaviour, AxisState.IInputAxisProvider
 {
-    private Dictionary<int, Vector2> fingerStartPositions = new Dictionary<int, Vector2>();
+    private Dictionary<int, Vector2> lastFingerPositions = new Dictionary<int, Vector2>();
     private Vector2 movementDelta = Vector2.zero;
     private float touchSensitivity = 0.2f;
     private float joystickSensitivity = 5f;
@@ -112,25 +112,25 @@ public class CameraControlerMobile : MonoBehaviour, AxisState.IInputAxisProvider
                     switch (touch.phase)
                     {
                         case TouchPhase.Began:
-                            if (!fingerStartPositions.ContainsKey(touch.fingerId))
+                            if (!lastFingerPositions.ContainsKey(touch.fingerId))
                             {
-                                fingerStartPositions.Add(touch.fingerId, touch.position);
+                                lastFingerPositions.Add(touch.fingerId, touch.position);
                             }
 
                             break;
                         case TouchPhase.Moved:
-                            if (fingerStartPositions.ContainsKey(touch.fingerId))
+                            if (lastFingerPositions.ContainsKey(touch.fingerId))
                             {
-                                Vector2 deltaMovement = touch.position - fingerStartPositions[touch.fingerId];
-                                fingerStartPositions[touch.fingerId] = touch.position;
+                                Vector2 deltaMovement = touch.position - lastFingerPositions[touch.fingerId];
+                                lastFingerPositions[touch.fingerId] = touch.position;
                                 movementDelta = deltaMovement * touchSensitivity;
                             }
                             break;
                         case TouchPhase.Ended:
                         case TouchPhase.Canceled:
-                            if (fingerStartPositions.ContainsKey(touch.fingerId))
+                            if (lastFingerPositions.ContainsKey(touch.fingerId))
                             {
-                                fingerStartPositions.Remove(touch.fingerId);
+                                lastFingerPositions.Remove(touch.fingerId);
                             }
                             break;
                     }
@@ -152,19 +152,19 @@ public class CameraControlerMobile : MonoBehaviour, AxisState.IInputAxisProvider
     {
         if (ServerManager.SM.isMobile)
         {
-            float returnMoveData = 0f;
+            float axisValue = 0f;
 
 	        if (axis == 0)
             {
-                returnMoveData = movementDelta.x;
+                axisValue = movementDelta.x;
                 movementDelta.x = 0f;
             }
 	        else if(axis == 1)
             {
-                returnMoveData = movementDelta.y;
+                axisValue = movementDelta.y;
                 movementDelta.y = 0f;
 	        }
-	        return returnMoveData;
+	        return axisValue;
         }
 	    else
         {
