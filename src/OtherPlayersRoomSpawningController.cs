@@ -39,14 +39,14 @@ public class OtherPlayersRoomSpawningController : MonoBehaviour
                 // The first name in playersInRoom is used as the owner in the portal title; the
                 // rest are listed under it.
                 string[] users = playersInRoom.Split(',');
-                GameObject go = Instantiate(otherPlayerPortalPrefab, GetSpawnPosition(room, spawnIndex), Quaternion.identity, transform);
+                GameObject portal = Instantiate(otherPlayerPortalPrefab, GetSpawnPosition(room, spawnIndex), Quaternion.identity, transform);
                 // Counts only rooms that get a portal, and is shared by every game mode.
                 spawnIndex++; // Ensure each room has a unique position
                                  // set game mode
                 for (int i = 0; i < 5; i++)
                 {
                     // room name check
-                    go.transform.GetChild(i).name = room.Key;
+                    portal.transform.GetChild(i).name = room.Key;
                     if (i == 0)
                     {
                         // Indexer on the room properties; throws if the key is absent, so the null
@@ -59,31 +59,31 @@ public class OtherPlayersRoomSpawningController : MonoBehaviour
                                 case "Adventure":
                                     // Adventure and Parkour portals are moved to the group's root,
                                     // which overrides the position from GetSpawnPosition.
-                                    go.transform.position = adventurePosition.position;
-                                    go.transform.GetChild(i).GetComponent<SpawnedPortalInMainMenu>().gameMode = ServerManager.GameModes.Adventure;
-                                    go.transform.GetChild(i).gameObject.SetActive(true);
+                                    portal.transform.position = adventurePosition.position;
+                                    portal.transform.GetChild(i).GetComponent<SpawnedPortalInMainMenu>().gameMode = ServerManager.GameModes.Adventure;
+                                    portal.transform.GetChild(i).gameObject.SetActive(true);
                                     break;
                                 case "AdventureTest":  // Added new game mode
-                                    go.transform.GetChild(i).GetComponent<SpawnedPortalInMainMenu>().gameMode = ServerManager.GameModes.AdventureTest;
-                                    go.transform.GetChild(i).gameObject.SetActive(true);
+                                    portal.transform.GetChild(i).GetComponent<SpawnedPortalInMainMenu>().gameMode = ServerManager.GameModes.AdventureTest;
+                                    portal.transform.GetChild(i).gameObject.SetActive(true);
                                     break;
                                 case "Football":
                                     // Each mode switches on its own child: 0 for Adventure and
                                     // AdventureTest, 2 Football, 3 Parkour, 4 Mraz.
-                                    go.transform.GetChild(i + 2).GetComponent<SpawnedPortalInMainMenu>().gameMode = ServerManager.GameModes.Football;
+                                    portal.transform.GetChild(i + 2).GetComponent<SpawnedPortalInMainMenu>().gameMode = ServerManager.GameModes.Football;
                                     // The cast throws if selectedStadium is missing or not stored
                                     // as an int.
-                                    go.transform.GetChild(i + 2).GetComponent<SpawnedPortalInMainMenu>().selectedStadium = (int)room.Value.CustomProperties["selectedStadium"];
-                                    go.transform.GetChild(i + 2).gameObject.SetActive(true);
+                                    portal.transform.GetChild(i + 2).GetComponent<SpawnedPortalInMainMenu>().selectedStadium = (int)room.Value.CustomProperties["selectedStadium"];
+                                    portal.transform.GetChild(i + 2).gameObject.SetActive(true);
                                     break;
                                 case "Mraz":
-                                    go.transform.GetChild(i + 4).GetComponent<SpawnedPortalInMainMenu>().gameMode = ServerManager.GameModes.Mraz;
-                                    go.transform.GetChild(i + 4).gameObject.SetActive(true);
+                                    portal.transform.GetChild(i + 4).GetComponent<SpawnedPortalInMainMenu>().gameMode = ServerManager.GameModes.Mraz;
+                                    portal.transform.GetChild(i + 4).gameObject.SetActive(true);
                                     break;
                                 case "Parkour":
-                                    go.transform.position = parkourPosition.position;
-                                    go.transform.GetChild(i + 3).GetComponent<SpawnedPortalInMainMenu>().gameMode = ServerManager.GameModes.Parkour;
-                                    go.transform.GetChild(i + 3).gameObject.SetActive(true);
+                                    portal.transform.position = parkourPosition.position;
+                                    portal.transform.GetChild(i + 3).GetComponent<SpawnedPortalInMainMenu>().gameMode = ServerManager.GameModes.Parkour;
+                                    portal.transform.GetChild(i + 3).gameObject.SetActive(true);
                                     break;
                                 default:
                                     Debug.LogError("Invalid room properties!");
@@ -100,11 +100,11 @@ public class OtherPlayersRoomSpawningController : MonoBehaviour
                     if (j == 0)
                     {
                         // Writes the owner's name onto the portal title.
-                        go.transform.GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = user + "'s Rift";
+                        portal.transform.GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = user + "'s Rift";
                         j++;
                     }
                     else
-                        Instantiate(playerInPortalPrefab, go.transform.position, Quaternion.identity, go.transform.GetChild(1).GetChild(1)).GetComponent<TextMeshProUGUI>().text = user;
+                        Instantiate(playerInPortalPrefab, portal.transform.position, Quaternion.identity, portal.transform.GetChild(1).GetChild(1)).GetComponent<TextMeshProUGUI>().text = user;
                     roomData += " " + user;
                 }
                 Debug.Log(roomData);
